@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class AirplaneStartState : ScriptableObject
+{
+    [SerializeField]
+    private Airplane.AirplaneSnapshot _airplaneSnapshot;
+
+    public Airplane.AirplaneSnapshot AirplaneSnapshot
+    {
+        get { return _airplaneSnapshot; }
+        set { _airplaneSnapshot = value; }
+    }
+
+}

@@ -1,0 +1,19 @@
+/*
+ * Holds the plugin's version as constants, which are copied into any assembly compiled against
+ * them.
+ */
+namespace GooglePlayGames
+{
+    public class PluginVersion
+    {
+        public const string VersionKeyCPP = "00911";
+        public const string VersionKeyU5 = "00915";
+
+        public const int VersionInt = 2336;
+        public const string VersionString = "0.9.20";
+
+        public const string VersionKey = "00920";
+
+        public const int MinGmsCoreVersionCode = 0;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class HangarScreen : UIScreen
+{
+[SerializeField] private GameObject _ios;
+[SerializeField] private GameObject _android;
+
+
+void Awake()
+{
+_android.SetActive(true);
+_ios.SetActive(false);
+}
+}

@@ -1,0 +1,129 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public abstract class UIScreen : MonoBehaviour
+{
+	[SerializeField]
+	private bool animate;
+
+	public System.Action<UIScreen> EventAllAnimationsFinished;
+
+	private bool _dismissing;
+
+	private int _activeTweeners;
+
+	public bool Dismissing {
+		get {
+			return _dismissing;
+		}
+	}
+
+	public virtual void Show()
+	{
+		gameObject.SetActive(true);
+		
+		if (animate) {
+			_dismissing = false;
+			_activeTweeners = 0;
+			foreach (UITweener tweener in Tweeners) {
+				EventDelegate.Remove(tweener.onFinished, TweenFinished);
+				tweener.PlayForward();
+				tweener.ResetToBeginning();
+				EventDelegate.Add(tweener.onFinished, TweenFinished);
+				_activeTweeners += 1;
+				tweener.PlayForward();
+			}
+		}
+	}
+	
+	public bool IsActive()
+	{
+		return gameObject.activeInHierarchy || _dismissing;
+	}
+	
+	public virtual void Hide()
+	{
+		_dismissing = true;
+		_activeTweeners = 0;
+		if (animate) {
+			if (gameObject.activeInHierarchy) {
+				foreach (UITweener tweener in Tweeners) {
+					EventDelegate.Remove(tweener.onFinished, TweenFinished);
+					tweener.PlayReverse();
+					tweener.ResetToBeginning();
+					EventDelegate.Add(tweener.onFinished, TweenFinished);
+					_activeTweeners += 1;
+					tweener.PlayReverse();
+				}
+			}
+		}
+		
+		if (_activeTweeners == 0) {
+			_dismissing = false;
+			gameObject.SetActive(false);
+			if (EventAllAnimationsFinished != null) {
+				EventAllAnimationsFinished(this);
+			}
+		}
+	}
+
+	private void TweenFinished()
+	{
+		_activeTweeners -= 1;
+		if (_activeTweeners == 0) {
+			if (EventAllAnimationsFinished != null) {
+				EventAllAnimationsFinished(this);
+			}
+			
+			if (_dismissing) {
+				_dismissing = false;
+				gameObject.SetActive(false);
+			}
+		}
+	}
+
+	private IEnumerable<UITweener> Tweeners {
+		get {
+			UITweener tween = null;
+			Transform icon = null;
+
+			tween = NGUITools.FindInParents<UITweener>(gameObject);
+			if (tween != null) {
+				yield return tween;
+			}
+
+			foreach(UITweener t in gameObject.GetComponentsInChildren<UITweener>()) {
+				yield return t;
+			}
+			
+			icon = transform.Find("Background/IconTarget/Icon");
+
+			if (icon != null)
+			{
+				tween = icon.GetComponent<UITweener>();
+							
+				if (tween != null) {
+					yield return tween;
+				}			
+			}
+			
+			tween = transform.Find("Background/IconTarget").GetComponent<UITweener>();
+
+			if (tween != null)
+				yield return tween;
+
+			tween = transform.Find("Background/PanelButtons/ButtonYes").GetComponent<UITweener>();	
+			
+			if (tween != null)
+				yield return tween;
+			
+
+			tween = transform.Find("Background/PanelButtons/ButtonNo").GetComponent<UITweener>();	
+			
+			if (tween != null)
+				yield return tween;
+
+		}
+	}
+}

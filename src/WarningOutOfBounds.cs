@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class WarningOutOfBounds : UIScreen
+{
+	[SerializeField]
+	private UILabel _countDown;
+
+	string text;
+
+	private void Awake()
+	{
+		text = Localization.Get("HudOutOfBoundsTime");
+	}
+
+	public void SetCountDownValue(int value)
+	{
+		_countDown.text = string.Format(text, value);
+	}
+}
