@@ -1,0 +1,42 @@
+// Stand-in for Unity's Input and TouchScreenKeyboard: no device; a host presses keys with Input.SetKeyDown (seen until the end of the next EngineHost frame) and types through TouchScreenKeyboard.LastOpened.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+
+		public static bool GetKeyDown(KeyCode key)
+		{
+			return _keysDown.Contains(key);
+		}
+
+		public static void SetKeyDown(KeyCode key)
+		{
+			_keysDown.Add(key);
+		}
+
+		internal static void EndFrame()
+		{
+			_keysDown.Clear();
+		}
+	}
+
+	public sealed class TouchScreenKeyboard
+	{
+		public static bool hideInput { get; set; }
+		public static TouchScreenKeyboard LastOpened { get; private set; }
+
+		public string text { get; set; }
+		public bool active { get; set; }
+		public bool done { get; set; }
+		public bool wasCanceled { get; set; }
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
+		{
+			LastOpened = new TouchScreenKeyboard { text = text ?? "", active = true };
+			return LastOpened;
+		}
+	}
+}
