@@ -374,7 +374,7 @@ public class AirplaneSelectUIController : UIScreen
 				return;
 			}
 
-			if (result == Store.BuyResult.InvalidProduct || result == Store.BuyResult.Unknown)
+			if (result == Store.BuyResult.FailedIap || result == Store.BuyResult.FailedCantBuyApply)
 			{
 				RefreshItems();
 				return;
@@ -382,7 +382,7 @@ public class AirplaneSelectUIController : UIScreen
 
 			switch (result)
 			{
-				case Store.BuyResult.LackOfResource:
+				case Store.BuyResult.FailedNotEnoughCurrency:
 				{
 					if(AMenu.hide_something_ctr)
 					{
@@ -397,9 +397,6 @@ public class AirplaneSelectUIController : UIScreen
 					break;
 				}
 
-				case Store.BuyResult.Delayed:
-					break;
-					
 				//Bought, just now.
 				case Store.BuyResult.Succeeded:
 				{
@@ -414,13 +411,6 @@ public class AirplaneSelectUIController : UIScreen
 					
 					break;
 				}
-				case Store.BuyResult.Purchasing:
-				{
-					break;
-				}
-
-				case Store.BuyResult.Declined:
-					break;
 			}
 		});
 	}

@@ -32,7 +32,7 @@ _textures.mainTexture = texture;
 _aiplaneName.text = _airplane.Item.Name;
 _discountLabel.text = string.Empty + (_discount * 100) + "%";
 
-if (App.User.Inventory.Contains(_airplane.Item))
+if (App.User.Inventory.Contains(_airplane.Item as AirplaneData))
 {
 _owned = true;
 }
@@ -44,13 +44,13 @@ _oldPrice.text = string.Empty;
 }
 else
 {
-Iap.ProductInfo info = App.Store.ProductInfo(_airplane);
+Iap.ProductInfo info = App.Store.ProductInfo(_airplane, 1);
 
 if (info != null)
 {
 _realPrice.text = string.Empty + info.CurrencyCode + " " + info.Price;
 
-Iap.ProductInfo oldInfo = App.Store.ProductInfo(_airplane.Item.StoreItem);
+Iap.ProductInfo oldInfo = App.Store.ProductInfo(_airplane.Item.StoreItem, 1);
 
 if (oldInfo != null)
 {
@@ -98,7 +98,7 @@ if (EventBoughtItem != null)
 EventBoughtItem();
 }
 
-if (App.User.Inventory.Contains(_airplane.Item))
+if (App.User.Inventory.Contains(_airplane.Item as AirplaneData))
 {
 _owned = true;
 }

@@ -135,13 +135,13 @@ _screenController.ShowScreen<NewsScreen>();
 
 public void Achievements()
 {
-if (!Social.localUser.authenticated)
+if (!UnityEngine.Social.localUser.authenticated)
 {
-	App.SocialConnect((bool r) => { if (r) Social.ShowAchievementsUI(); });
+	App.SocialConnect((bool r) => { if (r) UnityEngine.Social.ShowAchievementsUI(); });
 }
 else
 {
-Social.ShowAchievementsUI();
+UnityEngine.Social.ShowAchievementsUI();
 }
 }
 

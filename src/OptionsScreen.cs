@@ -68,7 +68,7 @@ public class OptionsScreen : UIScreen
 
     private void UpdateUI()
     {
-        if(Social.localUser.authenticated)
+        if(UnityEngine.Social.localUser.authenticated)
         {
             _googlePlayLabel.text = "LOG OUT";
             _googlePlayLogged.SetActive(true);
@@ -84,7 +84,7 @@ public class OptionsScreen : UIScreen
 
     public void SocialButtonPress()
     {
-        if (!Social.localUser.authenticated)
+        if (!UnityEngine.Social.localUser.authenticated)
         {
             _googlePlayButton.GetComponent<UIButton>().isEnabled = false;
             App.SocialConnect(delegate(bool result) {
@@ -94,7 +94,7 @@ public class OptionsScreen : UIScreen
         }
         else
         {
-            GooglePlayGames.PlayGamesPlatform platform = Social.Active as GooglePlayGames.PlayGamesPlatform;
+            GooglePlayGames.PlayGamesPlatform platform = UnityEngine.Social.Active as GooglePlayGames.PlayGamesPlatform;
             if (platform != null)
             {
                 platform.SignOut();

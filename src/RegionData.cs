@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using Framework;
 
-public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnumerable<RegionData.LevelList> {
+public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnumerable<LevelData> {
 
     private enum SaveTag {
         Unlocked,
@@ -126,7 +126,7 @@ public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnu
 
     public LevelData FindLevel(string uniqueId) { return _levels[uniqueId]; }
 
-    public IEnumerator<LevelList> GetEnumerator() { return GetEnumerator(); }
+    public IEnumerator<LevelData> GetEnumerator() { return _levels.GetEnumerator(); }
 
     public LevelData SelectedLevel {
         get { return _levels.Selected; }

@@ -1,0 +1,5 @@
+// A user of a social network.
+public interface IUser
+{
+	string Id { get; }
+}

@@ -1,0 +1,4 @@
+// A coins pack given as an item of a package.
+public class InventoryCoinsPackData : CoinsPackData
+{
+}

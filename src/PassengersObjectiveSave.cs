@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class PassengersObjectiveSave
+{
+	public string _from;
+}
