@@ -1,7 +1,8 @@
-// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads, WWW_HOST_MAP="host=addr:port,..." sends a host to a local address (https goes as http there); bundle assets come from AssetBundle.RegisterAsset.
+// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads; there is no network, so a host goes only where WWW_HOST_MAP="host=addr:port,..." sends it on this machine (https goes as http there, the Host header stays the original); bundle assets come from AssetBundle.RegisterAsset.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -14,6 +15,7 @@ namespace UnityEngine
 		static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
 
 		readonly string _url;
+		readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
 		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
 		volatile bool _done;
 		byte[] _bytes;
@@ -62,6 +64,11 @@ namespace UnityEngine
 		public string error
 		{
 			get { return _done ? _error : null; }
+		}
+
+		public Dictionary<string, string> responseHeaders
+		{
+			get { return _done ? _responseHeaders : new Dictionary<string, string>(); }
 		}
 
 		public byte[] bytes
@@ -118,7 +125,12 @@ namespace UnityEngine
 		{
 			try
 			{
-				Uri uri = Map(new Uri(_url));
+				Uri original = new Uri(_url);
+				Uri uri = Map(original);
+				if (!uri.IsFile && !uri.IsLoopback)
+				{
+					throw new HttpRequestException("no network here: " + original.Host + " is not mapped to this machine by WWW_HOST_MAP");
+				}
 				if (uri.IsFile)
 				{
 					_bytes = File.ReadAllBytes(uri.LocalPath);
@@ -126,6 +138,7 @@ namespace UnityEngine
 				else
 				{
 					HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
+					request.Headers.Host = original.Authority;
 					if (postData != null)
 					{
 						request.Content = new ByteArrayContent(postData);
@@ -145,6 +158,10 @@ namespace UnityEngine
 					using (HttpResponseMessage response = await _client.SendAsync(request, _cancel.Token))
 					{
 						_bytes = await response.Content.ReadAsByteArrayAsync(_cancel.Token);
+						foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers.Concat(response.Content.Headers))
+						{
+							_responseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
+						}
 						if (!response.IsSuccessStatusCode)
 						{
 							_error = (int)response.StatusCode + " " + response.ReasonPhrase;
