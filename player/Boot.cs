@@ -31,7 +31,8 @@ namespace Player
 			typeof(Offers),
 			typeof(Quality),
 			typeof(Ads.Control),
-			typeof(Ads.BRIBEVELPickFu)
+			typeof(Ads.BRIBEVELPickFu),
+			typeof(AppDateTime)
 		};
 
 		public static string DefaultDataFolder

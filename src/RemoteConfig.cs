@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Framework;
 using Prime31;
 using UnityEngine;
@@ -153,6 +154,19 @@ public class RemoteConfig : MonoBehaviour
                 _hasInternetConnection = false;
                 _downloading = false;
                 yield break;
+            }
+
+            string date;
+            DateTime serverDateTime;
+            if (www.responseHeaders.TryGetValue("DATE", out date) &&
+                DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal, out serverDateTime))
+            {
+                _serverDateTime = serverDateTime;
+                _serverDateTimeAdjust = TimeSpan.FromSeconds(Time.realtimeSinceStartup - _downloadTime);
+                if (ServerDateTimeUpdated != null)
+                {
+                    ServerDateTimeUpdated();
+                }
             }
 
             if (_data != www.text)

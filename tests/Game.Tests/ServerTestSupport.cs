@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Player;
+using UnityEngine;
+
+namespace Game.Tests
+{
+	static class ServerTestSupport
+	{
+		const string HostMapVariable = "WWW_HOST_MAP";
+
+		public static IDisposable MapHosts(string hostMap)
+		{
+			string previous = Environment.GetEnvironmentVariable(HostMapVariable);
+			Environment.SetEnvironmentVariable(HostMapVariable, hostMap);
+			return new Restore(() => Environment.SetEnvironmentVariable(HostMapVariable, previous));
+		}
+
+		public static string BootInNewFolder()
+		{
+			EngineHost.Reset();
+			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+			Boot.Start(folder);
+			return folder;
+		}
+
+		public static bool RunFramesUntil(Func<bool> condition, double seconds = 10)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (clock.Elapsed.TotalSeconds > seconds)
+				{
+					return false;
+				}
+				EngineHost.Frame();
+				Thread.Sleep(1);
+			}
+			return true;
+		}
+
+		sealed class Restore : IDisposable
+		{
+			readonly Action _action;
+
+			public Restore(Action action)
+			{
+				_action = action;
+			}
+
+			public void Dispose()
+			{
+				_action();
+			}
+		}
+	}
+}
