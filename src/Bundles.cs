@@ -408,6 +408,8 @@ public class Bundles : MonoBehaviour
 				_downloadQueue.Remove(bundleState);
 			}
 		}
+
+		if (EventFinishedRequest != null) EventFinishedRequest(bundle.Name);
 	}
 
 	private IEnumerator DoLoad(BundleState bundleState)
@@ -449,6 +451,8 @@ public class Bundles : MonoBehaviour
 				bundleState.Www = null;
 			}
 		}
+
+		if (EventFinishedRequest != null) EventFinishedRequest(bundle.Name);
 	}
 
 	private bool IsCached(Manifest.Bundle bundle)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads; there is no network, so a host goes only where WWW_HOST_MAP="host=addr:port,..." sends it on this machine (https goes as http there, the Host header stays the original); bundle assets come from AssetBundle.RegisterAsset.
+// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads; there is no network, so a host goes only where WWW_HOST_MAP="host=addr:port,..." sends it on this machine (https goes as http there, the Host header stays the original); bundle assets come from AssetBundle.RegisterAsset, else a blank placeholder prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -273,7 +273,11 @@ namespace UnityEngine
 		public Object Load(string name, Type type)
 		{
 			Object asset;
-			return _assets.TryGetValue(name, out asset) ? Resources.Match(asset, type) : null;
+			if (!_assets.TryGetValue(name, out asset))
+			{
+				_assets[name] = asset = EngineHost.CreatePrefab(name);
+			}
+			return Resources.Match(asset, type);
 		}
 	}
 }
