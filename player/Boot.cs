@@ -32,7 +32,8 @@ namespace Player
 			typeof(Quality),
 			typeof(Ads.Control),
 			typeof(Ads.BRIBEVELPickFu),
-			typeof(AppDateTime)
+			typeof(AppDateTime),
+			typeof(Notifications)
 		};
 
 		public static string DefaultDataFolder

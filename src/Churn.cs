@@ -155,6 +155,11 @@ public class Churn : MonoBehaviour
 		
 		// Parse configuration data
 		_data = string.IsNullOrEmpty(www.error) ? www.text : null;
+		if (_data != null)
+		{
+			PlayerPrefs.SetString(PrefsKeyCacheData, _data);
+			PlayerPrefs.SetString(PrefsKeyCacheVersion, BuildNumber);
+		}
 		
 		// Parse and load
 		ParseUserInfo();

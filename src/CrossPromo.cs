@@ -271,6 +271,11 @@ public class CrossPromo : MonoBehaviour
 		
 		// Parse campaigns
 		_data = string.IsNullOrEmpty(www.error) ? www.text : null;
+		if (_data != null)
+		{
+			PlayerPrefs.SetString(PrefsKeyCacheData, _data);
+			PlayerPrefs.SetString(PrefsKeyCacheVersion, BuildNumber);
+		}
 		
 		// Parse and load
 		ParseCampaigns();

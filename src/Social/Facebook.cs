@@ -100,6 +100,9 @@ namespace Social
 		}
 
 		void Start() {
+			_ranking = new GameRanking(this, RankingBaseUrl);
+			App.User.Regions.RegionLevelCompleted += OnLevelCompleted;
+			FB.Init(OnInitComplete);
 		}
 
 		void OnLevelCompleted(RegionData region, LevelData level) {

@@ -1,6 +1,6 @@
 // Stand-in for the game's servers (remote config, bundle host, cross-promo, push, segment server): one Kestrel
 // server on 127.0.0.1 serves the plain files of hosts/<host>/<path>, picked by the request's Host, and answers
-// every POST with 200. The engine stand-in's WWW_HOST_MAP setting sends the game's hosts here.
+// every POST with 200, keeping its host and path in Posts. The engine stand-in's WWW_HOST_MAP setting sends the game's hosts here.
 using System;
 using System.IO;
 using System.Linq;
@@ -24,6 +24,8 @@ namespace Servers
 		public int Port { get; private set; }
 
 		public string HostMap { get; private set; }
+
+		public static readonly System.Collections.Concurrent.ConcurrentQueue<string> Posts = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
 		StandInServer(WebApplication app, int port, string hostMap)
 		{
@@ -68,6 +70,7 @@ namespace Servers
 		{
 			if (HttpMethods.IsPost(context.Request.Method))
 			{
+				Posts.Enqueue(context.Request.Host.Host + context.Request.Path.Value);
 				context.Response.StatusCode = 200;
 				return;
 			}

@@ -1,10 +1,12 @@
-// Stand-in for the Facebook SDK for Unity (FB, FBResult, FacebookDelegate, HttpMethod): never logged in; every call with a callback calls it at once with an FBResult whose Error says Facebook is not available.
+// Stand-in for the Facebook SDK for Unity (FB, FBResult, FacebookDelegate, HttpMethod): Init completes at once, never logged in; every other call with a callback calls it at once with an FBResult whose Error says Facebook is not available.
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace Facebook
 {
 	public delegate void FacebookDelegate(FBResult result);
+
+	public delegate void InitDelegate();
 
 	public enum HttpMethod
 	{
@@ -30,6 +32,11 @@ namespace Facebook
 
 		public static bool IsLoggedIn { get { return false; } }
 		public static string UserId { get { return string.Empty; } }
+
+		public static void Init(InitDelegate onInitComplete)
+		{
+			onInitComplete();
+		}
 
 		public static void Login(string scope, FacebookDelegate callback)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android Java bridge: no Android device here, so objects are empty, calls do nothing and return default values (null objects, 0, null strings, IntPtr.Zero).
+// Stand-in for Unity's Android Java bridge: no Android device here, so objects are empty, calls do nothing and return default values (null objects, 0, null strings, IntPtr.Zero); only java.util.Locale answers, with the stand-in device's English (en, US) locale.
 using System;
 
 #pragma warning disable CS8981
@@ -11,18 +11,33 @@ namespace UnityEngine
 
 	public class AndroidJavaObject : IDisposable
 	{
+		const string Locale = "java.util.Locale";
+
+		readonly string _className;
+
 		public AndroidJavaObject(string className, params object[] args)
 		{
+			_className = className;
 		}
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName);
 		}
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName);
+		}
+
+		ReturnType Answer<ReturnType>(string methodName)
+		{
+			object answer = null;
+			if (_className == Locale)
+			{
+				answer = methodName == "getDefault" ? new AndroidJavaObject(Locale) : methodName == "getLanguage" ? "en" : methodName == "getCountry" ? "US" : null;
+			}
+			return answer is ReturnType ? (ReturnType)answer : default(ReturnType);
 		}
 
 		public void CallStatic(string methodName, params object[] args)
