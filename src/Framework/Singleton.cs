@@ -3,10 +3,15 @@ using UnityEngine;
 
 namespace Framework
 {
+	// Whether the application is shutting down: one state for every singleton, cleared when a singleton starts again.
+	static class ApplicationLifetime
+	{
+		internal static bool Quitting;
+	}
+
 	public abstract class Singleton<T> : MonoBehaviour where T : Singleton<T>
 	{
 		static T _instance;
-		static bool _quitting;
 		static bool _loading;
 
 		public static T Instance
@@ -16,14 +21,14 @@ namespace Framework
 
 		public static bool IsValid
 		{
-			get { return _instance != null && !_quitting; }
+			get { return _instance != null && !ApplicationLifetime.Quitting; }
 		}
 
 		// The live instance, else one found in the loaded scenes, else a copy of the Resources prefab named after T
 		// (when fromResources), else a new GameObject carrying T.
 		protected static T FindOrCreate(bool fromResources, bool keepAcrossScenes)
 		{
-			if (_instance != null || _quitting || _loading)
+			if (_instance != null || ApplicationLifetime.Quitting || _loading)
 			{
 				return _instance;
 			}
@@ -80,12 +85,12 @@ namespace Framework
 			}
 
 			_instance = (T)this;
-			_quitting = false;
+			ApplicationLifetime.Quitting = false;
 		}
 
 		protected virtual void OnApplicationQuit()
 		{
-			_quitting = true;
+			ApplicationLifetime.Quitting = true;
 		}
 
 		protected virtual void OnDestroy()

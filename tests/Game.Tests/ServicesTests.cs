@@ -56,12 +56,6 @@ namespace Game.Tests
 		}
 
 		// Singleton<T> keeps its quitting flag through EngineHost.Reset, so Analytics would not come back after an earlier test quit.
-		static string BootWithAnalytics()
-		{
-			typeof(Singleton<Analytics>).GetField("_quitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-			return BootInNewFolder();
-		}
-
 		static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			GameObject child = new GameObject(name);
@@ -135,7 +129,7 @@ namespace Game.Tests
 			await using (StandInServer server = await StandInServer.StartAsync(StandInServer.DefaultRoot, 0))
 			using (MapHosts(server.HostMap))
 			{
-				BootWithAnalytics();
+				BootInNewFolder();
 				Assert.True(RunFramesUntil(() => App.Churn.GetUserInfo() != null));
 				Assert.Equal("active", App.Churn.GetUserInfo().segment);
 				Assert.Contains("active", PlayerPrefs.GetString("Churn.CacheData"));
@@ -260,7 +254,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnalyticsReachesEveryLoggerPastAFailingOneAndABGroupsAreKept()
 		{
-			string folder = BootWithAnalytics();
+			string folder = BootInNewFolder();
 			EngineHost.RunFrames(2);
 			Analytics analytics = Singleton<Analytics>.Instance;
 			Assert.Contains((IEnumerable<IAnalyticsLogger>)Get(analytics, "_loggers"), logger => logger is TopazAndroidAnalyticsLogger);
