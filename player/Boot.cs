@@ -1,6 +1,7 @@
-// The boot scene: builds the App prefab the way the boot scene holds it, gives its components their settings from data/boot, registers it as the Resources asset "App", and starts the game through AutoLoadSingleton<App>.
+// The boot scene: builds the App prefab the way the boot scene holds it (with the purchase-processing indicator under it), gives its components their settings from data/boot, registers it as the Resources asset "App", and starts the game through AutoLoadSingleton<App>.
 using System;
 using System.IO;
+using System.Reflection;
 using Framework;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -59,6 +60,7 @@ namespace Player
 			GameObject loading = new GameObject("Loading");
 			loading.transform.parent = prefab.transform;
 			Fill(loading.AddComponent<Loading>(), "Loading");
+			Set(prefab.GetComponent<Store>(), "_processingIndicator", BuildProcessingIndicator(prefab.transform));
 			return prefab;
 		}
 
@@ -94,6 +96,26 @@ namespace Player
 				Directory.CreateDirectory(Path.GetDirectoryName(target));
 				File.Copy(file, target, true);
 			}
+		}
+
+		static IapProcessing BuildProcessingIndicator(Transform parent)
+		{
+			GameObject indicator = new GameObject("IapProcessing");
+			indicator.transform.parent = parent;
+			IapProcessing processing = indicator.AddComponent<IapProcessing>();
+			foreach (string part in new[] { "_purchaseMessage", "_processingLabel", "_processAnimation" })
+			{
+				GameObject child = new GameObject(part.Substring(1));
+				child.transform.parent = indicator.transform;
+				Set(processing, part, part == "_processAnimation" ? (object)child : child.AddComponent<UILabel>());
+			}
+			indicator.SetActive(false);
+			return processing;
+		}
+
+		static void Set(Component component, string field, object value)
+		{
+			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
 		}
 
 		static void Fill(Component component, string name)

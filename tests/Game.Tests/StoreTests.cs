@@ -1,0 +1,324 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Framework;
+using Player;
+using Servers;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class StoreTests : IDisposable
+	{
+		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+		readonly StringWriter _log = new StringWriter();
+		readonly TextWriter _console = Console.Out;
+		StandInServer _server;
+		IDisposable _hosts;
+		ScreenController _screens;
+		TopBarController _topBar;
+
+		public StoreTests()
+		{
+			Console.SetOut(_log);
+			AMenu.hide_something_ctr = false;
+		}
+
+		public void Dispose()
+		{
+			Boot.Quit();
+			AMenu.hide_something_ctr = false;
+			Console.SetOut(_console);
+			File.AppendAllText("/tmp/storetest.log", _log.ToString());
+			if (_server != null)
+			{
+				_hosts.Dispose();
+				_server.DisposeAsync().AsTask().Wait();
+			}
+		}
+
+		// Boots the game; with readyPlanes, the bundle host serves them and they are downloaded first.
+		void Start(params string[] readyPlanes)
+		{
+			if (readyPlanes.Length > 0)
+			{
+				_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
+				_hosts = ServerTestSupport.MapHosts(_server.HostMap);
+			}
+			ServerTestSupport.BootInNewFolder();
+			new GameObject("MusicContainer").AddComponent<MusicContainer>(); // clears the quitting flag an earlier test's quit left
+			foreach (string name in new[] { "Airplane1", "Airplane2", "Airplane3", "Airplane4" })
+			{
+				GameObject hangar = EngineHost.CreatePrefab("__" + name + "Hangar");
+				HangarAirplane stats = hangar.AddComponent<HangarAirplane>();
+				Set(stats, "_maxSpeed", 0.5f);
+				Set(stats, "_handling", 0.7f);
+				Set(stats, "_weight", 0.3f);
+				AssetBundle.RegisterAsset(hangar.name, hangar);
+			}
+			foreach (string name in readyPlanes)
+			{
+				Plane(name).Request();
+			}
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Map" && !AutoLoadSingleton<App>.Instance.ChangingScene
+				&& Plane("Airplane1").IsReady && readyPlanes.All(p => Plane(p).IsReady)));
+		}
+
+		[Fact]
+		public void AirplaneSelectListsTheMissionsAirplanesAndPreviewsOneWithItsStatsAndInfoPopups()
+		{
+			Start();
+			AirplaneSelectUIController select = OpenAirplaneSelect(Mission(0, 1));
+			AirplaneButton[] buttons = ListButtons(select);
+
+			Assert.Equal(new[] { "Airplane1", "Airplane3" }, buttons.Select(b => Get<AirplaneData>(b, "_airplane").name));
+			Assert.True(Get<GameObject>(buttons[0], "_ownedGroup").activeSelf);
+			Assert.True(Get<GameObject>(select, "_equipButton").activeSelf);
+			Assert.Equal(0.7f, Get<UIProgressBar>(select, "_handlingBar").value);
+			Assert.Equal("6", Get<UILabel>(select, "_seatsLabel").text);
+			UICamera.Click(buttons[1].gameObject);
+			Assert.False(Get<GameObject>(select, "_infoWindow").activeSelf);
+			Assert.Same(Plane("Airplane3"), Get<AirplaneDownloadStatus>(select, "_airplaneDownloadStatus").SelectedAirplane);
+
+			AMenu.hide_something_ctr = true;
+			AirplaneButton lotteryPlane = ButtonOf(ListButtons(OpenAirplaneSelect(Mission(0, 0))), "Airplane4");
+			Assert.True(Get<GameObject>(lotteryPlane, "_powerupThumbnail").activeSelf);
+			lotteryPlane.PowerupThumbnailPressed();
+			Assert.True(Screen<InfoPopupScreen>().IsActive());
+			Assert.Equal("PowerUpPopUpTitle", Get<UILabel>(Screen<InfoPopupScreen>(), "_title").text);
+			lotteryPlane.LotteryIconPressed();
+			Assert.Equal("LotteryPopUpMsg", Get<UILabel>(Screen<InfoPopupScreen>(), "_description").text);
+		}
+
+		[Fact]
+		public void EquipTakesTheSelectedAirplaneIntoTheProfileAndStartsTheMission()
+		{
+			Start();
+			AirplaneSelectUIController select = OpenAirplaneSelect(Mission(0, 0));
+			UICamera.Click(ButtonOf(ListButtons(select), "Airplane1").gameObject);
+			App.User.SelectedAirplane = Plane("Airplane2");
+
+			select.EquipAirplane();
+			Assert.Same(Plane("Airplane1"), App.User.SelectedAirplane);
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Region1Mission1"));
+		}
+
+		static AirplaneData Plane(string name)
+		{
+			return App.User.Inventory.GetItemsData<AirplaneData>().First(a => a.name == name);
+		}
+
+		static T Data<T>(string name) where T : ScriptableObject
+		{
+			return (T)DataLoader.Load(name);
+		}
+
+		static MissionData Mission(int region, int number)
+		{
+			return (MissionData)App.User.Regions[region][number];
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			FieldOf(target.GetType(), field).SetValue(target, value);
+		}
+
+		static T Get<T>(object target, string field)
+		{
+			return (T)FieldOf(target.GetType(), field).GetValue(target);
+		}
+
+		static FieldInfo FieldOf(Type type, string field)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, Fields);
+				if (info != null)
+				{
+					return info;
+				}
+			}
+			throw new MissingFieldException(field);
+		}
+
+		// Builds what the scene would hold under a component: its unset serialized objects become children.
+		static T Wire<T>(T component) where T : Component
+		{
+			for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(Fields).Where(f => f.IsDefined(typeof(SerializeField)) || f.IsPublic))
+				{
+					Type kind = field.FieldType;
+					if (field.GetValue(component) != null && !(field.GetValue(component) is UnityEngine.Object o && o == null))
+					{
+						continue;
+					}
+					if (kind.IsArray && typeof(Component).IsAssignableFrom(kind.GetElementType()))
+					{
+						field.SetValue(component, Array.CreateInstance(kind.GetElementType(), 0));
+					}
+					else if (kind == typeof(GameObject) || kind == typeof(Transform))
+					{
+						GameObject child = Child(component.transform, field.Name);
+						field.SetValue(component, kind == typeof(GameObject) ? (object)child : child.transform);
+					}
+					else if (typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract)
+					{
+						Component part = Child(component.transform, field.Name).AddComponent(kind);
+						field.SetValue(component, kind.Assembly == typeof(App).Assembly ? Wire(part) : part);
+					}
+				}
+			}
+			return component;
+		}
+
+		static GameObject Child(Transform parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent;
+			return child;
+		}
+
+		T Screen<T>() where T : UIScreen
+		{
+			return _screens.GetScreen<T>();
+		}
+
+		// The scene's UI: the top bar and a screen controller holding the given screens (the first one shown).
+		void BuildUi(Action<GameObject> configure, params Type[] screens)
+		{
+			GameObject root = new GameObject("UI Root");
+			root.SetActive(false);
+			Child(root.transform, "BgBtnAdd");
+			Child(root.transform, "WidgetAdCoins");
+			_topBar = Wire(Child(root.transform, "TopBar").AddComponent<TopBarController>());
+			_screens = Child(root.transform, "Screens").AddComponent<ScreenController>();
+			foreach (Type type in screens)
+			{
+				GameObject screen = Child(_screens.transform, type.Name);
+				screen.SetActive(type == screens[0]);
+				Wire(screen.AddComponent(type));
+			}
+			Texture blank = new Texture2D(1, 1);
+			foreach (StoreBoxScreen store in root.GetComponentsInChildren<StoreBoxScreen>(true))
+			{
+				Set(store, "_selectedSpriteName", blank);
+				Set(store, "_notSelectedSpriteName", blank);
+			}
+			if (configure != null)
+			{
+				configure(root);
+			}
+			root.SetActive(true);
+		}
+
+		static readonly Type CoinPackCardType = typeof(App).Assembly.GetType("CoinPackCard");
+
+		static Component Card(Component owner, string field, Type type, string data)
+		{
+			Component card = Wire(Child(owner.transform, field).AddComponent(type));
+			Set(card, type == CoinPackCardType ? "_coinPacks" : "_packagePack", DataLoader.Load(data));
+			Array cards = Array.CreateInstance(type, 1);
+			cards.SetValue(card, 0);
+			Set(owner, field, cards);
+			return card;
+		}
+
+		AirplaneSelectUIController OpenAirplaneSelect(MissionData mission)
+		{
+			if (_screens == null)
+			{
+				EngineHost.AddSceneContent("AirplaneSelect", () => BuildUi(root =>
+				{
+					AirplaneSelectUIController select = root.GetComponentsInChildren<AirplaneSelectUIController>(true)[0];
+					GameObject item = EngineHost.CreatePrefab("AirplaneListItem");
+					item.AddComponent<BoxCollider2D>();
+					Wire(item.AddComponent<AirplaneButton>());
+					foreach (string icon in new[] { "_lotteryIcon", "_powerupThumbnail" })
+					{
+						GameObject go = Child(item.transform, icon);
+						go.AddComponent<UIButton>();
+						go.AddComponent<UITexture>();
+						Set(item.GetComponent<AirplaneButton>(), icon, go);
+					}
+					Set(select, "_listItem", item);
+					Card(root.GetComponentsInChildren<StoreBoxScreen>(true)[0], "coinItems", CoinPackCardType, "CoinsPack1");
+					Card(root.GetComponentsInChildren<StoreBoxScreen>(true)[0], "packItems", typeof(PackageCard), "StarterPackage");
+				}, typeof(AirplaneSelectUIController), typeof(StoreBoxScreen), typeof(CoinsPopUp), typeof(InfoPopupScreen)));
+			}
+			App.User.Regions.SelectedLevel = mission;
+			_screens = null;
+			App.GotoAirplaneSelect();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => _screens != null && Screen<AirplaneSelectUIController>().IsActive() && !AutoLoadSingleton<App>.Instance.ChangingScene));
+			return Screen<AirplaneSelectUIController>();
+		}
+
+		AirplaneButton[] ListButtons(AirplaneSelectUIController select)
+		{
+			return Get<UIScrollView>(select, "_listAnchor").GetComponentsInChildren<AirplaneButton>();
+		}
+
+		static AirplaneButton ButtonOf(AirplaneButton[] buttons, string plane)
+		{
+			return buttons.First(b => Get<AirplaneData>(b, "_airplane").name == plane);
+		}
+
+		string Log()
+		{
+			return _log.ToString();
+		}
+
+		static IapProcessing Indicator()
+		{
+			return Get<IapProcessing>(App.Store, "_processingIndicator");
+		}
+
+		// Among the tests alone: the billing service answers paid. The stand-in's own answers are
+		// silenced and its events raised as a paying store would.
+		static class PaidBilling
+		{
+			public static void Open(params string[] ownedNonConsumables)
+			{
+				GameObject.Find("GoogleIABManager").SetActive(false);
+				Raise("billingSupportedEvent");
+				List<GoogleSkuInfo> skus = App.Store.GetItems<StoreItem>().Where(i => i.IapId != null)
+					.Select(i => new GoogleSkuInfo { productId = i.IapId[1], title = i.name, price = "$0.99" }).ToList();
+				Raise("queryInventorySucceededEvent", ownedNonConsumables.Select(Purchase).ToList(), skus);
+			}
+
+			public static GooglePurchase Purchase(string productId)
+			{
+				return new GooglePurchase { productId = productId, developerPayload = productId.StartsWith("coins") ? "consume" : "nonconsume" };
+			}
+
+			public static void Raise(string billingEvent, params object[] args)
+			{
+				Delegate handler = (Delegate)typeof(GoogleIABManager).GetField(billingEvent, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				if (handler != null)
+				{
+					handler.DynamicInvoke(args);
+				}
+			}
+
+			// Answers the purchase Iap asks for on the next frame, as the store does when the user pays.
+			public static void Pay(string productId)
+			{
+				EngineHost.Frame();
+				GooglePurchase purchase = Purchase(productId);
+				if (purchase.developerPayload == "consume")
+				{
+					Raise("purchaseSucceededEvent", purchase);
+					Raise("consumePurchaseSucceededEvent", purchase);
+				}
+				else
+				{
+					Raise("queryInventorySucceededEvent", new List<GooglePurchase>(), new List<GoogleSkuInfo> { new GoogleSkuInfo { productId = productId } });
+					Raise("purchaseSucceededEvent", purchase);
+				}
+			}
+		}
+	}
+}
