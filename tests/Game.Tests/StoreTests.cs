@@ -106,6 +106,83 @@ namespace Game.Tests
 			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Region1Mission1"));
 		}
 
+		[Fact]
+		public void BuyingAnAirplaneWithCoinsTakesItsPriceOrShowsThePayDialog()
+		{
+			Start("Airplane2");
+			AirplaneSelectUIController select = OpenAirplaneSelect(Mission(0, 0));
+			UICamera.Click(ButtonOf(ListButtons(select), "Airplane2").gameObject);
+			BuyButton buy = Get<BuyButton>(select, "_buyButton");
+			Assert.True(buy.gameObject.activeSelf);
+			Assert.Equal(5000.ToString("N0"), Get<UILabel>(buy, "_price").text);
+
+			App.User.SoftCurrency = 4999;
+			buy.ButtonPress();
+			Assert.Contains("AMenu.showIAPDialog", Log());
+			Assert.False(Screen<CoinsPopUp>().IsActive());
+			Assert.False(App.User.Inventory.Contains(Plane("Airplane2")));
+
+			App.User.SoftCurrency = 6000;
+			buy.ButtonPress();
+			Assert.Equal(1000, App.User.SoftCurrency);
+			Assert.True(App.User.Inventory.Contains(Plane("Airplane2")));
+			Assert.True(Get<GameObject>(select, "_equipButton").activeSelf);
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "savegame")));
+		}
+
+		[Fact]
+		public void InAppItemsGoThroughThePayDialogAndTheUnpaidBillingGrantsNothing()
+		{
+			Start();
+			OpenAirplaneSelect(Mission(0, 0));
+			Screen<StoreBoxScreen>().Show();
+			Component card = Get<Array>(Screen<StoreBoxScreen>(), "coinItems").GetValue(0) as Component;
+			card.SendMessage("Buy");
+			Assert.Contains("AMenu.showIAPDialog", Log());
+			Assert.False(Indicator().gameObject.activeSelf);
+
+			AMenu.hide_something_ctr = true;
+			card.SendMessage("Buy");
+			Assert.True(Indicator().gameObject.activeSelf);
+			EngineHost.RunFrames(2);
+			Assert.Equal("PURCHASESDISABLED", Get<UILabel>(Indicator(), "_purchaseMessage").text);
+			EngineHost.RunSeconds(3f);
+			Assert.False(Indicator().gameObject.activeSelf);
+			Assert.Equal(0, App.User.SoftCurrency);
+			Assert.False(App.User.Buyer);
+		}
+
+		[Fact]
+		public void WithBillingPaidTheStoreGrantsCoinsAnAirplaneAndAPackage()
+		{
+			Start();
+			PaidBilling.Open();
+			AMenu.hide_something_ctr = true;
+			List<Store.BuyResult> results = new List<Store.BuyResult>();
+
+			App.Store.Buy(Data<StoreItem>("CoinsPack2StoreItem"), results.Add);
+			PaidBilling.Pay("coins.pack2");
+			Assert.Equal(5000, App.User.SoftCurrency);
+			Assert.True(App.User.Buyer);
+			EngineHost.RunSeconds(2.5f);
+
+			App.Store.Buy(Plane("Airplane3").StoreItem, results.Add);
+			PaidBilling.Pay("airplane3");
+			Assert.Same(Plane("Airplane3"), App.User.SelectedAirplane);
+			EngineHost.RunSeconds(2.5f);
+
+			BuildUi(root => Card(Wire(Child(root.transform, "Starter").AddComponent<StarterPackScreen>()), "packItems", typeof(PackageCard), "StarterPackage"), typeof(InfoPopupScreen));
+			StarterPackScreen starter = UnityEngine.Object.FindObjectOfType<StarterPackScreen>();
+			Get<PackageCard[]>(starter, "packItems")[0].Buy();
+			PaidBilling.Pay("starter.package");
+			EngineHost.RunSeconds(2.5f);
+			Assert.Equal(new[] { Store.BuyResult.Succeeded, Store.BuyResult.Succeeded }, results);
+			Assert.True(App.User.Inventory.Contains(Plane("Airplane4")));
+			Assert.Equal(10000, App.User.SoftCurrency);
+			Assert.Equal(1, PlayerPrefs.GetInt(Notifications.SpecialPackBoughtSaveKey));
+			Assert.False(starter.gameObject.activeSelf);
+		}
+
 		static AirplaneData Plane(string name)
 		{
 			return App.User.Inventory.GetItemsData<AirplaneData>().First(a => a.name == name);
