@@ -32,7 +32,6 @@ namespace Game.Tests
 			Boot.Quit();
 			AMenu.hide_something_ctr = false;
 			Console.SetOut(_console);
-			File.AppendAllText("/tmp/storetest.log", _log.ToString());
 			if (_server != null)
 			{
 				_hosts.Dispose();
@@ -120,6 +119,10 @@ namespace Game.Tests
 			buy.ButtonPress();
 			Assert.Contains("AMenu.showIAPDialog", Log());
 			Assert.False(Screen<CoinsPopUp>().IsActive());
+			AMenu.hide_something_ctr = true;
+			buy.ButtonPress();
+			Assert.True(Screen<CoinsPopUp>().IsActive());
+			AMenu.hide_something_ctr = false;
 			Assert.False(App.User.Inventory.Contains(Plane("Airplane2")));
 
 			App.User.SoftCurrency = 6000;
@@ -181,6 +184,194 @@ namespace Game.Tests
 			Assert.Equal(10000, App.User.SoftCurrency);
 			Assert.Equal(1, PlayerPrefs.GetInt(Notifications.SpecialPackBoughtSaveKey));
 			Assert.False(starter.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void OffersRenewAfterSixHoursWithinTheCoinBandAndDiscountThePrice()
+		{
+			Start();
+			AirplaneStoreItem plane2 = (AirplaneStoreItem)Plane("Airplane2").StoreItem;
+			Assert.Empty(App.Offers.OffersList);
+			App.User.SoftCurrency = 2000;
+			EngineHost.ApplicationPause(false);
+			Assert.Empty(App.Offers.OffersList);
+
+			PlayerPrefs.SetString("OfferStartTime", DateTime.UtcNow.AddHours(-7).ToString("o"));
+			EngineHost.ApplicationPause(false);
+			Assert.Equal(new[] { plane2 }, App.Offers.OffersList);
+			Assert.Equal(3750, plane2.SoftCurrencyCost);
+			Assert.Equal("airplane-2", PlayerPrefs.GetString("Offer1"));
+			Assert.Equal(2000, PlayerPrefs.GetInt("OfferStartCoins"));
+			Assert.Equal(Store.BuyResult.FailedNotEnoughCurrency, App.Store.CanBuy(plane2));
+			App.User.SoftCurrency = 3750;
+			Assert.Equal(Store.BuyResult.Succeeded, App.Store.CanBuy(plane2));
+		}
+
+		[Fact]
+		public void TheOneTimeOfferSellsTheClosestAirplaneAtItsDiscountForCoins()
+		{
+			Start("Airplane2");
+			BuildUi(root =>
+			{
+				OneTimeOfferScreen offer = root.GetComponentsInChildren<OneTimeOfferScreen>(true)[0];
+				Set(offer, "_possibleOffers", new[] { "Airplane2StoreItem", "Airplane4StoreItem" }.Select(name =>
+				{
+					OneTimeOfferScreen.Offer o = new OneTimeOfferScreen.Offer();
+					Set(o, "_storeItem", DataLoader.Load(name));
+					Set(o, "_modelScale", 1f);
+					return o;
+				}).ToList());
+			}, typeof(OneTimeOfferScreen), typeof(InfoPopupScreen), typeof(StoreBoxScreen), typeof(MissionSelectController));
+			OneTimeOfferScreen screen = Screen<OneTimeOfferScreen>();
+			App.User.SoftCurrency = 900;
+			Assert.True(screen.FindOffer());
+			screen.Show();
+			Assert.Equal(1000.ToString("N0"), Get<UILabel>(screen, "_price").text);
+			Assert.Equal("80%", Get<UILabel>(screen, "_percentage").text);
+
+			screen.ButtonPressed();
+			Assert.True(Screen<InfoPopupScreen>().IsActive());
+			Assert.False(App.User.Inventory.Contains(Plane("Airplane2")));
+			App.User.SoftCurrency = 1000;
+			screen.ButtonPressed();
+			Assert.True(App.User.Inventory.Contains(Plane("Airplane2")));
+			Assert.Equal(0, App.User.SoftCurrency);
+		}
+
+		[Fact]
+		public void TheDiscountStoreCardsShowTheirAirplanesAndBuyThroughTheStore()
+		{
+			Start();
+			BuildUi(root =>
+			{
+				DiscountStoreScreen store = root.GetComponentsInChildren<DiscountStoreScreen>(true)[0];
+				Set(store, "Items", Enumerable.Range(0, 3).Select(i => Wire(Child(store.transform, "Card" + i).AddComponent<DiscountCard>())).ToArray());
+				Set(store, "_planes", Enumerable.Range(0, 12).Select(i => Plane(new[] { "Airplane3", "Airplane2", "Airplane4" }[i % 3]).StoreItem).Cast<AirplaneStoreItem>().ToArray());
+				Set(store, "_planeTextures", Enumerable.Range(0, 6).Select(i => (Texture)new Texture2D(1, 1)).ToArray());
+			}, typeof(DiscountStoreScreen), typeof(InfoPopupScreen), typeof(MissionSelectController));
+			DiscountStoreScreen screen = Screen<DiscountStoreScreen>();
+			screen.setDiscount(false);
+			DiscountCard[] cards = Get<DiscountCard[]>(screen, "Items");
+			Assert.Equal("50%", Get<UILabel>(cards[0], "_discountLabel").text);
+			Assert.Equal("Airplane3", Get<UILabel>(cards[1], "_aiplaneName").text);
+			Assert.Equal("PopupButtonGetIt", Get<UILabel>(cards[1], "_realPrice").text);
+
+			cards[1].Buy();
+			Assert.Contains("AMenu.showIAPDialog", Log());
+			Assert.False(App.User.Inventory.Contains(Plane("Airplane3")));
+			App.User.SoftCurrency = 5000;
+			cards[0].Buy();
+			Assert.True(App.User.Inventory.Contains(Plane("Airplane2")));
+			Assert.False(screen.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheMissionFailOfferShowsTheMissionsInAppAirplaneAndTheUnlockAllDialogNeverUnlocks()
+		{
+			Start();
+			BuildUi(root =>
+			{
+				WidgetFreeCoins widget = Wire(Child(root.transform, "WidgetFreeCoins").AddComponent<WidgetFreeCoins>());
+				Child(Get<UILabel>(widget, "labelButtonCoins").transform.parent, "SpriteIcon");
+			}, typeof(AirplaneOffer), typeof(FreeCoinsPopUp));
+			App.User.Regions.SelectedLevel = Mission(0, 1);
+			AirplaneOffer offer = Screen<AirplaneOffer>();
+			offer.Hide();
+			offer.ShowOffer();
+			Assert.True(offer.IsActive());
+			Assert.Equal("MissionFailOfferDesc", Get<UILabel>(offer, "_title").text);
+			offer.Buy();
+			Assert.Contains("AMenu.showIAPDialog", Log());
+			Assert.False(App.User.Inventory.Contains(Plane("Airplane3")));
+
+			UnityEngine.Object.FindObjectOfType<WidgetFreeCoins>().PopupChooseMethod();
+			Assert.Contains("AMenu.showDialogPay(unlock.all.aircraft)", Log());
+			Assert.Equal(0, PlayerPrefs.GetInt("unlock.all.aircraft"));
+			Assert.Equal(1, App.User.Inventory.GetItemsData<AirplaneData>().Count(a => App.User.Inventory.Contains(a)));
+		}
+
+		[Fact]
+		public void TheStoreOpensOnTheCoinsTabWithPricesAndRestoreReportsTheFailure()
+		{
+			Start();
+			OpenAirplaneSelect(Mission(0, 0));
+			_topBar.MoreCoinsPressed();
+			StoreBoxScreen store = Screen<StoreBoxScreen>();
+			Assert.True(store.IsActive());
+			Assert.True(Get<GameObject>(store, "_coinsGroup").activeSelf);
+			Assert.False(Get<GameObject>(store, "_packagesGroup").activeSelf);
+			Component card = Get<Array>(store, "coinItems").GetValue(0) as Component;
+			Assert.Equal("PopupButtonGetIt", Get<UILabel>(card, "_realPrices").text);
+			Assert.Equal(1000.ToString("N0"), Get<UILabel>(card, "_gameCoins").text);
+			store.ShowPackages();
+			Assert.True(Get<GameObject>(store, "_packagesGroup").activeSelf);
+
+			App.Store.RestorePurchases();
+			Assert.True(Indicator().gameObject.activeSelf);
+			EngineHost.RunFrames(2);
+			Assert.Equal("RESTOREFAILED", Get<UILabel>(Indicator(), "_purchaseMessage").text);
+			EngineHost.RunSeconds(2.5f);
+			Assert.False(Indicator().gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void PaidRestoreGrantsNonConsumablesAgainAndPricesComeFromTheProductList()
+		{
+			Start();
+			PaidBilling.Open();
+			Assert.Equal("$0.99", App.Store.ProductInfo(Plane("Airplane3").StoreItem, 1).Price);
+			App.Store.RestorePurchases();
+			PaidBilling.Raise("queryInventorySucceededEvent", new List<GooglePurchase>(), new List<GoogleSkuInfo>());
+			Assert.Equal("NOTHINGTORESTORE", Get<UILabel>(Indicator(), "_purchaseMessage").text);
+			Assert.False(App.User.Buyer);
+
+			App.Store.RestorePurchases();
+			PaidBilling.Raise("queryInventorySucceededEvent", new[] { "airplane3", "coins.pack1" }.Select(PaidBilling.Purchase).ToList(), new List<GoogleSkuInfo>());
+			Assert.Equal("ONERESTORED", Get<UILabel>(Indicator(), "_purchaseMessage").text);
+			Assert.True(App.User.Inventory.Contains(Plane("Airplane3")));
+			Assert.Equal(0, App.User.SoftCurrency);
+			Assert.True(App.User.Buyer);
+		}
+
+		[Fact]
+		public void CanBuyChecksCapacityThenCoinsAndUnregisteredItemsThrow()
+		{
+			Start();
+			App.User.SoftCurrency = 100000;
+			Assert.Equal(Store.BuyResult.FailedCantBuyApply, App.Store.CanBuy(Plane("Airplane2").StoreItem, 2));
+			App.User.Inventory.Add(Plane("Airplane2"));
+			Assert.Equal(Store.BuyResult.FailedCantBuyApply, App.Store.CanBuy(Plane("Airplane2")));
+			Assert.Equal(Store.BuyResult.Succeeded, App.Store.CanBuy(Plane("Airplane4")));
+			App.User.SoftCurrency = 11999;
+			Assert.Equal(Store.BuyResult.FailedNotEnoughCurrency, App.Store.CanBuy(Plane("Airplane4")));
+			Assert.Throws<ArgumentException>(() => App.Store.CanBuy(Plane("Airplane1")));
+			Assert.Throws<ArgumentException>(() => App.Store.Buy(Plane("Airplane1"), r => { }));
+			Assert.Equal(Store.BuyResult.Succeeded, App.Store.CanBuy(Data<StoreItem>("LotteryTicketsStoreItem"), 20));
+		}
+
+		[Fact]
+		public void IapAllowsOnePendingPurchaseTimesOutAndReportsDisabledBilling()
+		{
+			Start();
+			Iap iap = App.Store.GetComponent<Iap>();
+			List<Iap.BuyResult> results = new List<Iap.BuyResult>();
+			iap.Buy(Plane("Airplane3").StoreItem.IapId, results.Add);
+			EngineHost.RunFrames(2);
+			Assert.Equal(new[] { Iap.BuyResult.Disabled }, results);
+
+			PaidBilling.Open();
+			iap.Buy(Plane("Airplane3").StoreItem.IapId, results.Add);
+			iap.Buy(Plane("Airplane3").StoreItem.IapId, results.Add);
+			Assert.Equal(Iap.BuyResult.Pending, results.Last());
+			EngineHost.RunSeconds(19f);
+			Assert.Equal(2, results.Count);
+			EngineHost.RunSeconds(2f);
+			Assert.Equal(Iap.BuyResult.Timeout, results.Last());
+
+			iap.Buy(Data<StoreItem>("CoinsPack1StoreItem").IapId, results.Add);
+			EngineHost.Frame();
+			PaidBilling.Raise("purchaseFailedEvent", "User cancelled", 1);
+			Assert.Equal(Iap.BuyResult.Cancelled, results.Last());
 		}
 
 		static AirplaneData Plane(string name)
