@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads; there is no network, so a host goes only where WWW_HOST_MAP="host=addr:port,..." sends it on this machine (https goes as http there, the Host header stays the original); bundle assets come from AssetBundle.RegisterAsset, else a blank placeholder prefab.
+// Stand-in for Unity's WWW, WWWForm, Caching and AssetBundle: real HTTP (System.Net.Http) in the background, file:// reads; there is no network, so a host goes only where WWW_HOST_MAP="host=addr:port,..." sends it on this machine (https goes as http there, the Host header stays the original; as in Unity, no download is done in the frame that started it); bundle assets come from AssetBundle.RegisterAsset, else a blank placeholder prefab.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +18,7 @@ namespace UnityEngine
 		readonly Dictionary<string, string> _responseHeaders = new Dictionary<string, string>();
 		readonly CancellationTokenSource _cancel = new CancellationTokenSource();
 		volatile bool _done;
+		readonly int _frame = Time.frameCount;
 		byte[] _bytes;
 		string _error;
 		Texture2D _texture;
@@ -51,29 +52,35 @@ namespace UnityEngine
 			return new WWW(url, version);
 		}
 
+		// Like Unity's, a download is never done in the frame that started it.
+		bool Done
+		{
+			get { return _done && Time.frameCount > _frame; }
+		}
+
 		public bool isDone
 		{
-			get { return _done; }
+			get { return Done; }
 		}
 
 		public float progress
 		{
-			get { return _done ? 1f : 0f; }
+			get { return Done ? 1f : 0f; }
 		}
 
 		public string error
 		{
-			get { return _done ? _error : null; }
+			get { return Done ? _error : null; }
 		}
 
 		public Dictionary<string, string> responseHeaders
 		{
-			get { return _done ? _responseHeaders : new Dictionary<string, string>(); }
+			get { return Done ? _responseHeaders : new Dictionary<string, string>(); }
 		}
 
 		public byte[] bytes
 		{
-			get { return _done && _bytes != null ? _bytes : new byte[0]; }
+			get { return Done && _bytes != null ? _bytes : new byte[0]; }
 		}
 
 		public string text
@@ -90,7 +97,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_texture == null && _done)
+				if (_texture == null && Done)
 				{
 					_texture = new Texture2D(2, 2);
 					_texture.LoadImage(bytes);
@@ -104,7 +111,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_assetBundle == null && _done && _error == null && _bytes != null && _bytes.Length > 0)
+				if (_assetBundle == null && Done && _error == null && _bytes != null && _bytes.Length > 0)
 				{
 					_assetBundle = new AssetBundle();
 					_assetBundle.name = FileName(_url);
@@ -115,7 +122,7 @@ namespace UnityEngine
 
 		public void Dispose()
 		{
-			if (!_done)
+			if (!Done)
 			{
 				_cancel.Cancel();
 			}
