@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Player;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	public class LotteryRewardsTests
+	{
+		// Builds an inactive object holding T, its empty serialized object fields filled with child objects (as a scene would hold them).
+		static T Build<T>(Component parent = null, string name = null) where T : Component
+		{
+			GameObject go = new GameObject(name ?? typeof(T).Name);
+			go.SetActive(false);
+			if (parent != null)
+			{
+				go.transform.parent = parent.transform;
+			}
+			T component = go.AddComponent<T>();
+			Wire(component, 2);
+			return component;
+		}
+
+		static void Wire(Component component, int depth)
+		{
+			for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
+			{
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.GetValue(component) as Object != null)
+					{
+						continue;
+					}
+					Type fieldType = field.FieldType;
+					if (fieldType == typeof(GameObject))
+					{
+						field.SetValue(component, Child(component, field.Name));
+					}
+					else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
+					{
+						Component child = Child(component, field.Name).AddComponent(fieldType);
+						if (depth > 0 && fieldType.Assembly == typeof(App).Assembly)
+						{
+							Wire(child, depth - 1);
+						}
+						field.SetValue(component, child);
+					}
+					else if (fieldType.IsArray && field.GetValue(component) == null)
+					{
+						field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
+					}
+				}
+			}
+		}
+
+		static GameObject Child(Component parent, string name)
+		{
+			GameObject child = new GameObject(name);
+			child.transform.parent = parent.transform;
+			return child;
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			Type type = target.GetType();
+			FieldInfo info = null;
+			for (; info == null && type != null; type = type.BaseType)
+			{
+				info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			}
+			info.SetValue(target, value);
+		}
+
+		static T Get<T>(object target, string field)
+		{
+			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+		}
+
+		static GameObject Button(GameObject go, EventDelegate.Callback onClick)
+		{
+			UIButton button = go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(onClick));
+			return go;
+		}
+
+		// Boots the game and, once the map scene is loaded, builds the screens and top bar it holds.
+		static ScreenController HomeScene()
+		{
+			ServerTestSupport.BootInNewFolder();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Map"));
+			new GameObject("BgBtnAdd");
+			Build<TopBarController>().gameObject.SetActive(true);
+			ScreenController screens = Build<ScreenController>();
+			Build<InfoPopupScreen>(screens);
+			return screens;
+		}
+
+		static GameObject Cell(string name)
+		{
+			GameObject cell = Build<LotteryCell>(null, name).gameObject;
+			cell.AddComponent<UIWidget>().SetDimensions(200, 100);
+			return cell;
+		}
+
+		[Fact]
+		public void LotterySpinsAreBoughtWithCoinsAndASpinGrantsTheScriptedPrize()
+		{
+			ScreenController screens = HomeScene();
+			LotteryScreen lottery = Build<LotteryScreen>(screens);
+			lottery.gameObject.AddComponent<AudioSource>();
+			Set(lottery, "_baseCell", Cell("BaseCell"));
+			Set(lottery, "_baseResultCell", Cell("ResultCell"));
+			Set(lottery, "_lotteryStoreItem", App.Store.GetItems<LotteryTicketsStoreItem>().First());
+			Set(lottery, "_spinSpeed", 0.5f);
+			Get<GameObject>(lottery, "_rewardLabel").AddComponent<UILabel>();
+			GameObject spin = Button(Get<GameObject>(lottery, "_spinButton"), lottery.Spin);
+			GameObject more = Button(Get<GameObject>(lottery, "_getMoreSpinsButton"), lottery.PurchaseSpins);
+			screens.gameObject.SetActive(true);
+			App.User.SoftCurrency = 800;
+			lottery.Show();
+			Assert.False(spin.activeSelf);
+
+			Assert.True(UICamera.Click(more));
+			InfoPopupScreen popup = screens.GetScreen<InfoPopupScreen>();
+			Assert.True(popup.IsActive());
+			popup.ButtonPressed();
+			Assert.Equal(5, App.User.LotteryTickets);
+			Assert.Equal(300, App.User.SoftCurrency);
+			Assert.True(spin.activeSelf);
+
+			Assert.True(UICamera.Click(spin));
+			EngineHost.RunFrames(5);
+			Assert.True(UICamera.Click(spin));
+			EngineHost.RunFrames(5);
+			Assert.Equal(4, App.User.LotteryTickets);
+			Assert.Equal(800, App.User.SoftCurrency);
+			Assert.Equal(1, App.User.CurrentLotteryPrize);
+			Assert.Equal("LotteryRewardLabel\n500 PackagesScreenCoins", Get<GameObject>(lottery, "_rewardLabel").GetComponent<UILabel>().text);
+			Boot.Quit();
+		}
+	}
+}
