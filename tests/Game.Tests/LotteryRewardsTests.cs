@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Player;
+using Servers;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -88,9 +90,13 @@ namespace Game.Tests
 		}
 
 		// Boots the game and, once the map scene is loaded, builds the screens and top bar it holds.
-		static ScreenController HomeScene()
+		static ScreenController HomeScene(bool validatedClock = false)
 		{
-			ServerTestSupport.BootInNewFolder();
+			string folder = ServerTestSupport.BootInNewFolder();
+			if (validatedClock)
+			{
+				Restart(folder, "AppDateTimeServerOffset", TimeSpan.Zero.ToString());
+			}
 			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Map"));
 			new GameObject("BgBtnAdd");
 			Build<TopBarController>().gameObject.SetActive(true);
@@ -142,5 +148,88 @@ namespace Game.Tests
 			Assert.Equal("LotteryRewardLabel\n500 PackagesScreenCoins", Get<GameObject>(lottery, "_rewardLabel").GetComponent<UILabel>().text);
 			Boot.Quit();
 		}
-	}
+	
+		static void Restart(string folder, string prefsKey, string prefsValue)
+		{
+			Boot.Quit();
+			EngineHost.Reset();
+			PlayerPrefs.SetString(prefsKey, prefsValue);
+			Boot.Start(folder);
+		}
+
+		static bool Near(DateTime time, DateTime expected)
+		{
+			return Math.Abs((time - expected).TotalSeconds) < 30;
+		}
+
+		[Fact]
+		public async Task TheClockIsValidatedByTheServersDateKeptOverRestartsAndDroppedWhenTheBootTimeChanges()
+		{
+			string folder;
+			await using (StandInServer server = await StandInServer.StartAsync(StandInServer.DefaultRoot, 0))
+			using (ServerTestSupport.MapHosts(server.HostMap))
+			{
+				folder = ServerTestSupport.BootInNewFolder();
+				Assert.False(AppDateTime.Validated);
+				Assert.True(ServerTestSupport.RunFramesUntil(() => AppDateTime.Validated));
+				Assert.True(Near(AppDateTime.UtcNow, DateTime.UtcNow));
+			}
+
+			Restart(folder, "AppDateTimeServerOffset", TimeSpan.FromHours(1).ToString());
+			Assert.True(AppDateTime.Validated);
+			Assert.True(Near(AppDateTime.UtcNow, DateTime.UtcNow.AddHours(1)));
+
+			Set(Object.FindObjectOfType<AppDateTime>(), "_lastBootTime", DateTime.UtcNow);
+			EngineHost.Frame();
+			Assert.False(AppDateTime.Validated);
+			Assert.True(Near(AppDateTime.UtcNow, DateTime.UtcNow));
+
+			Restart(folder, "AppDateTimeBoot", DateTime.UtcNow.ToString());
+			Assert.False(AppDateTime.Validated);
+			Boot.Quit();
+		}
+
+		static MissionSelectController MissionSelect(ScreenController screens)
+		{
+			new GameObject("TipSystemManager").AddComponent<TipSystemManager>();
+			foreach (string name in new[] { "StartMission", "FirstSpecialMission", "LandMission" })
+			{
+				ObjectEnablerTip tip = Build<ObjectEnablerTip>(null, name);
+				Set(tip, "_nameId", name);
+				tip.gameObject.SetActive(true);
+			}
+			MissionSelectController select = Build<MissionSelectController>(screens);
+			GameObject regionItem = Build<MissionButtonsListItem>(null, "RegionItem").gameObject;
+			regionItem.AddComponent<BoxCollider2D>();
+			Set(select, "_listItem", regionItem);
+			Set(select, "_ComingSoonlistItem", null);
+			UIScrollView list = Get<UIScrollView>(select, "_listAnchor");
+			list.gameObject.AddComponent<UICenterOnChild>();
+			list.horizontalScrollBar = list.gameObject.AddComponent<UIProgressBar>();
+			return select;
+		}
+
+		[Fact]
+		public void TheMissionListGivesOneFreeLotteryTicketADayWhileTheClockIsValidated()
+		{
+			ScreenController screens = HomeScene(true);
+			GameObject select = MissionSelect(screens).gameObject;
+			screens.gameObject.SetActive(true);
+			select.SetActive(true);
+			Assert.Equal(1, App.User.LotteryTickets);
+			Assert.True(Near(App.User.LotteryRewardDate, DateTime.UtcNow.AddDays(1)));
+
+			select.SetActive(false);
+			select.SetActive(true);
+			Assert.Equal(1, App.User.LotteryTickets);
+
+			App.User.LotteryRewardDate = DateTime.UtcNow.AddDays(-1);
+			Set(Object.FindObjectOfType<AppDateTime>(), "_lastBootTime", DateTime.UtcNow);
+			EngineHost.Frame();
+			select.SetActive(false);
+			select.SetActive(true);
+			Assert.Equal(1, App.User.LotteryTickets);
+			Boot.Quit();
+		}
+}
 }
