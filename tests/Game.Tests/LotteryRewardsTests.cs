@@ -231,5 +231,42 @@ namespace Game.Tests
 			Assert.Equal(1, App.User.LotteryTickets);
 			Boot.Quit();
 		}
+
+		[Fact]
+		public void TheRouletteStopsOnADiscountAndTheDiscountedAirplaneIsBought()
+		{
+			ScreenController screens = HomeScene();
+			MissionSelect(screens);
+			RouletteScreen roulette = Build<RouletteScreen>(screens);
+			Set(roulette, "_roulettet", Enumerable.Range(0, 4).Select(i => Build<UITexture>(roulette)).ToArray());
+			DiscountStoreScreen store = Build<DiscountStoreScreen>(screens);
+			Set(roulette, "_rouletteDiscountStore", store);
+			DiscountCard[] cards = Enumerable.Range(0, 3).Select(i => Build<DiscountCard>(store)).ToArray();
+			Set(store, "Items", cards);
+			string[] offers = { "Airplane2Roulette40", "Airplane2Roulette50", "Airplane3Roulette40", "Airplane3Roulette50", "Airplane4Roulette40", "Airplane4Roulette50" };
+			Set(store, "_planes", offers.Concat(offers).Select(name => Resources.Load<AirplaneStoreItem>(name + "StoreItem")).ToArray());
+			Set(store, "_planeTextures", Enumerable.Range(0, 6).Select(i => (Texture)new Texture2D(64, 64)).ToArray());
+			screens.gameObject.SetActive(true);
+			App.User.SoftCurrency = 4000;
+
+			screens.ShowScreen<RouletteScreen>();
+			GameObject stop = Button(Get<UIButton>(roulette, "_button").gameObject, roulette.StopButton);
+			Assert.True(UICamera.Click(stop));
+			EngineHost.RunSeconds(1.3f);
+			Assert.True(UICamera.Click(stop));
+			Assert.True(ServerTestSupport.RunFramesUntil(() => store.gameObject.activeSelf));
+			Assert.False(roulette.gameObject.activeSelf);
+
+			string discount = Get<UILabel>(cards[0], "_discountLabel").text;
+			Assert.Contains(discount, new[] { "40%", "50%" });
+			Assert.Equal(new[] { "Airplane2", "Airplane3", "Airplane4" }, cards.Select(card => Get<UILabel>(card, "_aiplaneName").text));
+			cards[1].Buy();
+			Assert.False(App.User.Inventory.Contains(Resources.Load<AirplaneData>("Airplane3")));
+			cards[0].Buy();
+			Assert.Equal("Airplane2", App.User.SelectedAirplane.name);
+			Assert.Equal(discount == "40%" ? 1000 : 1500, App.User.SoftCurrency);
+			Assert.True(screens.GetScreen<MissionSelectController>().gameObject.activeSelf);
+			Boot.Quit();
+		}
 }
 }
