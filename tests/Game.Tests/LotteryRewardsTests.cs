@@ -268,5 +268,79 @@ namespace Game.Tests
 			Assert.True(screens.GetScreen<MissionSelectController>().gameObject.activeSelf);
 			Boot.Quit();
 		}
+
+		[Fact]
+		public void FreeCoinsForAVideoShowNotAvailableAndGrantNothing()
+		{
+			ScreenController screens = HomeScene();
+			FreeCoinsPopUp popup = Build<FreeCoinsPopUp>(screens);
+			GameObject watch = Button(Get<UIButton>(popup, "_videoAdBtn").gameObject, popup.PlayVideoAd);
+			screens.gameObject.SetActive(true);
+			int coins = App.User.SoftCurrency;
+
+			popup.Show();
+			Assert.Equal("RewardNotAvailable", Get<UILabel>(popup, "_videoAdLabel").text);
+			Assert.Equal(0.5f, Get<UISprite>(popup, "_videoAdDarken").alpha);
+			Assert.False(UICamera.Click(watch));
+			popup.PlayVideoAd();
+			EngineHost.RunFrames(5);
+			Assert.Equal(coins, App.User.SoftCurrency);
+			Assert.False(screens.GetScreen<InfoPopupScreen>().IsActive());
+			Boot.Quit();
+		}
+
+		[Fact]
+		public void ThePartnerAppCrossRewardIsAdvertisedButNeverPendingAndWaitsForTheNextDay()
+		{
+			ScreenController screens = HomeScene();
+			CrossRewards crossRewards = Build<CrossRewards>();
+			Set(crossRewards, "advertised", Resources.Load<CrossRewardAppData>("WarMachines"));
+			crossRewards.gameObject.SetActive(true);
+			FreeCoinsPopUp popup = Build<FreeCoinsPopUp>(screens);
+			WidgetFreeCoins widget = Build<WidgetFreeCoins>();
+			Child(widget, "SpriteIcon");
+			widget.gameObject.SetActive(true);
+			screens.gameObject.SetActive(true);
+			int coins = App.User.SoftCurrency;
+
+			popup.Show();
+			Assert.True(Get<UIButton>(popup, "_crossRewardBtn").isEnabled);
+			popup.PlayWarMachines();
+			EngineHost.RunSeconds(2f);
+			EngineHost.ApplicationPause(false);
+			EngineHost.RunSeconds(2f);
+			Assert.False(screens.GetScreen<InfoPopupScreen>().IsActive());
+			Assert.Equal(coins, App.User.SoftCurrency);
+
+			CrossRewards.NextDateCrossRewardIsAvailable = AppDateTime.UtcNow.AddHours(5);
+			popup.Show();
+			Assert.False(Get<UIButton>(popup, "_crossRewardBtn").isEnabled);
+			Assert.Equal("RewardAvailableLaterPlural", Get<UILabel>(popup, "_crossRewardLabel").text);
+			Boot.Quit();
+		}
+
+		[Fact]
+		public void TheMissionVideoBonusIsNotAvailableAndPlayingItGrantsNoBonus()
+		{
+			ScreenController screens = HomeScene();
+			VideoPlayer video = Build<VideoPlayer>(screens);
+			GameObject play = Button(Get<GameObject>(video, "_playButton"), video.Play);
+			play.AddComponent<UISprite>();
+			Set(video, "_whiteBoxTween", Child(video, "WhiteBox").AddComponent<TweenAlpha>());
+			screens.gameObject.SetActive(true);
+			video.gameObject.SetActive(true);
+			Assert.Equal("+0%", Get<UILabel>(video, "_percentageLabel").text);
+			Assert.False(video.canShow());
+
+			Assert.True(UICamera.Click(play));
+			Assert.False(App.User.VideoRewardAvailable);
+			Assert.Equal(0f, Get<UISprite>(video, "_checkMark").alpha);
+			Assert.Equal(0f, play.GetComponent<UISprite>().alpha);
+			UISprite survey = Get<UISprite>(video, "_spriteIconSurvey");
+			new ManagerIconVideoOrSurvey(survey, Get<UISprite>(video, "_spriteIconVideoAd")).UpdateIconAndCheckForSurvey();
+			Assert.True(survey.gameObject.activeSelf);
+			Assert.Equal(0, PlayerPrefs.GetInt("keyBRIBEVELPickFuImpressions"));
+			Boot.Quit();
+		}
 }
 }
