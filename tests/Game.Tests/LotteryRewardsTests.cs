@@ -112,10 +112,8 @@ namespace Game.Tests
 			return cell;
 		}
 
-		[Fact]
-		public void LotterySpinsAreBoughtWithCoinsAndASpinGrantsTheScriptedPrize()
+		static LotteryScreen Lottery(ScreenController screens)
 		{
-			ScreenController screens = HomeScene();
 			LotteryScreen lottery = Build<LotteryScreen>(screens);
 			lottery.gameObject.AddComponent<AudioSource>();
 			Set(lottery, "_baseCell", Cell("BaseCell"));
@@ -123,32 +121,73 @@ namespace Game.Tests
 			Set(lottery, "_lotteryStoreItem", App.Store.GetItems<LotteryTicketsStoreItem>().First());
 			Set(lottery, "_spinSpeed", 0.5f);
 			Get<GameObject>(lottery, "_rewardLabel").AddComponent<UILabel>();
-			GameObject spin = Button(Get<GameObject>(lottery, "_spinButton"), lottery.Spin);
-			GameObject more = Button(Get<GameObject>(lottery, "_getMoreSpinsButton"), lottery.PurchaseSpins);
+			Button(Get<GameObject>(lottery, "_spinButton"), lottery.Spin);
+			Button(Get<GameObject>(lottery, "_getMoreSpinsButton"), lottery.PurchaseSpins);
 			screens.gameObject.SetActive(true);
-			App.User.SoftCurrency = 800;
-			lottery.Show();
-			Assert.False(spin.activeSelf);
+			return lottery;
+		}
 
-			Assert.True(UICamera.Click(more));
+		// Spin, then stop; gives the reward label's text.
+		static string SpinAndStop(LotteryScreen lottery)
+		{
+			GameObject spin = Get<GameObject>(lottery, "_spinButton");
+			Assert.True(UICamera.Click(spin));
+			EngineHost.RunFrames(5);
+			Assert.True(UICamera.Click(spin));
+			EngineHost.RunSeconds(2.1f);
+			return Get<GameObject>(lottery, "_rewardLabel").GetComponent<UILabel>().text.Replace("LotteryRewardLabel\n", "");
+		}
+
+		[Fact]
+		public void LotterySpinsAreBoughtWithCoinsAndASpinGrantsTheScriptedPrize()
+		{
+			ScreenController screens = HomeScene();
+			GameObject select = MissionSelect(screens).gameObject;
+			LotteryScreen lottery = Lottery(screens);
+			select.SetActive(true);
+			EngineHost.Frame();
+			TopBarController topBar = Object.FindObjectOfType<TopBarController>();
+			App.User.SoftCurrency = 800;
+			Assert.True(UICamera.Click(Button(Get<GameObject>(topBar, "_lotteryButton"), topBar.LotteryButtonPressed)));
+			Assert.True(lottery.IsActive());
+			Assert.False(Get<GameObject>(lottery, "_spinButton").activeSelf);
+
+			Assert.True(UICamera.Click(Get<GameObject>(lottery, "_getMoreSpinsButton")));
 			InfoPopupScreen popup = screens.GetScreen<InfoPopupScreen>();
 			Assert.True(popup.IsActive());
 			popup.ButtonPressed();
 			Assert.Equal(5, App.User.LotteryTickets);
 			Assert.Equal(300, App.User.SoftCurrency);
-			Assert.True(spin.activeSelf);
 
-			Assert.True(UICamera.Click(spin));
-			EngineHost.RunFrames(5);
-			Assert.True(UICamera.Click(spin));
-			EngineHost.RunFrames(5);
+			Assert.Equal("500 PackagesScreenCoins", SpinAndStop(lottery));
 			Assert.Equal(4, App.User.LotteryTickets);
 			Assert.Equal(800, App.User.SoftCurrency);
 			Assert.Equal(1, App.User.CurrentLotteryPrize);
-			Assert.Equal("LotteryRewardLabel\n500 PackagesScreenCoins", Get<GameObject>(lottery, "_rewardLabel").GetComponent<UILabel>().text);
 			Boot.Quit();
 		}
-	
+
+		[Fact]
+		public void LotteryPrizesFollowTheScriptedOrderThenComeFromTheRewardsAndEachKindIsGranted()
+		{
+			ScreenController screens = HomeScene();
+			LotteryScreen lottery = Lottery(screens);
+			App.User.LotteryTickets = 3;
+			lottery.Show();
+			string[] prizes = { SpinAndStop(lottery), SpinAndStop(lottery), SpinAndStop(lottery) };
+			Assert.Equal(new[] { "500 PackagesScreenCoins", "SmokePowerupName" }, prizes.Take(2));
+			Assert.True(App.User.HasUnlockedPowerup(User.Profile.PowerupType.SMOKE));
+			Assert.Contains(prizes[2], new[] { "500 PackagesScreenCoins", "SmokePowerupName", "Airplane4" });
+			Assert.Equal(3, App.User.CurrentLotteryPrize);
+			Assert.False(Get<GameObject>(lottery, "_spinButton").activeSelf);
+			Assert.False(UICamera.Click(Get<GameObject>(lottery, "_spinButton")));
+
+			Resources.Load<LotteryRewardData>("LotteryAirplane").Award();
+			Assert.True(App.User.Inventory.Contains(Resources.Load<AirplaneData>("Airplane4")));
+			ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>().Award();
+			Assert.True(App.User.HasUnlockedPowerup(User.Profile.PowerupType.WATER));
+			Boot.Quit();
+		}
+
 		static void Restart(string folder, string prefsKey, string prefsValue)
 		{
 			Boot.Quit();
@@ -340,6 +379,51 @@ namespace Game.Tests
 			new ManagerIconVideoOrSurvey(survey, Get<UISprite>(video, "_spriteIconVideoAd")).UpdateIconAndCheckForSurvey();
 			Assert.True(survey.gameObject.activeSelf);
 			Assert.Equal(0, PlayerPrefs.GetInt("keyBRIBEVELPickFuImpressions"));
+			Boot.Quit();
+		}
+
+		[Fact]
+		public void TheSurveyWidgetTakesAChoiceAndATypedAnswerMirroredWithItsCapAndCursor()
+		{
+			ScreenController screens = HomeScene();
+			UIRoot root = Build<UIRoot>(screens);
+			WidgetBRIBEVELPickFu widget = Build<WidgetBRIBEVELPickFu>(root);
+			widget.gameObject.AddComponent<UIWidget>();
+			WidgetBRIBEVELPickFuKeyboard keyboard = widget.gameObject.AddComponent<WidgetBRIBEVELPickFuKeyboard>();
+			UILabel answer = Get<UILabel>(widget, "labelAnswer");
+			Set(keyboard, "labelText", answer);
+			Set(keyboard, "maximumLength", 10);
+			Get<UILabel>(widget, "labelTitleChoose").gameObject.AddComponent<TweenAlpha>();
+			Get<UITexture>(widget, "textureLeft").transform.parent = Get<UIWidget>(widget, "widgetSideLeft").transform;
+			Get<UITexture>(widget, "textureRight").transform.parent = Get<UIWidget>(widget, "widgetSideRight").transform;
+			screens.gameObject.SetActive(true);
+			root.gameObject.SetActive(true);
+			widget.gameObject.SetActive(true);
+			bool? rewarded = null;
+
+			widget.Show(new Ads.BRIBEVELPickFu.BRIBEVELPickFuConfigSurvey { id = 7, question = "Which?", local_a = "A", local_b = "B", ab_chance = 0.5f }, done => rewarded = done);
+			widget.GoChooseImage();
+			widget.ChooseLeft();
+			widget.HandleTapToWriteAnswer();
+			EngineHost.Frame();
+			TouchScreenKeyboard typed = TouchScreenKeyboard.LastOpened;
+			typed.text = "nice";
+			Assert.True(ServerTestSupport.RunFramesUntil(() => answer.text == "nice_"));
+			typed.text = "nice colours";
+			EngineHost.Frame();
+			Assert.Equal("nice colou", answer.text);
+			Assert.Equal("nice colou", typed.text);
+			typed.text = "nice";
+			Assert.True(ServerTestSupport.RunFramesUntil(() => answer.text == "nice_"));
+			typed.done = true;
+			EngineHost.Frame();
+			Assert.Equal("nice", answer.text);
+
+			widget.Submit();
+			EngineHost.RunFrames(2);
+			widget.ClosePopupMessage();
+			Assert.True(rewarded);
+			Assert.Equal(1, PlayerPrefs.GetInt("keyBRIBEVELPickFuSubmissions"));
 			Boot.Quit();
 		}
 }
