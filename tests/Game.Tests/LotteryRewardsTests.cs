@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -11,8 +10,13 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-	public class LotteryRewardsTests
+	public class LotteryRewardsTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Boot.Quit();
+		}
+
 		// Builds an inactive object holding T, its empty serialized object fields filled with child objects (as a scene would hold them).
 		static T Build<T>(Component parent = null, string name = null) where T : Component
 		{
@@ -163,7 +167,6 @@ namespace Game.Tests
 			Assert.Equal(4, App.User.LotteryTickets);
 			Assert.Equal(800, App.User.SoftCurrency);
 			Assert.Equal(1, App.User.CurrentLotteryPrize);
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -185,7 +188,6 @@ namespace Game.Tests
 			Assert.True(App.User.Inventory.Contains(Resources.Load<AirplaneData>("Airplane4")));
 			ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>().Award();
 			Assert.True(App.User.HasUnlockedPowerup(User.Profile.PowerupType.WATER));
-			Boot.Quit();
 		}
 
 		static void Restart(string folder, string prefsKey, string prefsValue)
@@ -225,7 +227,6 @@ namespace Game.Tests
 
 			Restart(folder, "AppDateTimeBoot", DateTime.UtcNow.ToString());
 			Assert.False(AppDateTime.Validated);
-			Boot.Quit();
 		}
 
 		static MissionSelectController MissionSelect(ScreenController screens)
@@ -268,7 +269,6 @@ namespace Game.Tests
 			select.SetActive(false);
 			select.SetActive(true);
 			Assert.Equal(1, App.User.LotteryTickets);
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -305,7 +305,6 @@ namespace Game.Tests
 			Assert.Equal("Airplane2", App.User.SelectedAirplane.name);
 			Assert.Equal(discount == "40%" ? 1000 : 1500, App.User.SoftCurrency);
 			Assert.True(screens.GetScreen<MissionSelectController>().gameObject.activeSelf);
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -325,7 +324,6 @@ namespace Game.Tests
 			EngineHost.RunFrames(5);
 			Assert.Equal(coins, App.User.SoftCurrency);
 			Assert.False(screens.GetScreen<InfoPopupScreen>().IsActive());
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -355,7 +353,6 @@ namespace Game.Tests
 			popup.Show();
 			Assert.False(Get<UIButton>(popup, "_crossRewardBtn").isEnabled);
 			Assert.Equal("RewardAvailableLaterPlural", Get<UILabel>(popup, "_crossRewardLabel").text);
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -379,7 +376,6 @@ namespace Game.Tests
 			new ManagerIconVideoOrSurvey(survey, Get<UISprite>(video, "_spriteIconVideoAd")).UpdateIconAndCheckForSurvey();
 			Assert.True(survey.gameObject.activeSelf);
 			Assert.Equal(0, PlayerPrefs.GetInt("keyBRIBEVELPickFuImpressions"));
-			Boot.Quit();
 		}
 
 		[Fact]
@@ -424,7 +420,6 @@ namespace Game.Tests
 			widget.ClosePopupMessage();
 			Assert.True(rewarded);
 			Assert.Equal(1, PlayerPrefs.GetInt("keyBRIBEVELPickFuSubmissions"));
-			Boot.Quit();
 		}
 }
 }
