@@ -1,0 +1,212 @@
+using System;
+using System.Reflection;
+using Framework;
+using Player;
+using UnityEngine;
+using User;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+	// The RegionSelect scene as the tests build it: top bar, tips, and the screens under a ScreenController.
+	class RegionSelectScene
+	{
+		public TopBarController TopBar;
+		public ModeSelectController ModeSelect;
+		public MissionSelectController MissionSelect;
+		public MissionBriefingController Briefing;
+		public GameObject FreeflightButton, MissionsButton, AcceptButton, ListItem;
+		public UIScrollView List;
+
+		public static RegionSelectScene Register()
+		{
+			RegionSelectScene scene = new RegionSelectScene();
+			EngineHost.AddSceneContent("RegionSelect", scene.Build);
+			return scene;
+		}
+
+		void Build()
+		{
+			Transform tips = new GameObject("Tips").AddComponent<TipSystemManager>().transform;
+			foreach (string tip in new[] { "StartRegion", "StartMission", "FirstSpecialMission", "LandMission" })
+			{
+				Tip(tips, tip, true);
+			}
+			new GameObject("BgBtnAdd");
+			TopBar = Scene.Wire(new GameObject("TopBar").AddComponent<TopBarController>());
+
+			Transform screens = new GameObject("Screens").AddComponent<ScreenController>().transform;
+			ModeSelect = Scene.Wire(Scene.Child<ModeSelectController>(screens, "ModeSelect"));
+			Scene.Set(ModeSelect, "_freeflightMission", DataLoader.Load("Freeflight"));
+			FreeflightButton = Scene.Button(ModeSelect.transform, "Freeflight", ModeSelect.OnFreeflightSelected);
+			MissionsButton = Scene.Button(ModeSelect.transform, "Missions", ModeSelect.OnMissionsSelected);
+
+			MissionSelect = Scene.Child<MissionSelectController>(screens, "MissionSelect");
+			List = Scene.Child<UIScrollView>(MissionSelect.transform, "List");
+			List.gameObject.AddComponent<UICenterOnChild>();
+			List.horizontalScrollBar = Scene.Child<UIScrollBar>(MissionSelect.transform, "ScrollBar");
+			Scene.Set(MissionSelect, "_listAnchor", List);
+			Scene.Set(MissionSelect, "_listItem", ListItem = BuildListItem());
+			MissionSelect.gameObject.SetActive(false);
+
+			Briefing = Scene.Child<MissionBriefingController>(screens, "Briefing");
+			Scene.Child<VideoPlayer>(Briefing.transform, "_videoRewardsTab").gameObject.SetActive(false);
+			Scene.Wire(Briefing);
+			AcceptButton = Scene.Button(Briefing.transform, "Play", Briefing.Accpet);
+			Briefing.gameObject.SetActive(false);
+		}
+
+		static void Tip(Transform parent, string name, bool once)
+		{
+			ObjectEnablerTip tip = Scene.Wire(Scene.Child<ObjectEnablerTip>(parent, name));
+			Scene.Set(tip, "_nameId", name);
+			Scene.Set(tip, "_once", once);
+			Scene.Set(tip, "_tipObject", Scene.Child<UISprite>(parent, name + "Object").gameObject);
+			tip.TipObject.SetActive(false);
+		}
+
+		static GameObject BuildListItem()
+		{
+			GameObject item = EngineHost.CreatePrefab("RegionCard");
+			item.AddComponent<BoxCollider2D>().size = new Vector2(1000f, 600f);
+			MissionButtonsListItem list = item.AddComponent<MissionButtonsListItem>();
+			MissionButton[] buttons = new MissionButton[5];
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				buttons[i] = Scene.Wire(Scene.Child<MissionButton>(item.transform, "Mission" + i));
+			}
+			Scene.Set(list, "_buttons", buttons);
+			Scene.Wire(list);
+			return item;
+		}
+	}
+
+	static class Scene
+	{
+		public static T Child<T>(Transform parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent;
+			return go.AddComponent<T>();
+		}
+
+		public static void Set(object target, string field, object value)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+			throw new MissingFieldException(target.GetType().Name, field);
+		}
+
+		// Gives each unset serialized object or widget field a child object of that name, as the scene's prefab holds.
+		public static T Wire<T>(T behaviour) where T : MonoBehaviour
+		{
+			for (Type t = behaviour.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					object value = f.GetValue(behaviour);
+					bool unset = value == null || (value is Object && (Object)value == null);
+					if (!unset || f.FieldType.IsAbstract || typeof(UIScreen).IsAssignableFrom(f.FieldType) || !f.IsDefined(typeof(SerializeField)))
+					{
+						continue;
+					}
+					Transform child = behaviour.transform.Find(f.Name);
+					GameObject go = child != null ? child.gameObject : new GameObject(f.Name);
+					go.transform.parent = behaviour.transform;
+					if (f.FieldType == typeof(GameObject))
+					{
+						f.SetValue(behaviour, go);
+					}
+					else if (typeof(Component).IsAssignableFrom(f.FieldType))
+					{
+						Component c = go.GetComponent(f.FieldType) ?? go.AddComponent(f.FieldType);
+						f.SetValue(behaviour, c);
+						if (c is MonoBehaviour && f.FieldType.Assembly == typeof(App).Assembly)
+						{
+							Wire((MonoBehaviour)c);
+						}
+					}
+				}
+			}
+			return behaviour;
+		}
+
+		public static GameObject Button(Transform parent, string name, EventDelegate.Callback onClick)
+		{
+			UIButton button = Child<UIButton>(parent, name);
+			EventDelegate.Add(button.onClick, onClick);
+			return button.gameObject;
+		}
+	}
+
+	public class ProgressionTests
+	{
+		static void Boot()
+		{
+			ServerTestSupport.BootInNewFolder();
+			Arrive("Map");
+		}
+
+		static void Restart()
+		{
+			string folder = EngineHost.DataFolder;
+			Player.Boot.Quit();
+			EngineHost.Reset();
+			Player.Boot.Start(folder);
+		}
+
+		static void Arrive(string scene)
+		{
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == scene && !AutoLoadSingleton<App>.Instance.ChangingScene));
+		}
+
+		static RegionSelectScene EnterRegionSelect(RegionData initialRegion = null)
+		{
+			RegionSelectScene scene = RegionSelectScene.Register();
+			App.GotoModeSelect(initialRegion);
+			Arrive("RegionSelect");
+			EngineHost.RunFrames(10);
+			return scene;
+		}
+
+		static void WinAll(RegionData region, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				region[i].Win(true, true, true);
+			}
+		}
+
+		[Fact]
+		public void PlayFromHomeSendsANewPlayerIntoTheTutorialAndOthersToRegionSelect()
+		{
+			Boot();
+			AirplaneData startPlane = (AirplaneData)DataLoader.Load("Airplane1");
+			Action play = () =>
+			{
+				GameObject home = new GameObject("Home");
+				home.SetActive(false);
+				Scene.Set(home.AddComponent<HomeUIController>(), "_startPlane", startPlane);
+				home.GetComponent<HomeUIController>().MissionSelect();
+			};
+
+			play();
+			Arrive("Region1Mission1");
+			Assert.Same(startPlane, App.User.SelectedAirplane);
+			Assert.Same(App.User.Regions[0][0], App.User.Regions.SelectedLevel);
+
+			App.User.Regions[0][0].Win(true, false, false);
+			play();
+			Arrive("RegionSelect");
+			Assert.Null(App.InitialRegion);
+		}
+	}
+}
