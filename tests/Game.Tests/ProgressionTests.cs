@@ -16,8 +16,12 @@ namespace Game.Tests
 		public ModeSelectController ModeSelect;
 		public MissionSelectController MissionSelect;
 		public MissionBriefingController Briefing;
-		public GameObject FreeflightButton, MissionsButton, AcceptButton, ListItem;
+		public GameObject FreeflightButton, MissionsButton, NextButton, PreviousButton, AcceptButton, ListItem;
 		public UIScrollView List;
+
+		public MissionButtonsListItem[] Cards { get { return List.GetComponentsInChildren<MissionButtonsListItem>(); } }
+
+		public GameObject Centered { get { return List.GetComponent<UICenterOnChild>().centeredObject; } }
 
 		public static RegionSelectScene Register()
 		{
@@ -48,6 +52,8 @@ namespace Game.Tests
 			List.horizontalScrollBar = Scene.Child<UIScrollBar>(MissionSelect.transform, "ScrollBar");
 			Scene.Set(MissionSelect, "_listAnchor", List);
 			Scene.Set(MissionSelect, "_listItem", ListItem = BuildListItem());
+			NextButton = Scene.Button(MissionSelect.transform, "Next", MissionSelect.Next);
+			PreviousButton = Scene.Button(MissionSelect.transform, "Previous", MissionSelect.Previous);
 			MissionSelect.gameObject.SetActive(false);
 
 			Briefing = Scene.Child<MissionBriefingController>(screens, "Briefing");
@@ -151,6 +157,8 @@ namespace Game.Tests
 	{
 		static void Boot()
 		{
+			// A quit in an earlier test leaves the music manager's quitting flag set, as only a new process would clear it.
+			typeof(Singleton<MusicContainer>).GetField("_quitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			ServerTestSupport.BootInNewFolder();
 			Arrive("Map");
 		}
@@ -168,9 +176,8 @@ namespace Game.Tests
 			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == scene && !AutoLoadSingleton<App>.Instance.ChangingScene));
 		}
 
-		static RegionSelectScene EnterRegionSelect(RegionData initialRegion = null)
+		static RegionSelectScene Enter(RegionSelectScene scene, RegionData initialRegion = null)
 		{
-			RegionSelectScene scene = RegionSelectScene.Register();
 			App.GotoModeSelect(initialRegion);
 			Arrive("RegionSelect");
 			EngineHost.RunFrames(10);
@@ -207,6 +214,87 @@ namespace Game.Tests
 			play();
 			Arrive("RegionSelect");
 			Assert.Null(App.InitialRegion);
+		}
+
+		[Fact]
+		public void ModeSelectOpensFreeFlightOnlyOnceTheStarsReachItsRegion()
+		{
+			Boot();
+			WinAll(App.User.Regions[0], 2);
+			RegionSelectScene scene = Enter(RegionSelectScene.Register());
+			Assert.True(scene.ModeSelect.gameObject.activeSelf);
+			Assert.False(scene.MissionSelect.gameObject.activeSelf);
+			Assert.True(((GameObject)Field(scene.ModeSelect, "_lockedGroup")).activeSelf);
+			Assert.Equal("6", ((UILabel)Field(scene.ModeSelect, "_starsNeededlabel")).text);
+
+			UICamera.Click(scene.FreeflightButton);
+			EngineHost.RunFrames(30);
+			Assert.Equal("RegionSelect", Application.loadedLevelName);
+
+			UICamera.Click(scene.MissionsButton);
+			EngineHost.RunFrames(5);
+			Assert.True(scene.MissionSelect.gameObject.activeSelf);
+			Assert.False(scene.ModeSelect.gameObject.activeSelf);
+			Assert.Equal(1, PlayerPrefs.GetInt(ModeSelectController.ModeFirstTime));
+			Assert.True(App.User.Regions[2].IsUnlocked);
+
+			Enter(scene);
+			Assert.False(((GameObject)Field(scene.ModeSelect, "_lockedGroup")).activeSelf);
+			UICamera.Click(scene.FreeflightButton);
+			Arrive("AirplaneSelect");
+			Assert.Same(DataLoader.Load("Freeflight"), App.User.Regions.SelectedLevel);
+		}
+
+[Fact]
+		public void MissionSelectShowsTheRegionsMovesBetweenThemAndUnlocksThemForGood()
+		{
+			Boot();
+			WinAll(App.User.Regions[0], 4);
+			RegionSelectScene scene = Enter(RegionSelectScene.Register());
+			UICamera.Click(scene.MissionsButton);
+			EngineHost.RunSeconds(2f);
+			MissionButtonsListItem[] cards = scene.Cards;
+			Assert.Equal(2, cards.Length);
+			Assert.False(App.User.Regions[1].IsUnlocked);
+			Assert.True(((GameObject)Field(cards[1], "_lockedGroup")).activeSelf);
+			Assert.Equal("REGION_2_TITLE", ((UILabel)Field(cards[1], "_title")).text);
+			MissionButton[] buttons = (MissionButton[])Field(cards[0], "_buttons");
+			Assert.Equal(Color.white, ((UISprite)Field(buttons[3], "_star3")).color);
+			Assert.Equal(Color.black, ((UISprite)Field(buttons[4], "_star1")).color);
+			Assert.Equal("+300", ((UILabel)Field(buttons[4], "_reward")).text);
+			Assert.Same(cards[0].gameObject, scene.Centered);
+			Assert.True(((ObjectEnablerTip)TipSystemManager.GetTip("StartMission")).TipObject.activeSelf);
+
+			UICamera.Click(scene.NextButton);
+			EngineHost.RunSeconds(2f);
+			Assert.Same(cards[1].gameObject, scene.Centered);
+			UICamera.Click(scene.PreviousButton);
+			EngineHost.RunSeconds(2f);
+			Assert.Same(cards[0].gameObject, scene.Centered);
+
+			App.User.Regions[0][4].Win(true, false, false);
+			Enter(scene, App.User.Regions[1]);
+			EngineHost.RunSeconds(4f);
+			Assert.True(App.User.Regions[1].IsUnlocked);
+			Assert.Same(scene.Cards[1].gameObject, scene.Centered);
+			Assert.True(((GameObject)Field(scene.Cards[1], "_unlockFeedback")).activeSelf);
+			Assert.Equal(1, PlayerPrefs.GetInt("regionUnlocked1"));
+			Restart();
+			Assert.True(App.User.Regions[1].IsUnlocked);
+			Assert.Same(App.User.Regions[1], App.User.Regions.Top);
+		}
+
+				static object Field(object target, string name)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					return f.GetValue(target);
+				}
+			}
+			throw new MissingFieldException(name);
 		}
 	}
 }
