@@ -20,10 +20,7 @@ public class TipSystemManager : Manager<TipSystemManager>
 
 	public static void UnRegisterListener(Tip listener)
 	{
-		if (Singleton<TipSystemManager>.Instance != null)
-		{
-			Singleton<TipSystemManager>.Instance.UnRegisterListenerInternal(listener);
-		}
+		UnRegisterListenerInternal(listener);
 	}
 
 	public static void ShowTip(string nameId, float time = 0.0f)
@@ -64,7 +61,7 @@ public class TipSystemManager : Manager<TipSystemManager>
 		_listeners.Add(listener);
 	}
 
-	private void UnRegisterListenerInternal(Tip listener)
+	private static void UnRegisterListenerInternal(Tip listener)
 	{
 		if(_active.Contains(listener))
 		{

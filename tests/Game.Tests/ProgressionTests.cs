@@ -58,12 +58,12 @@ namespace Game.Tests
 
 			Briefing = Scene.Child<MissionBriefingController>(screens, "Briefing");
 			Scene.Child<VideoPlayer>(Briefing.transform, "_videoRewardsTab").gameObject.SetActive(false);
+			AcceptButton = Scene.Button(Briefing.transform, "_playButton", Briefing.Accpet);
 			Scene.Wire(Briefing);
-			AcceptButton = Scene.Button(Briefing.transform, "Play", Briefing.Accpet);
 			Briefing.gameObject.SetActive(false);
 		}
 
-		static void Tip(Transform parent, string name, bool once)
+		public static void Tip(Transform parent, string name, bool once)
 		{
 			ObjectEnablerTip tip = Scene.Wire(Scene.Child<ObjectEnablerTip>(parent, name));
 			Scene.Set(tip, "_nameId", name);
@@ -282,6 +282,119 @@ namespace Game.Tests
 			Restart();
 			Assert.True(App.User.Regions[1].IsUnlocked);
 			Assert.Same(App.User.Regions[1], App.User.Regions.Top);
+		}
+
+		[Fact]
+		public void AMissionButtonOpensTheBriefingAndAcceptingGoesToAirplaneSelect()
+		{
+			Boot();
+			App.User.Regions[0][0].Win(true, false, false);
+			RegionSelectScene scene = Enter(RegionSelectScene.Register());
+			UICamera.Click(scene.MissionsButton);
+			EngineHost.RunSeconds(1f);
+			MissionButton button = ((MissionButton[])Field(scene.Cards[0], "_buttons"))[0];
+
+			UICamera.Click(button.gameObject);
+			Assert.Same(App.User.Regions[0][0], App.User.Regions.SelectedLevel);
+			Assert.True(scene.Briefing.gameObject.activeSelf);
+			Func<string, string> label = name => ((UILabel)Field(scene.Briefing, name)).text;
+			Assert.Equal("MISSION_1_1_NAME", label("_titleLabel"));
+			Assert.Equal("MISSION_1_1_SUMMARY", label("_descriptionLabel"));
+			Assert.Equal(new[] { "100", "50", "100", "+50 XP" }, new[] { label("_reward1Label"), label("_reward2Label"), label("_reward3Label"), label("_xpReward") });
+			Assert.True(((UISprite)Field(scene.Briefing, "_star1Check")).gameObject.activeSelf);
+			Assert.False(((UISprite)Field(scene.Briefing, "_star2Check")).gameObject.activeSelf);
+			Assert.True(scene.AcceptButton.activeSelf);
+			Assert.True(TipSystemManager.IsTipDone("StartMission"));
+
+			UICamera.Click(scene.AcceptButton);
+			Arrive("AirplaneSelect");
+		}
+
+		[Fact]
+		public void XpRaisesTheLevelAtTheThresholdsGrantsItsRewardsAndTheLevelUpPopupShowsIt()
+		{
+			Boot();
+			GameObject go = new GameObject("LevelUpPopup");
+			go.SetActive(false);
+			go.AddComponent<AudioSource>();
+			go.AddComponent<UIWidget>();
+			LevelUpPopup popup = Scene.Wire(go.AddComponent<LevelUpPopup>());
+			UITexture badge = ((GameObject)Field(popup, "_badge")).AddComponent<UITexture>();
+			EventDelegate.Add(go.AddComponent<TweenAlpha>().onFinished, popup.AnimationEnded);
+			int raised = 0;
+			App.User.EventLevelUP += level => { raised = level; popup.Show(); };
+
+			App.User.XP += 199;
+			Assert.Equal(0, raised);
+			App.User.XP += 1;
+			Assert.Equal(2, raised);
+			Assert.Equal(new[] { 2, 200, 1 }, new[] { App.User.Level, App.User.SoftCurrency, App.User.LotteryTickets });
+			Assert.True(App.User.LeveledUp);
+			Assert.True(go.activeSelf);
+			Func<string, string> label = name => ((UILabel)Field(popup, name)).text;
+			Assert.Equal("RANK_2", label("_rankLabel"));
+			Assert.Equal("LevelUpPopUpLevelLabel [FFCC00]2[-]", label("_levelLabel"));
+			Assert.Equal(new[] { "+ 1", "+ 200" }, new[] { label("_lotteryRewardLabel"), label("_goldRewardLabel") });
+			EngineHost.RunSeconds(2.5f);
+			Assert.True(badge.gameObject.activeSelf);
+			Assert.Same(App.User.BigBadge, badge.mainTexture);
+			Assert.Equal("Big2", badge.mainTexture.name);
+
+			bool closed = false;
+			popup.EventPopUpClosed += () => closed = true;
+			popup.Close();
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(closed);
+			Assert.False(go.activeSelf);
+		}
+
+		[Fact]
+		public void TipsAreShownOnceAndRememberedAcrossRuns()
+		{
+			Boot();
+			Func<GameObject> build = () =>
+			{
+				GameObject tips = new GameObject("Tips");
+				tips.SetActive(false);
+				tips.AddComponent<TipSystemManager>();
+				RegionSelectScene.Tip(tips.transform, "Accelerate", true);
+				RegionSelectScene.Tip(tips.transform, "Objectives", false);
+				tips.SetActive(true);
+				return tips;
+			};
+			build();
+			TipSystemManager.Enabled = true;
+			GameObject accelerate = ((ObjectEnablerTip)TipSystemManager.GetTip("Accelerate")).TipObject;
+
+			TipSystemManager.ShowTip("Accelerate");
+			Assert.True(accelerate.activeSelf);
+			TipSystemManager.Hide("Accelerate");
+			Assert.False(accelerate.activeSelf);
+			Assert.True(TipSystemManager.IsTipDone("Accelerate"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Accelerate"));
+			TipSystemManager.ShowTip("Accelerate");
+			Assert.False(accelerate.activeSelf);
+
+			TipSystemManager.Hide("Objectives");
+			Assert.False(TipSystemManager.IsTipDone("Objectives"));
+			TipSystemManager.ShowTip("Objectives", 1f);
+			GameObject objectives = ((ObjectEnablerTip)TipSystemManager.GetTip("Objectives")).TipObject;
+			Assert.False(objectives.activeSelf);
+			EngineHost.RunSeconds(1.2f);
+			Assert.True(objectives.activeSelf);
+			TipSystemManager.Hide("Objectives", 0.5f);
+			EngineHost.RunSeconds(0.7f);
+			Assert.False(objectives.activeSelf);
+			Assert.True(TipSystemManager.IsTipDone("Objectives"));
+
+			Restart();
+			build();
+			Assert.True(TipSystemManager.IsTipDone("Accelerate"));
+			Assert.False(TipSystemManager.IsTipDone("Objectives"));
+			Assert.True(TipSystemManager.IsTipDone("NoSuchTip"));
+			TipSystemManager.Enabled = false;
+			TipSystemManager.ShowTip("Objectives");
+			Assert.False(((ObjectEnablerTip)TipSystemManager.GetTip("Objectives")).TipObject.activeSelf);
 		}
 
 				static object Field(object target, string name)
