@@ -482,10 +482,10 @@ namespace User
 		private bool _isLoading = false;
         public void Load( SaveValue saveValue, SaveDocument document )
         {
-			_isLoading = true;
             SaveObject saveData = saveValue as SaveObject;
             if( saveData == null )
                 return;
+			_isLoading = true;
 
             if( saveData.Has(SaveTag.Regions) )
                 _regions.Load( saveData[SaveTag.Regions], document );

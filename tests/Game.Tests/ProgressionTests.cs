@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using Framework;
 using Player;
@@ -395,6 +397,147 @@ namespace Game.Tests
 			TipSystemManager.Enabled = false;
 			TipSystemManager.ShowTip("Objectives");
 			Assert.False(((ObjectEnablerTip)TipSystemManager.GetTip("Objectives")).TipObject.activeSelf);
+		}
+
+		[Fact]
+		public void MissionSelectionIgnoresLockedRegionsAndFliesTheLandingMissionStraightAway()
+		{
+			Boot();
+			RegionSelectScene scene = Enter(RegionSelectScene.Register());
+			UICamera.Click(scene.MissionsButton);
+			EngineHost.RunSeconds(1f);
+			scene.Cards[1].MissionSelected((MissionData)App.User.Regions[1][0]);
+			Assert.Same(App.User.Regions[0], App.User.Regions.Selected);
+			Assert.False(scene.Briefing.gameObject.activeSelf);
+
+			App.User.Regions[1].Unlock();
+			scene.Cards[1].MissionSelected((MissionData)App.User.Regions[1][0]);
+			Assert.False(scene.Briefing.gameObject.activeSelf);
+			scene.Cards[1].MissionSelected((MissionData)App.User.Regions[1][1]);
+			Arrive("Region2Mission2");
+			Assert.Same(DataLoader.Load("Airplane1"), App.User.SelectedAirplane);
+		}
+
+		[Fact]
+		public void LevelFollowsTheXpThresholdsAndLoadingGrantsNoReward()
+		{
+			Boot();
+			Profile user = App.User;
+			Assert.Equal(new[] { 1, 1, 2, 3, 5, 5 }, new[] { 0, 199, 200, 600, 2500, 99999 }.Select(user.LevelFromXP));
+			Assert.Equal(0.5f, user.ProgressForXP(400));
+			Assert.Equal(1f, user.ProgressForXP(3000));
+			Assert.Equal("RANK_3", user.RankForXP(700));
+
+			user.XP = 750;
+			Assert.Equal(new[] { 3, 300, 1 }, new[] { user.Level, user.SoftCurrency, user.LotteryTickets });
+			Assert.Equal(0.25f, user.XpProgress());
+			Assert.Equal("Big2", user.PreviousBigBadge.name);
+			user.XP += 10;
+			Assert.Equal(300, user.SoftCurrency);
+
+			Restart();
+			Assert.Equal(new[] { 760, 3, 300, 1 }, new[] { App.User.XP, App.User.Level, App.User.SoftCurrency, App.User.LotteryTickets });
+			Assert.False(App.User.LeveledUp);
+		}
+
+		[Fact]
+		public void RegionsUnlockOnceTakeTheSelectionAndTheHiddenOneIsNeverTop()
+		{
+			Boot();
+			RegionList regions = App.User.Regions;
+			int unlocked = 0;
+			regions.RegionUnlocked += r => unlocked++;
+			Assert.Same(regions[0], regions.Top);
+
+			regions[1].Unlock();
+			regions[1].Unlock();
+			Assert.Equal(1, unlocked);
+			Assert.Same(regions[1], regions.Selected);
+			regions[2].Unlock();
+			Assert.Same(regions[1], regions.Top);
+
+			regions.SelectedLevel = regions[0][3];
+			Assert.Same(regions[0], regions.Selected);
+			Assert.Throws<ArgumentException>(() => regions[0].Levels.Selected = regions[1][0]);
+			regions[0][0].Win(true, false, false);
+			regions[0][1].Win(false, true, true);
+			Assert.Same(regions[0][2], regions[0].Levels.Top);
+			Assert.Same(regions[0][2], regions.SelectedLevel);
+			Assert.Equal(3, App.User.TotalStars());
+		}
+
+		[Fact]
+		public void SaveRoundTripKeepsProfileInventoryAndRegions()
+		{
+			Boot();
+			Profile user = App.User;
+			AirplaneData plane = (AirplaneData)DataLoader.Load("Airplane2");
+			DateTime rewardDate = new DateTime(2030, 1, 2, 3, 4, 5);
+			user.Inventory.Add(plane);
+			user.SelectedAirplane = plane;
+			user.SoftCurrency = 1234;
+			user.TotalLoons = 7;
+			user.TotalFlightTime = 90.5f;
+			user.ControlTypeArcade = false;
+			user.Buyer = true;
+			user.LotteryTickets = 3;
+			user.CurrentLotteryPrize = 2;
+			user.LotteryRewardDate = rewardDate;
+			user.SetUnlockedPowerup(Profile.PowerupType.WATER, true);
+			user.Regions[0][1].Win(true, false, true);
+			user.Regions[1].Unlock();
+
+			Restart();
+			user = App.User;
+			plane = (AirplaneData)DataLoader.Load("Airplane2");
+			Assert.Same(plane, user.SelectedAirplane);
+			Assert.Equal(1, user.Inventory[plane].Amount);
+			Assert.Equal(new object[] { 1234, 7, 90.5f, false, true, 3, 2, rewardDate }, new object[] { user.SoftCurrency, user.TotalLoons, user.TotalFlightTime, user.ControlTypeArcade, user.Buyer, user.LotteryTickets, user.CurrentLotteryPrize, user.LotteryRewardDate });
+			Assert.True(user.HasUnlockedPowerup(Profile.PowerupType.WATER));
+			Assert.False(user.HasUnlockedPowerup(Profile.PowerupType.SMOKE));
+			LevelData level = user.Regions[0][1];
+			Assert.Equal(new[] { true, true, false, true, true }, new[] { level.IsCompleted, level.Star1IsCompleted, level.Star2IsCompleted, level.Star3IsCompleted, level.xpAwarded });
+			Assert.True(user.Regions[1].IsUnlocked);
+			Assert.Same(user.Regions[1], user.Regions.Top);
+			Assert.Same(user.Regions[1], user.Regions.Selected);
+			Assert.False(user.Regions[1][1].IsCompleted);
+		}
+
+		[Fact]
+		public void OldSavesAreMigratedWhenLoaded()
+		{
+			Boot();
+			string folder = EngineHost.DataFolder;
+			string path = Path.Combine(Application.persistentDataPath, "savegame");
+			App.User.Regions[0][1].Win(true, false, true);
+			SaveDocument document = new SaveDocument();
+			SaveObject old = new SaveObject();
+			foreach (var pair in (SaveObject)App.User.Save(document))
+			{
+				if (pair.Key != "CompatibilityVersion")
+				{
+					old[pair.Key] = pair.Value;
+				}
+			}
+			SaveObject levels = (SaveObject)((SaveObject)((SaveObject)old["Regions"])["region-1"])["Levels"];
+			((SaveObject)((SaveArray)levels["Levels"])[2])["NumberOfStars"] = 2;
+			document.Root[App.SaveTag.PlayerProfile] = old;
+			Assert.True(document.Save(path, new byte[16]));
+			EngineHost.Reset();
+			Player.Boot.Start(folder);
+
+			LevelData won = App.User.Regions[1][1];
+			Assert.Equal(new[] { true, true, false, true }, new[] { won.IsCompleted, won.Star1IsCompleted, won.Star2IsCompleted, won.Star3IsCompleted });
+			Assert.Equal(250, App.User.SoftCurrency);
+			Assert.Equal(2, App.User.Regions[0][2].NumberOfStars);
+			Restart();
+			Assert.Equal(250, App.User.SoftCurrency);
+
+			Assert.True(new SaveDocument().Save(path, new byte[16]));
+			EngineHost.Reset();
+			Player.Boot.Start(folder);
+			App.User.XP += 200;
+			Assert.Equal(2, App.User.Level);
 		}
 
 				static object Field(object target, string name)
