@@ -399,7 +399,38 @@ namespace Game.Tests
 			Assert.False(((ObjectEnablerTip)TipSystemManager.GetTip("Objectives")).TipObject.activeSelf);
 		}
 
-		[Fact]
+[Fact]
+		public void TheBriefingOffersPlayOnceTheMissionsAirplaneIsDownloaded()
+		{
+			Servers.StandInServer server = Servers.StandInServer.StartAsync(Servers.StandInServer.DefaultRoot, 0).Result;
+			try
+			{
+				using IDisposable hosts = ServerTestSupport.MapHosts(server.HostMap);
+				Boot();
+				App.User.Regions[0][4].Win(true, false, false);
+				App.User.Regions[1][1].Win(true, false, false);
+				RegionSelectScene scene = Enter(RegionSelectScene.Register());
+				UICamera.Click(scene.MissionsButton);
+				EngineHost.RunSeconds(3f);
+				MissionButton button = ((MissionButton[])Field(scene.Cards[1], "_buttons"))[2];
+
+				UICamera.Click(button.gameObject);
+				Assert.True(scene.Briefing.gameObject.activeSelf);
+				Assert.False(scene.AcceptButton.activeSelf);
+				MissionDownloadStatus status = (MissionDownloadStatus)Field(scene.Briefing, "_downloadStatus");
+				Assert.True(((GameObject)Field(status, "_root")).activeSelf);
+				Assert.True(ServerTestSupport.RunFramesUntil(() => scene.AcceptButton.activeSelf));
+				Assert.True(((MissionData)App.User.Regions[1][2]).IsReady);
+				EngineHost.Frame();
+				Assert.False(((GameObject)Field(status, "_root")).activeSelf);
+			}
+			finally
+			{
+				server.DisposeAsync().AsTask().Wait();
+			}
+		}
+
+				[Fact]
 		public void MissionSelectionIgnoresLockedRegionsAndFliesTheLandingMissionStraightAway()
 		{
 			Boot();
