@@ -426,6 +426,7 @@ namespace Game.Tests
 			}
 			finally
 			{
+				Player.Boot.Quit();
 				server.DisposeAsync().AsTask().Wait();
 			}
 		}
