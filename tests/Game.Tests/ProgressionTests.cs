@@ -159,8 +159,6 @@ namespace Game.Tests
 	{
 		static void Boot()
 		{
-			// A quit in an earlier test leaves the music manager's quitting flag set, as only a new process would clear it.
-			typeof(Singleton<MusicContainer>).GetField("_quitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 			ServerTestSupport.BootInNewFolder();
 			Arrive("Map");
 		}

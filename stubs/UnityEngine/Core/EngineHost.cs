@@ -92,9 +92,10 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			foreach (GameObject go in s_GameObjects.ToArray())
-				if (Object.Alive(go) && go.m_Transform.m_Parent == null)
-					DestroyNow(go);
+			GameObject[] all = s_GameObjects.ToArray();
+			for (int i = all.Length - 1; i >= 0; i--)
+				if (Object.Alive(all[i]) && all[i].m_Transform.m_Parent == null)
+					DestroyNow(all[i]);
 			foreach (ScriptableObject so in s_Scriptables.ToArray())
 				DestroyNow(so);
 			s_GameObjects.Clear();
