@@ -453,11 +453,6 @@ public class MissionSelectController : UIScreen
 	/// </summary>
 	void ShowAppRate()
 	{
-		if (!App.ShowAds)
-		{
-			return;
-		}
-
       	int level = 10 * App.User.Regions.Top.Number + App.User.Regions.Top.Levels.Top.Number;
 		var screenController = this.GetComponentInParent<ScreenController>();
 		if (screenController.GetScreen<LotteryScreen>().IsActive())
