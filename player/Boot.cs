@@ -1,4 +1,4 @@
-// The boot scene: builds the App prefab the way the boot scene holds it, gives its components their settings from data/boot, registers it as the Resources asset "App", and starts the game through AutoLoadSingleton<App>.
+// The boot scene: builds the App prefab the way the boot scene holds it, gives its components their settings from data/boot, registers it as the Resources asset "App" (and the MusicContainer prefab under its name), and starts the game through AutoLoadSingleton<App>.
 using System;
 using System.IO;
 using Framework;
@@ -70,6 +70,9 @@ namespace Player
 			Application.LoadLevel(BootScene);
 			GameObject prefab = BuildAppPrefab();
 			Resources.Register("App", prefab);
+			GameObject music = EngineHost.CreatePrefab("MusicContainer");
+			Fill(music.AddComponent<MusicContainer>(), "MusicContainer");
+			Resources.Register("MusicContainer", music);
 			Object.Instantiate(prefab).name = prefab.name;
 			App app = AutoLoadSingleton<App>.Instance;
 			return app != null ? app.gameObject : null;
