@@ -95,8 +95,12 @@ namespace Game.Tests
 
 		static GameObject Button(Transform parent, string name, EventDelegate.Callback call)
 		{
-			GameObject go = Child(parent, name);
-			EventDelegate.Add(go.AddComponent<UIButton>().onClick, call);
+			return Wire(Child(parent, name), call);
+		}
+
+		static GameObject Wire(GameObject go, EventDelegate.Callback call)
+		{
+			EventDelegate.Add((go.GetComponent<UIButton>() ?? go.AddComponent<UIButton>()).onClick, call);
 			return go;
 		}
 
@@ -112,17 +116,23 @@ namespace Game.Tests
 			Child(container.transform, "2BtnPackages");
 			Child(container.transform, "2BtnAchievements");
 			home.TopBar = Fill(Child(root.transform, "TopBar").AddComponent<TopBarController>());
+			Wire(Get<GameObject>(home.TopBar, "_back"), home.TopBar.BackPressed).SetActive(false);
 			home.Screens = Child(root.transform, "Screens").AddComponent<ScreenController>();
 			HangarScreen hangar = Screen<HangarScreen>(home.Screens);
 			OptionsScreen options = Screen<OptionsScreen>(home.Screens);
 			Child(options.transform, "Button");
-			Get<GameObject>(options, "_googlePlayButton").AddComponent<UIButton>();
+			Wire(Get<GameObject>(options, "_googlePlayButton"), options.SocialButtonPress);
+			EventDelegate.Add(Get<UIToggle>(options, "_audioToggle").onChange, options.AudioPressed);
+			EventDelegate.Add(Get<UIToggle>(options, "_musicToggle").onChange, options.MusicPressed);
 			Screen<NewsScreen>(home.Screens);
 			Screen<StoreBoxScreen>(home.Screens);
-			Screen<InfoPopupScreen>(home.Screens);
+			InfoPopupScreen popup = Screen<InfoPopupScreen>(home.Screens);
+			Wire(Get<GameObject>(popup, "_buttonMiddle"), popup.ButtonPressed);
+			Wire(Get<GameObject>(popup, "_buttonLeft"), popup.CancelPressed);
+			Wire(Get<GameObject>(popup, "_buttonRight"), popup.ButtonPressed);
 			Screen<CoinsPopUp>(home.Screens);
 			home.HangarCameraObject = new GameObject("HangarCamera");
-			home.Controller = Child(root.transform, "Home").AddComponent<HomeUIController>();
+			home.Controller = new GameObject("Home").AddComponent<HomeUIController>();
 			Set(home.Controller, "_hangarCamera", home.HangarCameraObject.AddComponent<HangarCamera>());
 			Set(home.Controller, "_startPlane", App.User.SelectedAirplane);
 			Fill(home.Controller);
@@ -138,6 +148,7 @@ namespace Game.Tests
 		static Home BootHome()
 		{
 			EngineHost.Reset();
+			NewProcessStatics();
 			_home = null;
 			EngineHost.AddSceneContent("Map", BuildHome);
 			GameObject plane = EngineHost.CreatePrefab("__Airplane1Hangar");
@@ -171,6 +182,132 @@ namespace Game.Tests
 			Assert.Equal(App.User.XpProgress(), Get<UIProgressBar>(home.TopBar, "_xpBar").value);
 			Assert.Equal(App.User.SmallBadge, Get<UITexture>(home.TopBar, "_levelBadge").mainTexture);
 			Assert.Equal("9", Get<UILabel>(home.TopBar, "_lotteryNotifierLabel").text);
+			Boot.Quit();
+		}
+
+		static bool Shown<T>(Home home) where T : UIScreen
+		{
+			return home.Screens.GetScreen<T>().gameObject.activeSelf;
+		}
+
+		[Fact]
+		public void OptionsOpensFromHomeTheTopBarBackReturnsAndTheBackKeyAsksToQuit()
+		{
+			Home home = BootHome();
+			GameObject back = Get<GameObject>(home.TopBar, "_back");
+			Assert.False(back.activeSelf);
+			Assert.True(UICamera.Click(home.OptionsButton));
+			Assert.True(Shown<OptionsScreen>(home) && !Shown<HangarScreen>(home) && back.activeSelf);
+
+			Assert.True(UICamera.Click(back));
+			Assert.True(Shown<HangarScreen>(home) && !Shown<OptionsScreen>(home) && !back.activeSelf);
+
+			InfoPopupScreen popup = home.Screens.GetScreen<InfoPopupScreen>();
+			UICamera.Click(home.Controller.gameObject);
+			Assert.False(popup.gameObject.activeSelf);
+			App.ExitSwitch = false;
+			try
+			{
+				UICamera.Click(home.Controller.gameObject);
+				Assert.True(popup.gameObject.activeSelf);
+				Assert.Equal("PopupQuit", Get<UILabel>(popup, "_description").text);
+				Assert.True(UICamera.Click(Get<GameObject>(popup, "_buttonLeft")));
+				Assert.True(EngineHost.QuitRequested);
+				Assert.False(popup.gameObject.activeSelf);
+			}
+			finally
+			{
+				App.ExitSwitch = true;
+			}
+			Boot.Quit();
+		}
+
+		[Fact]
+		public async Task TheNewsScreenShowsTheServersNewsAndTheAlertFollowsWhatWasRead()
+		{
+			await using (StandInServer server = await StandInServer.StartAsync(StandInServer.DefaultRoot, 0))
+			using (MapHosts(server.HostMap))
+			{
+				Home home = BootHome();
+				Assert.True(RunFramesUntil(() => App.RemoteConfig.HasInternetConnection));
+				Assert.True(home.Alert.activeSelf);
+
+				Assert.True(UICamera.Click(home.NewsButton));
+				Assert.True(Shown<NewsScreen>(home));
+				NewsScreen news = home.Screens.GetScreen<NewsScreen>();
+				Assert.Equal("New airplanes are in the hangar.", Get<UILabel>(news, "_newsLabel").text);
+				Assert.Equal("New airplanes are in the hangar.", PlayerPrefs.GetString("NewsLastReadText"));
+
+				news.BackPressed();
+				Assert.True(Shown<HangarScreen>(home));
+				Assert.False(home.Alert.activeSelf);
+				Boot.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheInfoPopupShowsItsTextsAndItsButtonsCallTheCallersCallbackAndClose()
+		{
+			Home home = BootHome();
+			InfoPopupScreen popup = home.Screens.GetScreen<InfoPopupScreen>();
+			int yes = 0, no = 0;
+			popup.EventButtonPressed += () => yes++;
+			popup.EventCancelPressed += () => no++;
+
+			popup.Show();
+			popup.Setup("Title", "Text", "Left", "Right");
+			Assert.Equal("Title", Get<UILabel>(popup, "_title").text);
+			Assert.Equal("Right", Get<UILabel>(popup, "_rightButtonLabel").text);
+			Assert.False(Get<GameObject>(popup, "_buttonMiddle").activeSelf);
+			Assert.True(UICamera.Click(Get<GameObject>(popup, "_buttonRight")));
+			Assert.Equal((1, 0), (yes, no));
+			Assert.False(popup.gameObject.activeSelf);
+
+			popup.Show();
+			popup.Setup("Title", "Text");
+			Assert.Equal("PopupButtonOK", Get<UILabel>(popup, "_middleButtonLabel").text);
+			Assert.False(Get<GameObject>(popup, "_buttonLeft").activeSelf);
+			popup.CancelPressed();
+			Assert.Equal((1, 1), (yes, no));
+			Assert.False(popup.gameObject.activeSelf);
+			Boot.Quit();
+		}
+
+		[Fact]
+		public void OptionsTogglesPersistAndMuteTheMusicPlaysAndStopsTheControlTypeIsSavedAndSignInFails()
+		{
+			Home home = BootHome();
+			Assert.False(Music.Stopped);
+			Assert.True(UICamera.Click(home.OptionsButton));
+			OptionsScreen options = home.Screens.GetScreen<OptionsScreen>();
+			UIToggle audio = Get<UIToggle>(options, "_audioToggle"), music = Get<UIToggle>(options, "_musicToggle");
+			Assert.True(audio.value && music.value);
+
+			UICamera.Click(music.gameObject);
+			Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled", 1));
+			Assert.True(Music.Mute && !AudioListener.pause);
+			UICamera.Click(music.gameObject);
+			UICamera.Click(audio.gameObject);
+			Assert.Equal(0, PlayerPrefs.GetInt("AudioEnabled", 1));
+			Assert.True(AudioListener.pause && !Music.Mute && App.MusicEnabled);
+			Assert.False(music.enabled || music.value);
+			Assert.True(Get<UISprite>(options, "_musicDisabledSprite").gameObject.activeSelf);
+			UICamera.Click(audio.gameObject);
+			Assert.True(App.AudioEnabled && !AudioListener.pause && music.value);
+
+			MusicContainer.StopMusic();
+			Assert.True(Music.Stopped);
+			MusicContainer.PlayMusic();
+			Assert.False(Music.Stopped);
+
+			options.SetControlSimulation();
+			Assert.False(App.User.ControlTypeArcade);
+			Assert.True(Get<GameObject>(options, "_controlSimulationOn").activeSelf && Get<GameObject>(options, "_controlArcadeOff").activeSelf);
+
+			options.SocialButtonPress();
+			Assert.True(Get<GameObject>(options, "_googlePlayButton").GetComponent<UIButton>().isEnabled);
+			Assert.Equal("LOG IN", Get<UILabel>(options, "_googlePlayLabel").text);
+			Assert.False(UnityEngine.Social.localUser.authenticated);
 			Boot.Quit();
 		}
 	}

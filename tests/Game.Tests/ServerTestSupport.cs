@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Player;
 using UnityEngine;
@@ -21,9 +22,25 @@ namespace Game.Tests
 		public static string BootInNewFolder()
 		{
 			EngineHost.Reset();
+			NewProcessStatics();
 			string folder = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 			Boot.Start(folder);
 			return folder;
+		}
+
+		// A start is a new process: a singleton that got OnApplicationQuit in an earlier test may be created again.
+		public static void NewProcessStatics()
+		{
+			foreach (Type type in typeof(App).Assembly.GetTypes())
+			{
+				for (Type t = type.BaseType; t != null && !type.IsAbstract; t = t.BaseType)
+				{
+					if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Framework.Singleton<>))
+					{
+						t.GetField("_quitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+					}
+				}
+			}
 		}
 
 		public static bool RunFramesUntil(Func<bool> condition, double seconds = 10)

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI library: buttons, toggles, progress/scroll bars, event listener, key binding, and UICamera.Click/Press, the host's way to touch a GameObject.
+// Stand-in for the NGUI library: buttons, toggles (a change made inside another toggle's onChange runs no onChange), progress/scroll bars, event listener, key binding, and UICamera.Click/Press, the host's way to touch a GameObject.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -74,10 +74,12 @@ public class UIToggle : MonoBehaviour
 				return;
 			}
 			mIsActive = value;
-			UIToggle previous = current;
-			current = this;
-			EventDelegate.Execute(onChange);
-			current = previous;
+			if (current == null)
+			{
+				current = this;
+				EventDelegate.Execute(onChange);
+				current = null;
+			}
 		}
 	}
 
