@@ -134,7 +134,7 @@ namespace Game.Tests
 			home.HangarCameraObject = new GameObject("HangarCamera");
 			home.Controller = new GameObject("Home").AddComponent<HomeUIController>();
 			Set(home.Controller, "_hangarCamera", home.HangarCameraObject.AddComponent<HangarCamera>());
-			Set(home.Controller, "_startPlane", App.User.SelectedAirplane);
+			Set(home.Controller, "_startPlane", App.User.Inventory.GetItemsData<AirplaneData>().First());
 			Fill(home.Controller);
 			Transform android = Get<GameObject>(hangar, "_android").transform;
 			home.NewsButton = Button(android, "News", home.Controller.News);
@@ -151,11 +151,12 @@ namespace Game.Tests
 			NewProcessStatics();
 			_home = null;
 			EngineHost.AddSceneContent("Map", BuildHome);
-			GameObject plane = EngineHost.CreatePrefab("__Airplane1Hangar");
-			HangarAirplane hangarAirplane = plane.AddComponent<HangarAirplane>();
-			Set(hangarAirplane, "_cameraDistanceMin", 4f);
-			Set(hangarAirplane, "_cameraDistanceMax", 12f);
-			AssetBundle.RegisterAsset("__Airplane1Hangar", plane);
+			for (int i = 1; i <= 2; i++)
+			{
+				GameObject plane = EngineHost.CreatePrefab("__Airplane" + i + "Hangar");
+				Set(plane.AddComponent<HangarAirplane>(), "_cameraDistanceMax", 10f + i);
+				AssetBundle.RegisterAsset(plane.name, plane);
+			}
 			Boot.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
 			Assert.True(RunFramesUntil(() => _home != null && _home.Screens.GetScreen<HangarScreen>().gameObject.activeSelf && !App.Instance.ChangingScene));
 			return _home;
@@ -171,7 +172,7 @@ namespace Game.Tests
 			Assert.True(RunFramesUntil(() => _home != null && _home.Screens.GetScreen<HangarScreen>().gameObject.activeSelf));
 			Home home = _home;
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<HangarAirplane>());
-			Assert.Equal(12f, home.HangarCameraObject.GetComponent<HangarCamera>().DistanceMax);
+			Assert.Equal(11f, home.HangarCameraObject.GetComponent<HangarCamera>().DistanceMax);
 			Assert.False(GameObject.Find("2BtnPackages") != null);
 
 			App.User.XP += 250;
@@ -309,6 +310,70 @@ namespace Game.Tests
 			Assert.Equal("LOG IN", Get<UILabel>(options, "_googlePlayLabel").text);
 			Assert.False(UnityEngine.Social.localUser.authenticated);
 			Boot.Quit();
+		}
+
+		[Fact]
+		public async Task AnAirplaneNotDownloadedShowsTheDownloadErrorThenSpawnsOnceTheBundleHostAnswers()
+		{
+			BootHome();
+			Assert.True(RunFramesUntil(() => App.Bundles.ManifestLoaded));
+			App.User.SelectedAirplane = App.User.Inventory.GetItemsData<AirplaneData>().First(a => a.name == "Airplane2");
+			_home = null;
+			App.GotoHome();
+			Assert.True(RunFramesUntil(() => _home != null && Get<GameObject>(_home.Controller.GetComponentInChildren<AirplaneDownloadStatus>(), "_errorRoot").activeInHierarchy));
+			Assert.Null(UnityEngine.Object.FindObjectOfType<HangarAirplane>());
+
+			await using (StandInServer server = await StandInServer.StartAsync(StandInServer.DefaultRoot, 0))
+			using (MapHosts(server.HostMap))
+			{
+				Assert.True(RunFramesUntil(() => UnityEngine.Object.FindObjectOfType<HangarAirplane>() != null));
+				Assert.Equal(12f, _home.HangarCameraObject.GetComponent<HangarCamera>().DistanceMax);
+				EngineHost.Frame();
+				Assert.False(Get<GameObject>(_home.Controller.GetComponentInChildren<AirplaneDownloadStatus>(), "_root").activeSelf);
+				Boot.Quit();
+			}
+		}
+
+		static T AnimatedScreen<T>(Transform parent) where T : UIScreen
+		{
+			T screen = Fill(Child(parent, typeof(T).Name).AddComponent<T>());
+			Set(screen, "animate", true);
+			Transform background = Child(screen.transform, "Background").transform;
+			background.gameObject.AddComponent<TweenScale>().duration = 0.5f;
+			Child(Child(background, "IconTarget").transform, "Icon");
+			Transform buttons = Child(background, "PanelButtons").transform;
+			Child(buttons, "ButtonYes");
+			Child(buttons, "ButtonNo");
+			screen.gameObject.SetActive(false);
+			return screen;
+		}
+
+		[Fact]
+		public void ScreenControllerShowsAScreenAfterTheOthersHiddenTweensEndAndBackShowsThePreviousOne()
+		{
+			EngineHost.Reset();
+			GameObject root = new GameObject("Screens");
+			HangarScreen hangar = Fill(Child(root.transform, "Hangar").AddComponent<HangarScreen>());
+			InfoPopupScreen popup = AnimatedScreen<InfoPopupScreen>(root.transform);
+			CoinsPopUp coins = AnimatedScreen<CoinsPopUp>(root.transform);
+			ScreenController screens = root.AddComponent<ScreenController>();
+
+			Assert.Same(hangar, screens.ShowScreen<HangarScreen>());
+			Assert.True(hangar.gameObject.activeSelf && !popup.gameObject.activeSelf && !coins.gameObject.activeSelf);
+			screens.Back();
+			Assert.False(hangar.gameObject.activeSelf);
+
+			screens.ShowScreen<InfoPopupScreen>();
+			Assert.True(popup.gameObject.activeSelf);
+			EngineHost.RunSeconds(0.6f);
+			screens.ShowScreen<HangarScreen>();
+			screens.ShowScreen<CoinsPopUp>();
+			Assert.True(popup.Dismissing && popup.IsActive() && !hangar.gameObject.activeSelf);
+			EngineHost.RunSeconds(0.6f);
+			Assert.True(hangar.gameObject.activeSelf && !popup.gameObject.activeSelf && !coins.gameObject.activeSelf);
+
+			screens.Back();
+			Assert.True(popup.gameObject.activeSelf && !hangar.gameObject.activeSelf);
 		}
 	}
 }
