@@ -375,5 +375,30 @@ namespace Game.Tests
 			screens.Back();
 			Assert.True(popup.gameObject.activeSelf && !hangar.gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void NumberLabelsSplitDigitsOnesFirstAndAnimateToTheGoalValue()
+		{
+			EngineHost.Reset();
+			SplitDigitUILabel split = new GameObject("Digits").AddComponent<SplitDigitUILabel>();
+			UILabel[] digits = Enumerable.Range(0, 4).Select(i => Child(split.transform, "D" + i).AddComponent<UILabel>()).ToArray();
+			Set(split, "_digits", digits.ToList());
+			split.Value = 407;
+			Assert.Equal("7040", string.Concat(digits.Select(d => d.text)));
+			split.Value = 0;
+			Assert.Equal("0000", string.Concat(digits.Select(d => d.text)));
+
+			GameObject go = new GameObject("Count");
+			UILabel label = go.AddComponent<UILabel>();
+			AnimatedNumericalText text = go.AddComponent<AnimatedNumericalText>();
+			Set(text, "_stringFormat", "+{0}");
+			text.SetNonAnimatedValue(10);
+			Assert.Equal("+10", label.text);
+			text.SetValue(40, 1f);
+			EngineHost.RunSeconds(0.5f);
+			Assert.InRange(int.Parse(label.text.Substring(1)), 20, 30);
+			EngineHost.RunSeconds(0.6f);
+			Assert.Equal("+40", label.text);
+		}
 	}
 }
