@@ -8,63 +8,73 @@ public abstract class AirplaneController : MonoBehaviour
 	{
 	}
 
+	protected Airplane _airplane;
+	protected float _rudder;
+	protected Vector3 _calibration;
+	protected bool _paused;
+
+	protected virtual void Awake()
+	{
+		_airplane = GetComponent<Airplane>();
+	}
+
 	public virtual void SetThrottle(float value)
 	{
-		throw new NotImplementedException();
+		_airplane.SetThrottle(value);
 	}
 
 	public virtual void SetRudder(float value)
 	{
-		throw new NotImplementedException();
+		_rudder = value;
 	}
 
 	public virtual void StartEngines()
 	{
-		throw new NotImplementedException();
+		_airplane.StartEngines();
 	}
 
 	public virtual void StopEngines()
 	{
-		throw new NotImplementedException();
+		_airplane.StopEngines();
 	}
 
 	public virtual void ActivateWheelsBrake()
 	{
-		throw new NotImplementedException();
+		_airplane.ActivateWheelsBrake();
 	}
 
 	public virtual void ReleaseWheelsBrake()
 	{
-		throw new NotImplementedException();
+		_airplane.ReleaseWheelsBrake();
 	}
 
 	public virtual void TogglePowerUp()
 	{
-		throw new NotImplementedException();
+		_airplane.TogglePowerUp();
 	}
 
 	public virtual void OpenLandingGear()
 	{
-		throw new NotImplementedException();
+		_airplane.OpenLandingGear();
 	}
 
 	public virtual void CloseLandingGear()
 	{
-		throw new NotImplementedException();
+		_airplane.CloseLandingGear();
 	}
 
 	public virtual void Calibrate()
 	{
-		throw new NotImplementedException();
+		_calibration = Input.acceleration;
 	}
 
 	public virtual void Pause()
 	{
-		throw new NotImplementedException();
+		_paused = true;
 	}
 
 	public virtual void Resume()
 	{
-		throw new NotImplementedException();
+		_paused = false;
 	}
 }

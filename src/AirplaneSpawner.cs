@@ -5,11 +5,20 @@ public class AirplaneSpawner : MonoBehaviour
 {
 	public Airplane SpawnAirplane(AirplaneData data, Transform spawnPoint)
 	{
-		throw new NotImplementedException();
+		GameObject airplane = Instantiate(data.Airplane, spawnPoint.position, spawnPoint.rotation) as GameObject;
+		return airplane.GetComponent<Airplane>();
 	}
 
 	public T SetControlType<T>(Airplane airplane) where T : AirplaneController
 	{
-		throw new NotImplementedException();
+		foreach (AirplaneController controller in airplane.GetComponents<AirplaneController>())
+		{
+			if (controller is T)
+			{
+				return (T)controller;
+			}
+			Destroy(controller);
+		}
+		return airplane.gameObject.AddComponent<T>();
 	}
 }

@@ -557,7 +557,14 @@ public class LevelController : MonoBehaviour
 		this._airplane.EventExitDropZone += new Action(this.AiplaneExitDropZone);
 		this._airplane.EventObjectDropped += new Action<DropObject>(this.AiplaneObjectDropped);
 		this._airplane.StartEngines();
-		this.SetControlArcade();
+		if (App.User.ControlTypeArcade)
+		{
+			this.SetControlArcade();
+		}
+		else
+		{
+			this.SetControlSimulation();
+		}
 		if (!TipSystemManager.IsTipDone("Accelerate") && this._currentLevelNumber == 0)
 		{
 			this._airplane.SteerEnabled = false;

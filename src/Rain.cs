@@ -3,13 +3,23 @@ using UnityEngine;
 
 public class Rain : MonoBehaviour
 {
+	[SerializeField]
+	private Vector3 _offset = new Vector3(0f, 20f, 30f);
+
 	public void InitAirplaneRain(Airplane airplane)
 	{
-		throw new NotImplementedException();
+		Follow(airplane.Aircraft.AircraftCamera.transform);
 	}
 
 	public void InitCameraRain()
 	{
-		throw new NotImplementedException();
+		Follow(Camera.main.transform);
+	}
+
+	private void Follow(Transform target)
+	{
+		transform.parent = target;
+		transform.localPosition = _offset;
+		transform.localRotation = Quaternion.identity;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input and TouchScreenKeyboard: no device; a host presses keys with Input.SetKeyDown (seen until the end of the next EngineHost frame) and types through TouchScreenKeyboard.LastOpened.
+// Stand-in for Unity's Input and TouchScreenKeyboard: no device; a host sets the device tilt (acceleration), presses keys with Input.SetKeyDown (seen until the end of the next EngineHost frame) and types through TouchScreenKeyboard.LastOpened.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,6 +6,8 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+
+		public static Vector3 acceleration { get; set; }
 
 		public static bool GetKeyDown(KeyCode key)
 		{
