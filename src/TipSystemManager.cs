@@ -4,9 +4,9 @@ using Framework;
 
 public class TipSystemManager : Manager<TipSystemManager> 
 {
-	private static List<Tip> _listeners = new List<Tip>();
+	private List<Tip> _listeners = new List<Tip>();
 
-	private static List<Tip> _active = new List<Tip>();
+	private List<Tip> _active = new List<Tip>();
 
 	public static bool Enabled { get; set; }
 

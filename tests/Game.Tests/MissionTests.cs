@@ -23,6 +23,7 @@ namespace Game.Tests
 		public MapBounds Bounds;
 		public List<MissionObjective> Objectives = new List<MissionObjective>();
 		public Airplane Airplane { get { return UnityEngine.Object.FindObjectOfType<Airplane>(); } }
+		public Collider Body { get { return Airplane.transform.Find("Body").collider; } }
 
 		public static void Set(object target, string field, object value)
 		{
@@ -63,6 +64,11 @@ namespace Game.Tests
 						continue;
 					}
 					Type type = f.FieldType;
+					if (type == typeof(string))
+					{
+						f.SetValue(component, f.Name.Contains("Format") ? "{0}" : "");
+						continue;
+					}
 					if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType()))
 					{
 						f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
@@ -115,7 +121,9 @@ namespace Game.Tests
 			Add<Engine>("Engine", prefab.transform);
 			Add<SteerableNosewheel>("NoseWheel", prefab.transform);
 			Add<WheelBrake>("Brake", prefab.transform);
-			Add<BoxCollider>("Body", prefab.transform).tag = "AirplaneBody";
+			BoxCollider body = Add<BoxCollider>("Body", prefab.transform);
+			body.tag = "AirplaneBody";
+			body.gameObject.layer = 8;
 			AircraftCamera chase = Add<AircraftCamera>("ChaseCamera", prefab.transform);
 			chase.gameObject.AddComponent<Camera>();
 			Airplane airplane = prefab.AddComponent<Airplane>();
@@ -129,14 +137,18 @@ namespace Game.Tests
 		}
 
 		// Adds the scene's content: the level controller with its screens, the mission with the objectives `objectives` adds, the spawner, bounds and the camera.
-		public static LevelScene Build(string sceneName, Action<LevelScene, Transform> objectives)
+		public static LevelScene Build(string sceneName, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null)
 		{
 			LevelScene scene = new LevelScene();
 			EngineHost.AddSceneContent(sceneName, () =>
 			{
+				scene.Objectives.Clear();
 				Camera camera = Add<Camera>("Main Camera");
 				camera.tag = "MainCamera";
 				Add<AirplaneSpawner>("AirplaneSpawner");
+				BoxCollider ground = Add<BoxCollider>("Ground");
+				ground.size = new Vector3(50000f, 1f, 50000f);
+				ground.center = new Vector3(0f, -0.5f, 0f);
 				scene.Bounds = Add<MapBounds>("MapBounds");
 				Set(scene.Bounds, "_mapBounds", new Bounds(Vector3.zero, new Vector3(20000f, 6000f, 20000f)));
 				scene.Mission = Add<MissionController>("MissionController");
@@ -158,16 +170,30 @@ namespace Game.Tests
 				{
 					Component screen = Add<Transform>(f.Name, root.transform).gameObject.AddComponent(f.FieldType);
 					f.SetValue(scene.Level, Fill(screen, 3));
+					screen.gameObject.AddComponent<AudioSource>();
 					screen.gameObject.SetActive(f.FieldType == typeof(RadioMsgController));
 				}
 				Fill(scene.Level, 0);
-				RadarUIController radar = root.GetComponentsInChildren<RadarUIController>(true)[0];
-				((GameObject)Get(radar, "_radarIcon")).AddComponent<UISprite>();
-				Add<TipSystemManager>("Tips");
 				scene.Hud = (HudScreen)Get(scene.Level, "_hudScreen");
 				scene.PauseScreen = (PauseScreen)Get(scene.Level, "_pauseScreen");
 				scene.CompleteScreen = (MissionCompleteScreen)Get(scene.Level, "_missionCompleteScreen");
 				scene.FailScreen = (MissionFailScreen)Get(scene.Level, "_missionFailScreen");
+				RadarUIController radar = root.GetComponentsInChildren<RadarUIController>(true)[0];
+				((GameObject)Get(radar, "_radarIcon")).AddComponent<UISprite>();
+				((GameObject)Get(scene.CompleteScreen, "_xpBackgroundBar")).AddComponent<UISprite>();
+				foreach (AnimatedNumericalText text in root.GetComponentsInChildren<AnimatedNumericalText>(true))
+				{
+					text.gameObject.AddComponent<UILabel>();
+				}
+				foreach (string star in new[] { "_star1", "_star2", "_star3" })
+				{
+					((Component)Get(scene.CompleteScreen, star)).gameObject.AddComponent<AudioSource>();
+				}
+				Add<TipSystemManager>("Tips");
+				if (tips != null)
+				{
+					tips(scene);
+				}
 			});
 			return scene;
 		}
@@ -192,9 +218,9 @@ namespace Game.Tests
 			return App.User.Regions[0][0];
 		}
 
-		static LevelScene Play(LevelData level, Action<LevelScene, Transform> objectives)
+		static LevelScene Play(LevelData level, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null)
 		{
-			LevelScene scene = LevelScene.Build(level.SceneName, objectives);
+			LevelScene scene = LevelScene.Build(level.SceneName, objectives, tips);
 			App.User.Regions.SelectedLevel = level;
 			App.PlayLevel(level);
 			Assert.True(ServerTestSupport.RunFramesUntil(() => scene.Objectives.Count > 0 && scene.Objectives[0].Active, 20));
@@ -223,6 +249,210 @@ namespace Game.Tests
 			Assert.False(scene.Objectives[1].Active);
 			Assert.Equal(1, scene.Objectives[1].Number);
 			Assert.True(scene.Hud.gameObject.activeSelf);
+		}
+
+		static void Gate(LevelScene s, Transform parent)
+		{
+			TriggerMissionObjective gate = s.AddObjective<TriggerMissionObjective>(parent, "Gate", new Vector3(0f, 0f, 300f));
+			LevelScene.Set(gate, "_airplaneStates", new[] { Airplane.State.Landed, Airplane.State.Flying });
+		}
+
+		static void Crash(LevelScene scene)
+		{
+			Collider ground = GameObject.Find("Ground").collider;
+			scene.Airplane.SendMessage("OnCollisionEnter", new Collision(ground, new[] { new ContactPoint(Vector3.zero, Vector3.up, scene.Body, ground) }));
+			EngineHost.RunSeconds(2.5f);
+		}
+
+		[Fact]
+		public void ObjectivesCompleteInTurnAndTheLastCompletesTheMission()
+		{
+			LevelScene scene = Play(FirstMission(), (s, parent) =>
+			{
+				Gate(s, parent);
+				LevelScene.Set(s.AddObjective<AltitudeMissionObjective>(parent, "Climb", Vector3.zero), "_targetAltitude", 100f);
+			});
+			EngineHost.RunSeconds(1f);
+			Assert.Equal(Airplane.State.Landed, scene.Airplane.GetCurrentState());
+
+			scene.Objectives[0].SendMessage("OnTriggerEnter", scene.Body);
+			Assert.True(scene.Objectives[0].Completed);
+			Assert.True(scene.Objectives[1].Active);
+			EngineHost.Frame();
+			Assert.False(scene.Objectives[1].Completed);
+			scene.Airplane.transform.position = new Vector3(0f, 150f, 0f);
+			EngineHost.Frame();
+			Assert.True(scene.Objectives[1].Completed);
+			Assert.True(scene.CompleteScreen.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void WinningTheLastMissionOfARegionGivesStarsRewardsUnlocksTheNextRegionAndSaves()
+		{
+			FirstMission();
+			MissionData mission = (MissionData)App.User.Regions[0][4];
+			int coins = App.User.SoftCurrency;
+			int xp = App.User.XP;
+			LevelScene scene = Play(mission, (s, parent) =>
+			{
+				Gate(s, parent);
+				new GameObject("Star").AddComponent<CollectableStar>();
+			});
+			EngineHost.RunSeconds(1f);
+			CollectableStar star = UnityEngine.Object.FindObjectOfType<CollectableStar>();
+			star.SendMessage("OnTriggerEnter", scene.Body);
+			star.SendMessage("OnTriggerEnter", scene.Body);
+			scene.Objectives[0].SendMessage("OnTriggerEnter", scene.Body);
+
+			Assert.True(scene.CompleteScreen.gameObject.activeSelf);
+			Assert.Equal(3, mission.NumberOfStars);
+			Assert.True(mission.IsCompleted);
+			Assert.Equal(coins + 50 + 50 + 100 + 100, App.User.SoftCurrency);
+			Assert.Equal(xp + 100, App.User.XP);
+			Assert.True(App.User.Regions[1].IsUnlocked);
+			Assert.Equal(1, PlayerPrefs.GetInt("OneTimeOfferCount"));
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "savegame")));
+
+			scene.CompleteScreen.Continue();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "RegionSelect"));
+			Assert.Same(App.User.Regions.Top, App.InitialRegion);
+		}
+
+		[Fact]
+		public void ACrashShowsTheFailScreenWithItsCauseAndContinueLeavesTheMission()
+		{
+			LevelScene scene = Play(FirstMission(), Gate);
+			Crash(scene);
+
+			Assert.Equal(Airplane.State.Crashed, scene.Airplane.GetCurrentState());
+			Assert.True(scene.FailScreen.gameObject.activeSelf);
+			Assert.Equal(Localization.Get("MissionFailCauseCrash"), ((UILabel)LevelScene.Get(scene.FailScreen, "_causeLabel")).text);
+			Assert.False(((GameObject)LevelScene.Get(scene.FailScreen, "_retryGroup")).activeSelf);
+			Assert.False(scene.Hud.gameObject.activeSelf);
+
+			scene.FailScreen.Continue();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "RegionSelect"));
+		}
+
+		[Theory]
+		[InlineData("MissionFailCauseOutOfTime")]
+		[InlineData("MissionFailOutOfBounds")]
+		[InlineData("MissionFailMaxAltitude")]
+		public void TheMissionLimitsWarnThenFail(string cause)
+		{
+			LevelScene scene = Play(FirstMission(), (s, parent) =>
+			{
+				Gate(s, parent);
+				LevelScene.Set(s.Mission, cause == "MissionFailCauseOutOfTime" ? "_timeSeconds" : "_maxAllowedAltitude", cause == "MissionFailCauseOutOfTime" ? 30f : 500f);
+			});
+			UIScreen warning = cause == "MissionFailOutOfBounds" ? (UIScreen)LevelScene.Get(scene.Level, "_warningOutOfBounds") : (UIScreen)LevelScene.Get(scene.Level, "_warningMaxAltitude");
+			Vector3 away = cause == "MissionFailOutOfBounds" ? new Vector3(15000f, 0f, 0f) : new Vector3(0f, 1000f, 0f);
+			float limit = cause == "MissionFailCauseOutOfTime" ? 30f : (cause == "MissionFailOutOfBounds" ? 20f : 10f);
+			Rigidbody body = scene.Airplane.rigidbody;
+			if (cause != "MissionFailCauseOutOfTime")
+			{
+				body.isKinematic = true;
+				scene.Airplane.transform.position = away;
+				EngineHost.RunSeconds(3f);
+				Assert.True(warning.gameObject.activeSelf);
+				scene.Airplane.transform.position = Vector3.zero;
+				EngineHost.RunSeconds(3f);
+				Assert.False(warning.gameObject.activeSelf);
+				scene.Airplane.transform.position = away;
+			}
+			EngineHost.RunSeconds(limit - 4f);
+			Assert.False(scene.FailScreen.gameObject.activeSelf);
+			EngineHost.RunSeconds(6f);
+			Assert.True(scene.FailScreen.gameObject.activeSelf);
+			Assert.Equal(Localization.Get(cause), ((UILabel)LevelScene.Get(scene.FailScreen, "_causeLabel")).text);
+		}
+
+		[Fact]
+		public void RetryPutsTheAirplaneBackAtTheLastCheckpointAndCostsTheThirdStar()
+		{
+			LevelData level = FirstMission();
+			LevelScene scene = Play(level, (s, parent) =>
+			{
+				Gate(s, parent);
+				new GameObject("Checkpoint").AddComponent<CheckpointTrigger>().transform.position = new Vector3(0f, 0f, 100f);
+			});
+			CheckpointTrigger checkpoint = UnityEngine.Object.FindObjectOfType<CheckpointTrigger>();
+			scene.Airplane.transform.position = new Vector3(0f, 1.5f, 100f);
+			checkpoint.SendMessage("OnTriggerEnter", scene.Body);
+			Assert.False(checkpoint.gameObject.activeSelf);
+			Assert.True(scene.Checkpoints.HasCheckpoint());
+			scene.Airplane.transform.position = new Vector3(500f, 1.5f, 900f);
+			Crash(scene);
+			Assert.True(((GameObject)LevelScene.Get(scene.FailScreen, "_retryGroup")).activeSelf);
+
+			scene.FailScreen.RetryMission();
+			Assert.False(scene.FailScreen.gameObject.activeSelf);
+			Assert.Equal(new Vector3(0f, 1.5f, 100f), scene.Airplane.transform.position);
+			Assert.True(scene.Hud.gameObject.activeSelf);
+			EngineHost.RunSeconds(1f);
+			Assert.NotEqual(Airplane.State.Crashed, scene.Airplane.GetCurrentState());
+			scene.Objectives[0].SendMessage("OnTriggerEnter", scene.Body);
+			Assert.Equal(1, level.NumberOfStars);
+		}
+
+		[Fact]
+		public void PauseFreezesTheFlightAndThePauseScreenResumesRestartsOrExits()
+		{
+			LevelData level = FirstMission();
+			LevelScene scene = Play(level, Gate);
+			scene.Hud.TogglePause();
+			Assert.True(scene.PauseScreen.gameObject.activeSelf);
+			Assert.False(scene.Hud.gameObject.activeSelf);
+			Assert.Equal(0f, AudioListener.volume);
+			Assert.True(scene.Airplane.rigidbody.isKinematic);
+
+			scene.PauseScreen.TogglePause();
+			Assert.False(scene.PauseScreen.gameObject.activeSelf);
+			Assert.False(scene.Airplane.rigidbody.isKinematic);
+			Assert.Equal(1f, AudioListener.volume);
+
+			LevelController first = scene.Level;
+			scene.Hud.TogglePause();
+			scene.PauseScreen.RestartMission();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => first == null && scene.Objectives[0].Active, 20));
+			Assert.Equal(level.SceneName, Application.loadedLevelName);
+
+			scene.Hud.TogglePause();
+			scene.PauseScreen.ExitMission();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "RegionSelect"));
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "savegame")));
+		}
+
+		[Fact]
+		public void TheFirstMissionShowsTheTutorialTipsOnceAndUnlocksTheControlsStepByStep()
+		{
+			LevelScene scene = Play(FirstMission(), Gate, s =>
+			{
+				foreach (string tip in new[] { "HoldDevice", "Accelerate", "TiltToPull", "TiltSideways" })
+				{
+					ObjectEnablerTip enabler = new GameObject(tip).AddComponent<ObjectEnablerTip>();
+					LevelScene.Set(enabler, "_nameId", tip);
+					LevelScene.Set(enabler, "_once", true);
+					LevelScene.Set(enabler, "_tipObject", new GameObject(tip + "Panel"));
+				}
+			});
+			Func<string, bool> shown = tip => GameObject.Find(tip + "Panel") != null;
+			Assert.True(shown("HoldDevice"));
+			Assert.False(scene.Airplane.SteerEnabled);
+			EngineHost.RunSeconds(4.5f);
+			Assert.False(shown("HoldDevice"));
+			Assert.Equal(1, PlayerPrefs.GetInt("HoldDevice"));
+			Assert.True(shown("Accelerate"));
+
+			((UIProgressBar)LevelScene.Get(scene.Hud, "_throttleBar")).value = 1f;
+			scene.Hud.ThrottleChanged();
+			Assert.False(shown("Accelerate"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Accelerate"));
+			scene.Airplane.rigidbody.isKinematic = true;
+			scene.Airplane.transform.position = new Vector3(0f, 0f, 1100f);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(scene.Airplane.SteerEnabled);
+			Assert.True(shown("TiltSideways"));
 		}
 	}
 }
