@@ -271,6 +271,10 @@ namespace Game.Tests
 			{
 				Gate(s, parent);
 				LevelScene.Set(s.AddObjective<AltitudeMissionObjective>(parent, "Climb", Vector3.zero), "_targetAltitude", 100f);
+				DropMissionObjective drop = s.AddObjective<DropMissionObjective>(parent, "Drop", Vector3.zero);
+				drop.gameObject.AddComponent<CapsuleCollider>().radius = 100f;
+				LevelScene.Set(drop, "_dropObject", EngineHost.CreatePrefab("Cargo").AddComponent<DropObject>());
+				LevelScene.Set(drop, "_numberOfObjects", 1);
 			});
 			EngineHost.RunSeconds(1f);
 			Assert.Equal(Airplane.State.Landed, scene.Airplane.GetCurrentState());
@@ -283,6 +287,15 @@ namespace Game.Tests
 			scene.Airplane.transform.position = new Vector3(0f, 150f, 0f);
 			EngineHost.Frame();
 			Assert.True(scene.Objectives[1].Completed);
+			Assert.True(scene.Objectives[2].Active);
+			scene.Objectives[2].SendMessage("OnTriggerEnter", scene.Body);
+			GameObject dropButton = ((UIButton)LevelScene.Get(scene.Hud, "_dropButton")).gameObject;
+			Assert.True(dropButton.activeSelf);
+			Assert.False(scene.CompleteScreen.gameObject.activeSelf);
+			scene.Hud.Drop();
+			EngineHost.Frame();
+			Assert.NotNull(GameObject.Find("Cargo(Clone)"));
+			Assert.False(dropButton.activeSelf);
 			Assert.True(scene.CompleteScreen.gameObject.activeSelf);
 		}
 
@@ -453,6 +466,95 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1.5f);
 			Assert.True(scene.Airplane.SteerEnabled);
 			Assert.True(shown("TiltSideways"));
+		}
+
+		static T Objective<T>(string name, Action<T> setup = null) where T : MissionObjective
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			T objective = go.AddComponent<T>();
+			LevelScene.Fill(objective, 0);
+			if (setup != null)
+			{
+				setup(objective);
+			}
+			go.SetActive(true);
+			objective.Activate();
+			EngineHost.Frame();
+			return objective;
+		}
+
+		[Fact]
+		public void EachObjectiveKindCompletesOnItsConditionOnly()
+		{
+			LevelScene scene = Play(FirstMission(), Gate);
+			EngineHost.RunSeconds(1f);
+			Airplane airplane = scene.Airplane;
+			Rigidbody body = airplane.rigidbody;
+
+			SpeedMissionObjective speed = Objective<SpeedMissionObjective>("Speed", o => LevelScene.Set(o, "_targetSpeed", 100f));
+			AirplaneStateMissionObjective stopped = Objective<AirplaneStateMissionObjective>("Stop", o =>
+			{
+				LevelScene.Set(o, "_airplaneStates", new[] { Airplane.State.Flying });
+				LevelScene.Set(o, "_checkBySpeed", true);
+			});
+			EngineFailMissionObjective engineFail = Objective<EngineFailMissionObjective>("EngineFail", o => LevelScene.Set(o, "_timed", true));
+			Assert.False(speed.Completed || stopped.Completed || engineFail.Completed);
+			body.velocity = new Vector3(0f, 0f, 60f);
+			EngineHost.Frame();
+			Assert.True(speed.Completed);
+			EngineHost.RunSeconds(5f);
+			Assert.True(engineFail.Completed);
+			Assert.False(airplane.EnginesEnabled);
+			Assert.False(stopped.Completed);
+
+			GameObject leader = new GameObject("Leader");
+			leader.tag = "Finish";
+			FollowTargetMissionObjective follow = Objective<FollowTargetMissionObjective>("Follow", o => LevelScene.Set(o, "_target", leader.transform));
+			follow.SendMessage("OnTriggerEnter", scene.Body);
+			Assert.False(follow.Completed);
+			follow.SendMessage("OnTriggerEnter", leader.AddComponent<SphereCollider>());
+			Assert.True(follow.Completed);
+
+			body.isKinematic = true;
+			airplane.transform.position = new Vector3(0f, 200f, 0f);
+			BoxCollider volume = new GameObject("Volume").AddComponent<BoxCollider>();
+			volume.size = new Vector3(50f, 50f, 50f);
+			IntersectingMissionObjective refuel = Objective<IntersectingMissionObjective>("Refuel", o =>
+			{
+				LevelScene.Set(o, "_object1", volume);
+				LevelScene.Set(o, "_object2", airplane.transform);
+				LevelScene.Set(o, "_timeNeeded", 2f);
+				LevelScene.Set(o, "_peoplePassing", null);
+			});
+			EngineHost.RunSeconds(3f);
+			Assert.False(refuel.Completed);
+			Assert.False(((FuelCable)LevelScene.Get(refuel, "_cable")).Attach);
+			volume.transform.position = airplane.transform.position;
+			EngineHost.RunSeconds(1f);
+			Assert.True(refuel.Intersecting);
+			Assert.True(((FuelCable)LevelScene.Get(refuel, "_cable")).Attach);
+			Assert.InRange(refuel.GetProgress(), 0.4f, 0.6f);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(refuel.Completed);
+		}
+
+		[Theory]
+		[InlineData(5f, true)]
+		[InlineData(25f, false)]
+		public void AnAngleGatePassesWithinTenDegreesOfRollAndFailsTheMissionOtherwise(float roll, bool passes)
+		{
+			LevelScene scene = Play(FirstMission(), Gate);
+			EngineHost.RunSeconds(1f);
+			TriggerAngleMissionObjective gate = Objective<TriggerAngleMissionObjective>("AngleGate", o =>
+			{
+				LevelScene.Set(o, "_airplaneStates", new[] { Airplane.State.Landed });
+				((GameObject)LevelScene.Get(o, "_arc")).AddComponent<MeshRenderer>();
+			});
+			scene.Body.transform.rotation = Quaternion.Euler(0f, 0f, roll);
+			gate.SendMessage("OnTriggerEnter", scene.Body);
+			Assert.Equal(passes, gate.Completed);
+			Assert.Equal(!passes, scene.FailScreen.gameObject.activeSelf);
 		}
 	}
 }
