@@ -208,8 +208,13 @@ namespace Game.Tests
 		}
 	}
 
-	public class MissionTests
+	public class MissionTests : IDisposable
 	{
+		public void Dispose()
+		{
+			Player.Boot.Quit();
+		}
+
 		static LevelData FirstMission()
 		{
 			ServerTestSupport.BootInNewFolder();
@@ -312,6 +317,7 @@ namespace Game.Tests
 				new GameObject("Star").AddComponent<CollectableStar>();
 			});
 			EngineHost.RunSeconds(1f);
+			App.User.EventLevelUP += level => coins += App.User.GoldReward;
 			CollectableStar star = UnityEngine.Object.FindObjectOfType<CollectableStar>();
 			star.SendMessage("OnTriggerEnter", scene.Body);
 			star.SendMessage("OnTriggerEnter", scene.Body);
@@ -555,6 +561,67 @@ namespace Game.Tests
 			gate.SendMessage("OnTriggerEnter", scene.Body);
 			Assert.Equal(passes, gate.Completed);
 			Assert.Equal(!passes, scene.FailScreen.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheWorldMovesAIAirplanesAlongTheirTrackTurnsSwingsAndPlacesAndPausesWithTheFlight()
+		{
+			Track track = null;
+			Transform ai = null, rotator = null, oscilator = null;
+			LevelScene scene = Play(FirstMission(), (s, parent) =>
+			{
+				Gate(s, parent);
+				track = new GameObject("Track").AddComponent<Track>();
+				LevelScene.Set(track, "_betweenNodeCount", 4);
+				foreach (Vector3 point in new[] { new Vector3(0f, 100f, 0f), new Vector3(0f, 100f, 500f), new Vector3(500f, 100f, 1000f) })
+				{
+					GameObject controlPoint = new GameObject("Point");
+					controlPoint.transform.parent = track.transform;
+					controlPoint.transform.position = point;
+					controlPoint.AddComponent<TrackControlPoint>();
+				}
+				GameObject plane = new GameObject("AIPlane");
+				plane.AddComponent<Rigidbody>().useGravity = false;
+				FollowTrackAI follow = plane.AddComponent<FollowTrackAI>();
+				LevelScene.Set(follow, "_track", track);
+				LevelScene.Set(follow, "_moveSpeed", 50f);
+				ai = plane.transform;
+				rotator = new GameObject("Windmill").transform;
+				LevelScene.Set(rotator.gameObject.AddComponent<Rotator>(), "_rotationSpeed", 10f);
+				LevelScene.Set(rotator.GetComponent<Rotator>(), "_rotationAxis", Vector3.up);
+				oscilator = new GameObject("Buoy").transform;
+				Oscilator swing = oscilator.gameObject.AddComponent<Oscilator>();
+				LevelScene.Set(swing, "positionVector", Vector3.up);
+				LevelScene.Set(swing, "amplitude", 2f);
+				LevelScene.Set(swing, "frequency", 1f);
+			});
+			Vector3[] path = track.GetPath();
+			Assert.Equal(11, path.Length);
+			Assert.Equal(new Vector3(0f, 100f, 500f), path[5]);
+			Assert.Equal(new Vector3(500f, 100f, 1000f), path[10]);
+			Assert.InRange(path[2].z, 150f, 250f);
+
+			Vector3 start = ai.position;
+			EngineHost.RunSeconds(2f);
+			Assert.True(ai.position.z > start.z + 20f);
+			Assert.InRange(ai.position.y, 99f, 101f);
+			Assert.InRange(oscilator.position.y, -2.01f, 2.01f);
+			Assert.NotEqual(0f, rotator.eulerAngles.y);
+
+			scene.Hud.TogglePause();
+			Vector3 paused = ai.position;
+			float angle = rotator.eulerAngles.y;
+			EngineHost.RunSeconds(1f);
+			Assert.Equal(paused, ai.position);
+			Assert.Equal(angle, rotator.eulerAngles.y);
+			scene.PauseScreen.TogglePause();
+			EngineHost.RunSeconds(1f);
+			Assert.True(ai.position.z > paused.z + 10f);
+
+			GroundPlacer placer = new GameObject("Sign").AddComponent<GroundPlacer>();
+			placer.transform.position = new Vector3(40f, 60f, 40f);
+			placer.Place();
+			Assert.Equal(new Vector3(40f, 1f, 40f), placer.transform.position);
 		}
 	}
 }
