@@ -20,7 +20,10 @@ public class TipSystemManager : Manager<TipSystemManager>
 
 	public static void UnRegisterListener(Tip listener)
 	{
-		UnRegisterListenerInternal(listener);
+		if (Singleton<TipSystemManager>.Instance != null)
+		{
+			Singleton<TipSystemManager>.Instance.UnRegisterListenerInternal(listener);
+		}
 	}
 
 	public static void ShowTip(string nameId, float time = 0.0f)
@@ -61,7 +64,7 @@ public class TipSystemManager : Manager<TipSystemManager>
 		_listeners.Add(listener);
 	}
 
-	private static void UnRegisterListenerInternal(Tip listener)
+	private void UnRegisterListenerInternal(Tip listener)
 	{
 		if(_active.Contains(listener))
 		{
