@@ -117,6 +117,9 @@ public class FreeFlightController : MonoBehaviour, ISerializationCallbackReceive
             _flightTime += Time.unscaledDeltaTime;
             _missionFlightTimer += GameTime.DeltaTime;
 
+            if (_currentObjective != null && _currentObjective.TimeLimit > 0 && (_currentObjective.RemainingTime -= GameTime.DeltaTime) <= 0)
+                ObjectiveTimeOut();
+
             if (_flightTime > 20f)
             {
                 App.User.TotalFlightTime += _flightTime;
@@ -179,6 +182,15 @@ public class FreeFlightController : MonoBehaviour, ISerializationCallbackReceive
             EventObjectiveCompleted(_currentObjective);
 
         CancelObjective();
+    }
+
+    private void ObjectiveTimeOut()
+    {
+        FreeFlightObjective objective = _currentObjective;
+        CancelObjective();
+
+        if (EventObjectiveTimeOut != null)
+            EventObjectiveTimeOut(objective);
     }
 
     private void ObjectiveProgress(int parcial, int total)

@@ -4,4 +4,8 @@ using System;
 public class PassengersObjectiveSave
 {
 	public string _from;
+	public string _to;
+	public int _passengers;
+	public int _reward;
+	public float _timeLimit;
 }

@@ -15,6 +15,7 @@ namespace Game.Tests
 
 		public LevelController Level;
 		public MissionController Mission;
+		public FreeFlightController FreeFlight;
 		public HudScreen Hud;
 		public PauseScreen PauseScreen;
 		public MissionCompleteScreen CompleteScreen;
@@ -100,7 +101,7 @@ namespace Game.Tests
 			return component;
 		}
 
-		static T Add<T>(string name, Transform parent = null) where T : Component
+		public static T Add<T>(string name, Transform parent = null) where T : Component
 		{
 			GameObject go = new GameObject(name);
 			if (parent != null)
@@ -137,7 +138,7 @@ namespace Game.Tests
 		}
 
 		// Adds the scene's content: the level controller with its screens, the mission with the objectives `objectives` adds, the spawner, bounds and the camera.
-		public static LevelScene Build(string sceneName, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null)
+		public static LevelScene Build(string sceneName, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null, bool freeFlight = false)
 		{
 			LevelScene scene = new LevelScene();
 			EngineHost.AddSceneContent(sceneName, () =>
@@ -151,16 +152,29 @@ namespace Game.Tests
 				ground.center = new Vector3(0f, -0.5f, 0f);
 				scene.Bounds = Add<MapBounds>("MapBounds");
 				Set(scene.Bounds, "_mapBounds", new Bounds(Vector3.zero, new Vector3(20000f, 6000f, 20000f)));
-				scene.Mission = Add<MissionController>("MissionController");
-				Set(scene.Mission, "_mapLightSceneName", sceneName + "Light");
-				Set(scene.Mission, "_mapSceneName", sceneName + "Map");
-				Set(scene.Mission, "_baseSceneName", sceneName + "Base");
-				Transform spawn = new GameObject("SpawnPoint").transform;
-				spawn.position = new Vector3(0f, 0f, 0f);
-				Set(scene.Mission, "_airplaneSpawnPoint", spawn);
-				Set(scene.Mission, "_overviewCameraPosition", new GameObject("Overview").transform);
-				objectives(scene, scene.Mission.transform);
-				scene.Mission.Objectives.AddRange(scene.Objectives);
+				if (freeFlight)
+				{
+					scene.FreeFlight = Add<FreeFlightController>("FreeFlightController");
+					Set(scene.FreeFlight, "_mapsLightSceneName", new[] { sceneName + "Light" });
+					Set(scene.FreeFlight, "_mapSceneName", sceneName + "Map");
+					Set(scene.FreeFlight, "_baseSceneName", sceneName + "Base");
+					Set(scene.FreeFlight, "_overviewCameraPosition", new GameObject("Overview").transform);
+					Set(scene.FreeFlight, "_missionSpots", new List<MissionSpot>());
+					objectives(scene, scene.FreeFlight.transform);
+				}
+				else
+				{
+					scene.Mission = Add<MissionController>("MissionController");
+					Set(scene.Mission, "_mapLightSceneName", sceneName + "Light");
+					Set(scene.Mission, "_mapSceneName", sceneName + "Map");
+					Set(scene.Mission, "_baseSceneName", sceneName + "Base");
+					Transform spawn = new GameObject("SpawnPoint").transform;
+					spawn.position = new Vector3(0f, 0f, 0f);
+					Set(scene.Mission, "_airplaneSpawnPoint", spawn);
+					Set(scene.Mission, "_overviewCameraPosition", new GameObject("Overview").transform);
+					objectives(scene, scene.Mission.transform);
+					scene.Mission.Objectives.AddRange(scene.Objectives);
+				}
 				UIRoot root = Add<UIRoot>("UI Root");
 				scene.Level = Add<LevelController>("LevelController");
 				scene.Level.gameObject.AddComponent<AudioSource>();
@@ -215,7 +229,7 @@ namespace Game.Tests
 			Player.Boot.Quit();
 		}
 
-		static LevelData FirstMission()
+		public static LevelData FirstMission()
 		{
 			ServerTestSupport.BootInNewFolder();
 			Assert.True(ServerTestSupport.RunFramesUntil(() => App.User.SelectedAirplane.IsReady && !AutoLoadSingleton<App>.Instance.ChangingScene));

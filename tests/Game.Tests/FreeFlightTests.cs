@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Framework;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class FreeFlightTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Player.Boot.Quit();
+		}
+
+		static MissionSpot Spot(Transform parent, string name, Vector3 position)
+		{
+			MissionSpot spot = LevelScene.Add<MissionSpot>(name, parent);
+			spot.transform.position = position;
+			Transform spawn = LevelScene.Add<Transform>(name + "Spawn", spot.transform);
+			spawn.position = position;
+			LevelScene.Set(spot, "_spotName", name);
+			LevelScene.Set(spot, "_maxWingSpan", 100f);
+			LevelScene.Set(spot, "_airplaneSpawnPoint", spawn);
+			return spot;
+		}
+
+		// The free-flight level with two airports that send passengers to each other, and what `extra` adds.
+		static LevelScene Fly(Action<LevelScene, Transform> extra = null)
+		{
+			MissionData level = (MissionData)DataLoader.Load("Freeflight");
+			LevelScene scene = LevelScene.Build(level.SceneName, (s, parent) =>
+			{
+				MissionSpot a = Spot(parent, "AirportA", Vector3.zero);
+				MissionSpot b = Spot(parent, "AirportB", new Vector3(0f, 0f, 5000f));
+				LevelScene.Set(a, "_destinations", new List<MissionSpot> { b });
+				LevelScene.Set(b, "_destinations", new List<MissionSpot> { a });
+				((List<MissionSpot>)LevelScene.Get(s.FreeFlight, "_missionSpots")).AddRange(new[] { a, b });
+				AirplaneStartState state = ScriptableObject.CreateInstance<AirplaneStartState>();
+				state.AirplaneSnapshot = new Airplane.AirplaneSnapshot(new Vector3(0f, 300f, 1000f), Vector3.forward, new Vector3(0f, 0f, 30f), Vector3.zero, Airplane.State.Flying, 300f);
+				LevelScene.Set(s.FreeFlight, "_startStates", new[] { state });
+				if (extra != null)
+				{
+					extra(s, parent);
+				}
+			}, s =>
+			{
+				FreeFlightMissionScreen screen = Screen(s);
+				GameObject item = new GameObject("JobItem");
+				item.AddComponent<UIButton>();
+				LevelScene.Add<UILabel>("Label", item.transform);
+				item.SetActive(false);
+				LevelScene.Set(screen, "_listItem", item);
+				LevelScene.Set(screen, "_listAnchor", screen.transform);
+				screen.gameObject.SetActive(false);
+			}, true);
+			return Enter(scene);
+		}
+
+		// What the airplane-select screen does for the free-flight level.
+		static LevelScene Enter(LevelScene scene)
+		{
+			MissionData level = (MissionData)DataLoader.Load("Freeflight");
+			App.User.Regions.Selected = level.Region;
+			App.User.Regions.SelectedLevel = level;
+			App.PlayLevel(level);
+			Assert.True(ServerTestSupport.RunFramesUntil(() => scene.Airplane != null && LevelScene.Get(scene.FreeFlight, "_airplane") != null, 20));
+			EngineHost.RunSeconds(4f);
+			return scene;
+		}
+
+		static FreeFlightMissionScreen Screen(LevelScene scene)
+		{
+			return (FreeFlightMissionScreen)LevelScene.Get(scene.Level, "_freeFlightMissionScreen");
+		}
+
+		static MissionSpot SpotAt(LevelScene scene)
+		{
+			return UnityEngine.Object.FindObjectsOfType<MissionSpot>().First(s => s.IsInside(scene.Airplane.Position));
+		}
+
+		static MissionSpot Other(MissionSpot spot)
+		{
+			return UnityEngine.Object.FindObjectsOfType<MissionSpot>().First(s => s != spot);
+		}
+
+		static void Land(LevelScene scene, MissionSpot spot)
+		{
+			scene.Airplane.transform.position = spot.transform.position + new Vector3(2000f, 0f, 0f);
+			EngineHost.RunSeconds(1f);
+			scene.Airplane.transform.position = spot.AirplaneSpawnPoint.position;
+			scene.Airplane.rigidbody.velocity = Vector3.zero;
+			EngineHost.RunSeconds(1f);
+			Assert.Equal(Airplane.State.Landed, scene.Airplane.GetCurrentState());
+		}
+
+		static List<GameObject> Offers(LevelScene scene)
+		{
+			return Screen(scene).GetComponentsInChildren<UIButton>().Select(b => b.gameObject).ToList();
+		}
+
+		[Fact]
+		public void FreeFlightStartsAtAnAirportAndChangingAirplaneResumesTheOfferedJobsThere()
+		{
+			MissionTests.FirstMission();
+			LevelScene scene = Fly();
+			MissionSpot start = SpotAt(scene);
+			Assert.True(scene.Hud.gameObject.activeSelf);
+			Assert.False(Screen(scene).gameObject.activeSelf);
+
+			Land(scene, start);
+			Assert.Single(Offers(scene));
+			Screen(scene).ChangeAirplane();
+			Assert.Equal(start.SpotName, App.SavedObjectives.Single()._from);
+			Assert.Equal(Other(start).SpotName, App.SavedObjectives.Single()._to);
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "AirplaneSelect" && !AutoLoadSingleton<App>.Instance.ChangingScene));
+
+			Enter(scene);
+			Assert.Equal(start.SpotName, SpotAt(scene).SpotName);
+			Assert.True(Screen(scene).gameObject.activeSelf);
+			Assert.Single(Offers(scene));
+			Assert.Null(App.SavedObjectives);
+		}
+	}
+}
