@@ -122,5 +122,51 @@ namespace Game.Tests
 			Assert.Single(Offers(scene));
 			Assert.Null(App.SavedObjectives);
 		}
+
+		[Fact]
+		public void AnAirportJobCarriesItsPassengersForCoinsAndXpAndEndsWhenItsTimeRunsOut()
+		{
+			MissionTests.FirstMission();
+			LevelScene scene = Fly();
+			MissionSpot from = SpotAt(scene), to = Other(from);
+			int coins = App.User.SoftCurrency;
+			Land(scene, from);
+			Assert.True(App.User.SoftCurrency > coins);
+			Assert.True(Screen(scene).gameObject.activeSelf);
+			scene.Airplane.transform.position = from.transform.position + new Vector3(2000f, 0f, 0f);
+			EngineHost.Frame();
+			Assert.False(Screen(scene).gameObject.activeSelf);
+
+			Land(scene, from);
+			coins = App.User.SoftCurrency;
+			int xp = App.User.XP;
+			UICamera.Click(Offers(scene)[0]);
+			FreeFlightObjective job = scene.FreeFlight.GetObjective();
+			Assert.False(Screen(scene).gameObject.activeSelf);
+			Assert.Same(to, job.MissionSpot);
+			Assert.True(((UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel")).gameObject.activeSelf);
+			for (int trip = 1; scene.FreeFlight.IsObjectiveActive(); trip++)
+			{
+				Land(scene, to);
+				Assert.Equal(Math.Min(trip * 6, job.ProgressTotal), job.ProgressPartial);
+				if (scene.FreeFlight.IsObjectiveActive())
+				{
+					Assert.Same(from, job.MissionSpot);
+					Land(scene, from);
+				}
+			}
+			Assert.Equal(coins + job.GetReward(), App.User.SoftCurrency);
+			Assert.Equal(xp + 50, App.User.XP);
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "savegame")));
+
+			Land(scene, to);
+			UICamera.Click(Offers(scene)[0]);
+			job = scene.FreeFlight.GetObjective();
+			EngineHost.RunSeconds(job.TimeLimit - 1f);
+			Assert.True(scene.FreeFlight.IsObjectiveActive());
+			EngineHost.RunSeconds(2f);
+			Assert.False(scene.FreeFlight.IsObjectiveActive());
+			Assert.False(((UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel")).gameObject.activeSelf);
+		}
 	}
 }
