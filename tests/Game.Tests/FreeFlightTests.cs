@@ -168,5 +168,42 @@ namespace Game.Tests
 			Assert.False(scene.FreeFlight.IsObjectiveActive());
 			Assert.False(((UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel")).gameObject.activeSelf);
 		}
+
+		[Fact]
+		public void ABalloonGivesCoinsAndXpAndIsPlacedAgain()
+		{
+			MissionTests.FirstMission();
+			LevelScene scene = Fly((s, parent) =>
+			{
+				BalloonManager balloons = LevelScene.Add<BalloonManager>("Balloons");
+				LevelScene.Add<Transform>("Balloon1", balloons.transform);
+				LevelScene.Add<Transform>("Balloon2", balloons.transform);
+			});
+			Transform balloon = GameObject.Find("Balloon1").transform;
+			Assert.InRange(balloon.position.y, 50f, 400f);
+			int coins = App.User.SoftCurrency;
+			int xp = App.User.XP;
+			scene.Airplane.rigidbody.isKinematic = true;
+			scene.Airplane.transform.position = balloon.position;
+			EngineHost.Frame();
+
+			Assert.Equal(coins + 100, App.User.SoftCurrency);
+			Assert.Equal(xp + 5, App.User.XP);
+			Assert.Equal(1, App.User.TotalLoons);
+			Assert.True(Vector3.Distance(balloon.position, scene.Airplane.Position) > 30f);
+			EngineHost.Frame();
+			Assert.Equal(1, App.User.TotalLoons);
+		}
+
+		[Fact]
+		public void FlightTimeAddsUpInTheProfileAndFeedsTheAchievement()
+		{
+			MissionTests.FirstMission();
+			LevelScene scene = Fly();
+			App.User.TotalFlightTime = 50f;
+			EngineHost.RunSeconds(21f);
+			Assert.InRange(App.User.TotalFlightTime, 70f, 72f);
+			Assert.Equal(1, LevelScene.Get(App.Achievements, "_flightTimeMinutes"));
+		}
 	}
 }
