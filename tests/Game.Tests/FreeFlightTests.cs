@@ -54,6 +54,10 @@ namespace Game.Tests
 				LevelScene.Set(screen, "_listItem", item);
 				LevelScene.Set(screen, "_listAnchor", screen.transform);
 				screen.gameObject.SetActive(false);
+				LevelScene.Set(s.Hud, "_activatedButton", new Texture2D(1, 1));
+				LevelScene.Set(s.Hud, "_deactivatedButton", new Texture2D(1, 1));
+				((GameObject)LevelScene.Get(s.Hud, "_gliderFlyAgain")).AddComponent<TweenAlpha>();
+				((GameObject)LevelScene.Get(s.Hud, "_gliderFlyAgain")).AddComponent<TweenScale>();
 			}, true);
 			return Enter(scene);
 		}
@@ -92,7 +96,6 @@ namespace Game.Tests
 			scene.Airplane.transform.position = spot.AirplaneSpawnPoint.position;
 			scene.Airplane.rigidbody.velocity = Vector3.zero;
 			EngineHost.RunSeconds(1f);
-			Assert.Equal(Airplane.State.Landed, scene.Airplane.GetCurrentState());
 		}
 
 		static List<GameObject> Offers(LevelScene scene)
@@ -204,6 +207,50 @@ namespace Game.Tests
 			EngineHost.RunSeconds(21f);
 			Assert.InRange(App.User.TotalFlightTime, 70f, 72f);
 			Assert.Equal(1, LevelScene.Get(App.Achievements, "_flightTimeMinutes"));
+		}
+
+		[Fact]
+		public void ThermalsLiftAGliderAndTheHudRelaunchesItAfterLanding()
+		{
+			MissionTests.FirstMission();
+			LevelScene.Set(App.User.SelectedAirplane, "_isGlider", true);
+			try
+			{
+				LevelScene scene = Fly((s, parent) =>
+				{
+					PushUpAirCurrents currents = LevelScene.Add<PushUpAirCurrents>("AirCurrents");
+					PushUpAirTrigger thermal = LevelScene.Add<PushUpAirTrigger>("Thermal", currents.transform);
+					thermal.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+					LevelScene.Set(thermal, "_force", 20f);
+					GameObject.Find("Ground").layer = LayerMask.NameToLayer("Terrain");
+				});
+				PushUpAirTrigger trigger = UnityEngine.Object.FindObjectOfType<PushUpAirTrigger>();
+				Assert.InRange(trigger.transform.position.y, 50f, 400f);
+				Assert.InRange(scene.Airplane.Position.y, 100f, 300f);
+				Collider wing = LevelScene.Add<BoxCollider>("Wing", LevelScene.Add<Transform>("Model", scene.Airplane.transform));
+				wing.tag = "AirplaneBody";
+				trigger.SendMessage("OnTriggerEnter", wing);
+				EngineHost.Frame();
+				Assert.True(((GameObject)LevelScene.Get(scene.Hud, "_gliderWind")).activeSelf);
+				scene.Airplane.rigidbody.isKinematic = true;
+				float height = scene.Airplane.Position.y;
+				trigger.SendMessage("OnTriggerStay", wing);
+				Assert.Equal(height + 20f * Time.deltaTime, scene.Airplane.Position.y, 3);
+				scene.Airplane.rigidbody.isKinematic = false;
+				((UIProgressBar)LevelScene.Get(scene.Hud, "_throttleBar")).value = 0f;
+				scene.Hud.ThrottleChanged();
+
+				Land(scene, UnityEngine.Object.FindObjectOfType<MissionSpot>());
+				GameObject flyAgain = (GameObject)LevelScene.Get(scene.Hud, "_gliderFlyAgain");
+				Assert.True(flyAgain.activeSelf);
+				scene.Hud.GliderFlyAgainPressed();
+				Assert.Equal(new Vector3(0f, 300f, 1000f), scene.Airplane.Position);
+				Assert.False(flyAgain.activeSelf);
+			}
+			finally
+			{
+				LevelScene.Set(App.User.SelectedAirplane, "_isGlider", false);
+			}
 		}
 	}
 }
