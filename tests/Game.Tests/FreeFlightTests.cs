@@ -252,5 +252,34 @@ namespace Game.Tests
 				LevelScene.Set(App.User.SelectedAirplane, "_isGlider", false);
 			}
 		}
+
+		[Fact]
+		public void AnAirportOffersJobsOnlyToAirportsTheAirplaneFitsAndOnlyOnceLanded()
+		{
+			MissionTests.FirstMission();
+			LevelScene scene = Fly();
+			MissionSpot from = SpotAt(scene), to = Other(from);
+			FreeFlightObjective job = from.GetObjectives().Single();
+			Assert.Contains(job.ProgressTotal, new[] { 6, 12, 18 });
+			Assert.True(job.TimeLimit >= 60f && job.GetReward() > 0);
+			LevelScene.Set(to, "_maxWingSpan", 0.5f);
+			Assert.Empty(from.GetObjectives());
+			LevelScene.Set(to, "_maxWingSpan", 100f);
+			LevelScene.Set(to, "_spotType", MissionSpot.SpotPlaceType.Water);
+			Assert.Empty(from.GetObjectives());
+			PassengersObjectiveSave unknown = new PassengersObjectiveSave();
+			unknown._to = "Nowhere";
+			Assert.Single(from.RestoreObjectives(new List<PassengersObjectiveSave> { job.Save(), unknown }, scene.FreeFlight));
+
+			bool landed = false;
+			from.LandedSpotEvent += spot => landed = true;
+			scene.Airplane.rigidbody.isKinematic = true;
+			scene.Airplane.transform.position = from.transform.position + new Vector3(2000f, 200f, 0f);
+			EngineHost.RunSeconds(1f);
+			scene.Airplane.transform.position = from.transform.position + new Vector3(0f, 200f, 0f);
+			EngineHost.RunSeconds(1f);
+			Assert.NotEqual(Airplane.State.Landed, scene.Airplane.GetCurrentState());
+			Assert.False(landed);
+		}
 	}
 }
