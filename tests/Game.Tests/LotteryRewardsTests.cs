@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -247,6 +248,36 @@ namespace Game.Tests
 			list.gameObject.AddComponent<UICenterOnChild>();
 			list.horizontalScrollBar = list.gameObject.AddComponent<UIProgressBar>();
 			return select;
+		}
+
+		[Fact]
+		public void AfterTheMissionListTheFirstVisitSetsShowAdsAndLaterVisitsShowAnInterstitial()
+		{
+			ScreenController screens = HomeScene();
+			DiscountStoreScreen store = Build<DiscountStoreScreen>(screens);
+			string[] offers = { "Airplane2Roulette40", "Airplane2Roulette50", "Airplane3Roulette40", "Airplane3Roulette50", "Airplane4Roulette40", "Airplane4Roulette50" };
+			Set(store, "_planes", offers.Concat(offers).Select(name => Resources.Load<AirplaneStoreItem>(name + "StoreItem")).ToArray());
+			GameObject select = MissionSelect(screens).gameObject;
+			Lottery(screens);
+			select.SetActive(true);
+			Assert.False(App.ShowAds);
+
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(App.ShowAds);
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				UnityEngine.Object.Destroy(select);
+				MissionSelect(screens).gameObject.SetActive(true);
+				EngineHost.RunSeconds(1.5f);
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+			Assert.Contains("no interstitial available (MissionSelect)", log.ToString());
 		}
 
 		[Fact]
