@@ -182,6 +182,8 @@ namespace Game.Tests
 			Assert.Equal(App.User.XpProgress(), Get<UIProgressBar>(home.TopBar, "_xpBar").value);
 			Assert.Equal(App.User.SmallBadge, Get<UITexture>(home.TopBar, "_levelBadge").mainTexture);
 			Assert.Equal("9", Get<UILabel>(home.TopBar, "_lotteryNotifierLabel").text);
+			Assert.Contains("AMenu.hideBanner()", Log(() => home.Controller.gameObject.SetActive(false)));
+			Assert.Contains("AMenu.showBanner(0, 1)", Log(() => home.Controller.gameObject.SetActive(true)));
 			Boot.Quit();
 		}
 

@@ -264,20 +264,12 @@ namespace Game.Tests
 
 			EngineHost.RunSeconds(1.5f);
 			Assert.True(App.ShowAds);
-			TextWriter console = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
+			UnityEngine.Object.Destroy(select);
+			Assert.Contains("no interstitial available (MissionSelect)", ServerTestSupport.Log(() =>
 			{
-				UnityEngine.Object.Destroy(select);
 				MissionSelect(screens).gameObject.SetActive(true);
 				EngineHost.RunSeconds(1.5f);
-			}
-			finally
-			{
-				Console.SetOut(console);
-			}
-			Assert.Contains("no interstitial available (MissionSelect)", log.ToString());
+			}));
 		}
 
 		[Fact]

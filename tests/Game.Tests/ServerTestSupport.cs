@@ -26,6 +26,22 @@ namespace Game.Tests
 			return folder;
 		}
 
+		public static string Log(Action action)
+		{
+			TextWriter previous = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Console.SetOut(previous);
+			}
+			return log.ToString();
+		}
+
 		public static bool RunFramesUntil(Func<bool> condition, double seconds = 10)
 		{
 			Stopwatch clock = Stopwatch.StartNew();

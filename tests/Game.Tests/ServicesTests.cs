@@ -63,22 +63,6 @@ namespace Game.Tests
 			return child.AddComponent<T>();
 		}
 
-		static string Log(Action action)
-		{
-			TextWriter previous = Console.Out;
-			StringWriter log = new StringWriter();
-			Console.SetOut(log);
-			try
-			{
-				action();
-			}
-			finally
-			{
-				Console.SetOut(previous);
-			}
-			return log.ToString();
-		}
-
 		[Fact]
 		public async Task CrossPromoDownloadsTheCampaignAndItsImageAndTheScreenOpensTheAppOnce()
 		{
