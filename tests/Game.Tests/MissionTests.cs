@@ -130,6 +130,8 @@ namespace Game.Tests
 			Set(airplane, "_aileronsControlSurface", new[] { Add<ControlSurface>("Aileron", prefab.transform) });
 			Set(airplane, "_elevatorsControlSurface", new[] { Add<ControlSurface>("Elevator", prefab.transform) });
 			Set(airplane, "_ruddersControlSurface", new[] { Add<ControlSurface>("Rudder", prefab.transform) });
+			Set(prefab.transform.Find("Aileron").GetComponent<ControlSurface>(), "_axis", ControlSurface.Axis.Roll);
+			Set(prefab.transform.Find("Rudder").GetComponent<ControlSurface>(), "_axis", ControlSurface.Axis.Yaw);
 			Set(airplane, "_maxGForceCrash", 8f);
 			Fill(airplane, 0, "_powerUp", "_rotateBasedOnSpeed", "_dropGateToggle", "_config");
 			AssetBundle.RegisterAsset("__" + data.AirplaneResourceName, prefab);
@@ -210,7 +212,7 @@ namespace Game.Tests
 
 	public class MissionTests
 	{
-		static LevelData FirstMission()
+		internal static LevelData FirstMission()
 		{
 			ServerTestSupport.BootInNewFolder();
 			Assert.True(ServerTestSupport.RunFramesUntil(() => App.User.SelectedAirplane.IsReady && !AutoLoadSingleton<App>.Instance.ChangingScene));
@@ -218,7 +220,7 @@ namespace Game.Tests
 			return App.User.Regions[0][0];
 		}
 
-		static LevelScene Play(LevelData level, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null)
+		internal static LevelScene Play(LevelData level, Action<LevelScene, Transform> objectives, Action<LevelScene> tips = null)
 		{
 			LevelScene scene = LevelScene.Build(level.SceneName, objectives, tips);
 			App.User.Regions.SelectedLevel = level;
@@ -251,13 +253,13 @@ namespace Game.Tests
 			Assert.True(scene.Hud.gameObject.activeSelf);
 		}
 
-		static void Gate(LevelScene s, Transform parent)
+		internal static void Gate(LevelScene s, Transform parent)
 		{
 			TriggerMissionObjective gate = s.AddObjective<TriggerMissionObjective>(parent, "Gate", new Vector3(0f, 0f, 300f));
 			LevelScene.Set(gate, "_airplaneStates", new[] { Airplane.State.Landed, Airplane.State.Flying });
 		}
 
-		static void Crash(LevelScene scene)
+		internal static void Crash(LevelScene scene)
 		{
 			Collider ground = GameObject.Find("Ground").collider;
 			scene.Airplane.SendMessage("OnCollisionEnter", new Collision(ground, new[] { new ContactPoint(Vector3.zero, Vector3.up, scene.Body, ground) }));

@@ -113,6 +113,8 @@ namespace UnityEngine
 			QuitRequested = false;
 			Resources.Clear();
 			PlayerPrefs.Reload();
+			Input.Reset();
+			Social.Active = null;
 		}
 
 		public static GameObject CreatePrefab(string name)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input and TouchScreenKeyboard: no device; a host sets the device tilt (acceleration), presses keys with Input.SetKeyDown (seen until the end of the next EngineHost frame) and types through TouchScreenKeyboard.LastOpened.
+// Stand-in for Unity's Input and TouchScreenKeyboard: no device; a host sets the device tilt (acceleration), presses keys with Input.SetKeyDown (seen until the end of the next EngineHost frame), holds named axes with Input.SetAxis and types through TouchScreenKeyboard.LastOpened.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,6 +6,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> _keysDown = new HashSet<KeyCode>();
+		static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
 
 		public static Vector3 acceleration { get; set; }
 
@@ -17,6 +18,24 @@ namespace UnityEngine
 		public static void SetKeyDown(KeyCode key)
 		{
 			_keysDown.Add(key);
+		}
+
+		public static float GetAxis(string axisName)
+		{
+			float value;
+			return _axes.TryGetValue(axisName, out value) ? value : 0f;
+		}
+
+		public static void SetAxis(string axisName, float value)
+		{
+			_axes[axisName] = Mathf.Clamp(value, -1f, 1f);
+		}
+
+		internal static void Reset()
+		{
+			_keysDown.Clear();
+			_axes.Clear();
+			acceleration = Vector3.zero;
 		}
 
 		internal static void EndFrame()
