@@ -2,20 +2,37 @@ using System;
 using System.Collections.Generic;
 using Framework;
 using UnityEngine;
+using UnityEngine.SocialPlatforms;
 using Xunit;
 
 namespace Game.Tests
 {
-	public class FlightTests
+	// A signed-in game service that records the progress reported to it.
+	class RecordingPlatform : ISocialPlatform, ILocalUser
 	{
-		static LevelScene Fly(Action<GameObject> airplane = null)
+		public readonly Dictionary<string, double> Reports = new Dictionary<string, double>();
+		public ILocalUser localUser { get { return this; } }
+		public bool authenticated { get { return true; } }
+		public void Authenticate(Action<bool> callback) { callback(true); }
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Reports[achievementID] = progress; callback(true); }
+		public void ShowAchievementsUI() { }
+	}
+
+	public class FlightTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Player.Boot.Quit();
+		}
+
+		static LevelScene Fly(Action<GameObject> airplane = null, Action<LevelScene, Transform> objectives = null)
 		{
 			MissionTests.FirstMission();
 			if (airplane != null)
 			{
 				airplane(LevelScene.RegisterAirplane(App.User.SelectedAirplane));
 			}
-			return MissionTests.Play(App.User.Regions[0][1], MissionTests.Gate, scene =>
+			return MissionTests.Play(App.User.Regions[0][1], objectives ?? MissionTests.Gate, scene =>
 			{
 				LevelScene.Set(scene.Hud, "_activatedButton", new Texture2D(1, 1) { name = "On" });
 				LevelScene.Set(scene.Hud, "_deactivatedButton", new Texture2D(1, 1) { name = "Off" });
@@ -113,6 +130,113 @@ namespace Game.Tests
 			Assert.False(smoke.activeSelf);
 			scene.Hud.PowerUpButtonPressed();
 			Assert.True(smoke.activeSelf);
+		}
+	
+		[Fact]
+		public void TheControlSchemeIsChosenOnThePauseAndOptionsScreensAndTheTiltIsCalibrated()
+		{
+			LevelScene scene = Fly();
+			Airplane airplane = scene.Airplane;
+			Assert.NotNull(airplane.GetComponent<ArcadeAirplaneController>());
+			string save = System.IO.Path.Combine(Application.persistentDataPath, "savegame");
+			System.IO.File.Delete(save);
+			scene.Hud.TogglePause();
+			scene.PauseScreen.SetControlSimulation();
+			EngineHost.Frame();
+			Assert.Null(airplane.GetComponent<ArcadeAirplaneController>());
+			Assert.NotNull(airplane.GetComponent<SimulationAirplaneController>());
+			Assert.False(App.User.ControlTypeArcade);
+			Assert.True(System.IO.File.Exists(save));
+			Assert.True(((GameObject)LevelScene.Get(scene.PauseScreen, "_controlSimulationOn")).activeSelf);
+
+			Input.acceleration = new Vector3(-0.7f, 0.3f, -0.5f);
+			scene.PauseScreen.Calibrate();
+			Assert.True(((GameObject)LevelScene.Get(scene.PauseScreen, "_calibrateFeedback")).activeSelf);
+			scene.PauseScreen.TogglePause();
+			EngineHost.Frame();
+			InputController aileron = airplane.transform.Find("Aileron").GetComponent<ControlSurface>().Controller;
+			Assert.Equal(0f, aileron.GetAxis());
+			Input.acceleration = new Vector3(-0.7f, 0f, -0.5f);
+			EngineHost.Frame();
+			Assert.Equal(5f / 7f, aileron.GetAxis(), 3);
+
+			GameObject screen = new GameObject("Options");
+			screen.SetActive(false);
+			OptionsScreen options = LevelScene.Fill(screen.AddComponent<OptionsScreen>());
+			new GameObject("Button").transform.parent = screen.transform;
+			new GameObject("TopBar").AddComponent<TopBarController>();
+			screen.SetActive(true);
+			Assert.True(((GameObject)LevelScene.Get(options, "_controlArcadeOff")).activeSelf);
+			options.SetControlArcade();
+			Assert.True(App.User.ControlTypeArcade);
+			Assert.True(((GameObject)LevelScene.Get(options, "_controlArcadeOn")).activeSelf);
+			Assert.False(((GameObject)LevelScene.Get(options, "_controlSimulationOn")).activeSelf);
+		}
+
+		[Fact]
+		public void AchievementProgressIsKeptAndReportedToTheSignedInGameService()
+		{
+			LevelScene scene = Fly();
+			App.Achievements.UpdateTransport(4);
+			Assert.Equal(4, PlayerPrefs.GetInt("TotalTransported"));
+
+			RecordingPlatform platform = new RecordingPlatform();
+			UnityEngine.Social.Active = platform;
+			App.Achievements.UpdateTransport(6);
+			Assert.Equal(10.0, platform.Reports["achievement.transporter"], 3);
+			App.User.TotalFlightTime += 150 * 60;
+			Assert.Equal(50.0, platform.Reports["achievement.hawaiitovegas"], 3);
+			App.User.TotalFlightTime += 200 * 60;
+			Assert.Equal(100.0, platform.Reports["achievement.hawaiitovegas"]);
+			Assert.False(platform.Reports.ContainsKey("achievement.speedofsound"));
+			scene.Airplane.rigidbody.isKinematic = true;
+			scene.Airplane.rigidbody.velocity = new Vector3(0f, 0f, 700f / 1.943844f);
+			EngineHost.Frame();
+			Assert.Equal(100.0, platform.Reports["achievement.speedofsound"]);
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ACrashExplodesTheAirplaneAndStopsItsPowerupAndARetryPutsItTogether(bool water)
+		{
+			LevelScene scene = Fly(prefab =>
+			{
+				AddPowerup<SmokePowerup>(prefab);
+				((LotteryRewardData)Resources.Load("LotterySmoke")).Award();
+				prefab.transform.Find("_waterExploder").gameObject.SetActive(false);
+			}, (s, parent) =>
+			{
+				MissionTests.Gate(s, parent);
+				new GameObject("Checkpoint").AddComponent<CheckpointTrigger>().transform.position = new Vector3(0f, 100f, 0f);
+			});
+			Airplane airplane = scene.Airplane;
+			Climb(airplane);
+			UnityEngine.Object.FindObjectOfType<CheckpointTrigger>().SendMessage("OnTriggerEnter", scene.Body);
+			scene.Hud.PowerUpButtonPressed();
+			GameObject smoke = airplane.transform.Find("SmokePowerup").gameObject;
+			Assert.True(smoke.activeSelf);
+			GameObject visual = (GameObject)LevelScene.Get(airplane, "_visual");
+			GameObject ground = ((Exploder)LevelScene.Get(airplane, "_groundExploder")).gameObject;
+			GameObject sea = ((Exploder)LevelScene.Get(airplane, "_waterExploder")).gameObject;
+			Assert.True(visual.activeSelf && !ground.activeSelf && !sea.activeSelf);
+
+			GameObject hit = new GameObject("Hit");
+			hit.layer = water ? Airplane.WaterLayer : 0;
+			airplane.SendMessage("OnCollisionEnter", new Collision(hit.AddComponent<BoxCollider>(), new[] { new ContactPoint(Vector3.zero, Vector3.up, scene.Body, hit.collider) }));
+			Assert.Equal(Airplane.State.Crashed, airplane.GetCurrentState());
+			Assert.False(visual.activeSelf);
+			Assert.Equal(!water, ground.activeSelf);
+			Assert.Equal(water, sea.activeSelf);
+			Assert.False(airplane.EnginesEnabled);
+			Assert.False(smoke.activeSelf);
+			EngineHost.RunSeconds(2.5f);
+			Assert.True(scene.FailScreen.gameObject.activeSelf);
+
+			scene.FailScreen.RetryMission();
+			Assert.True(visual.activeSelf && !ground.activeSelf && !sea.activeSelf);
+			Assert.True(airplane.EnginesEnabled);
+			Assert.Equal(new Vector3(0f, 100f, 0f), airplane.transform.position);
 		}
 	}
 }
