@@ -50,6 +50,7 @@ namespace Game.Tests
 		{
 			LevelScene scene = Fly();
 			Airplane airplane = scene.Airplane;
+			Assert.False(Hud<GameObject>(scene, "_powerUpButton").activeSelf);
 			Input.acceleration = new Vector3(-1f, 0f, 0f);
 			EngineHost.RunSeconds(1f);
 			scene.PauseScreen.Calibrate();
@@ -237,6 +238,148 @@ namespace Game.Tests
 			Assert.True(visual.activeSelf && !ground.activeSelf && !sea.activeSelf);
 			Assert.True(airplane.EnginesEnabled);
 			Assert.Equal(new Vector3(0f, 100f, 0f), airplane.transform.position);
+		}
+	
+		static T Powerup<T>() where T : Powerup
+		{
+			GameObject go = new GameObject(typeof(T).Name);
+			new GameObject("Particles").AddComponent<ParticleSystem>().transform.parent = go.transform;
+			T powerup = go.AddComponent<T>();
+			powerup.Reset();
+			return powerup;
+		}
+
+		static bool Emitting(Powerup powerup)
+		{
+			return powerup.GetComponentsInChildren<ParticleSystem>(true)[0].enableEmission;
+		}
+
+		[Fact]
+		public void EachPowerupRunsItsCourseOnlyInFlightAndFollowsTheAirplanesState()
+		{
+			EngineHost.Reset();
+			WaterPowerup water = Powerup<WaterPowerup>();
+			water.Toggle(Airplane.State.Landed);
+			Assert.False(water.gameObject.activeSelf);
+			water.Toggle(Airplane.State.Flying);
+			EngineHost.RunSeconds(3.9f);
+			Assert.True(water.gameObject.activeSelf && Emitting(water));
+			EngineHost.RunSeconds(0.2f);
+			Assert.True(water.gameObject.activeSelf && !Emitting(water));
+			EngineHost.RunSeconds(1.5f);
+			Assert.False(water.gameObject.activeSelf);
+
+			FlarePowerup flare = Powerup<FlarePowerup>();
+			flare.Toggle(Airplane.State.Flying);
+			EngineHost.RunSeconds(4.1f);
+			Assert.True(flare.gameObject.activeSelf && !Emitting(flare));
+			EngineHost.RunSeconds(0.5f);
+			Assert.False(flare.gameObject.activeSelf);
+
+			DropPowerup drop = Powerup<DropPowerup>();
+			LevelScene.Set(drop, "_dropAnchor", new GameObject("Anchor").transform);
+			LevelScene.Set(drop, "_dropObjects", new List<DropObject> { EngineHost.CreatePrefab("Cargo").AddComponent<DropObject>() });
+			drop.Toggle(Airplane.State.Flying);
+			drop.Toggle(Airplane.State.Flying);
+			EngineHost.RunSeconds(1f);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<DropObject>());
+			EngineHost.RunSeconds(2.6f);
+			Assert.False(drop.gameObject.activeSelf);
+
+			SmokePowerup smoke = Powerup<SmokePowerup>();
+			smoke.Toggle(Airplane.State.Flying);
+			smoke.Toggle(Airplane.State.Flying);
+			smoke.Toggle(Airplane.State.Flying);
+			EngineHost.RunSeconds(0.6f);
+			Assert.False(smoke.gameObject.activeSelf);
+			smoke.Toggle(Airplane.State.Flying);
+			smoke.OnAirplaneStateChange(Airplane.State.Flying, Airplane.State.Landing);
+			EngineHost.RunSeconds(0.6f);
+			Assert.False(smoke.gameObject.activeSelf);
+			smoke.Toggle(Airplane.State.Flying);
+			smoke.OnPause();
+			EngineHost.RunSeconds(0.6f);
+			Assert.False(smoke.gameObject.activeSelf);
+			smoke.OnResume();
+			Assert.True(smoke.gameObject.activeSelf && Emitting(smoke));
+			smoke.OnAirplaneStateChange(Airplane.State.Flying, Airplane.State.Crashed);
+			Assert.False(smoke.gameObject.activeSelf);
+			smoke.Toggle(Airplane.State.Flying);
+			Assert.True(smoke.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void TheControllersMapTiltKeysAndTheHudRudderOntoTheControlSurfacesAndTheNoseWheel()
+		{
+			LevelScene scene = Fly();
+			Airplane airplane = scene.Airplane;
+			Func<string, float> axis = name => airplane.transform.Find(name).GetComponent<ControlSurface>().Controller.GetAxis();
+			InputController wheel = airplane.transform.Find("NoseWheel").GetComponent<SteerableNosewheel>().Controller;
+			Action<float, float, float, float> expect = (aileron, elevator, rudder, steer) =>
+			{
+				EngineHost.Frame();
+				Assert.Equal(aileron, axis("Aileron"), 3);
+				Assert.Equal(elevator, axis("Elevator"), 3);
+				Assert.Equal(rudder, axis("Rudder"), 3);
+				Assert.Equal(steer, wheel.GetAxis(), 3);
+			};
+			Vector3 hold = new Vector3(-1f, 0f, 0f);
+			Input.acceleration = hold;
+			airplane.GetComponent<AirplaneController>().Calibrate();
+			Input.acceleration = hold + new Vector3(0f, -0.04f, 0.04f);
+			expect(0f, 0f, 0f, 0f);
+			Input.acceleration = hold + new Vector3(0f, -0.225f, 0.225f);
+			expect(0.25f, -0.25f, 0.125f, 0.25f);
+			Input.acceleration = hold + new Vector3(0f, 0.6f, -0.6f);
+			expect(-1f, 1f, -0.5f, -1f);
+			airplane.GetComponent<AirplaneController>().Pause();
+			Input.acceleration = hold;
+			expect(-1f, 1f, -0.5f, -1f);
+			airplane.GetComponent<AirplaneController>().Resume();
+			expect(0f, 0f, 0f, 0f);
+
+			scene.PauseScreen.SetControlSimulation();
+			EngineHost.Frame();
+			Input.acceleration = hold + new Vector3(0f, -0.225f, 0.225f);
+			expect(0.5f, -0.5f, 0f, 0.5f);
+			((UIProgressBar)LevelScene.Get(scene.Hud, "_rudderBar")).value = 0.9f;
+			scene.Hud.RudderChanged();
+			expect(0.5f, -0.5f, 0.8f, 0.8f);
+
+			KeyboardAirplaneController keyboard = UnityEngine.Object.FindObjectOfType<AirplaneSpawner>().SetControlType<KeyboardAirplaneController>(airplane);
+			EngineHost.Frame();
+			Input.SetAxis("Horizontal", -1f);
+			Input.SetAxis("Vertical", 0.5f);
+			keyboard.SetRudder(0.2f);
+			expect(-1f, 0.5f, 0.2f, -1f);
+		}
+
+		[Fact]
+		public void TheInstrumentNeedlesTurnInProportionWithinTheirRangeAndAlertBelowCruiseSpeedAloft()
+		{
+			LevelScene scene = Fly();
+			HudInstrumentNeedle needle = (HudInstrumentNeedle)LevelScene.Get(scene.Hud, "_airSpeedKnotsNeedle");
+			LevelScene.Set(needle, "_maxValue", 200f);
+			LevelScene.Set(needle, "_maxAngleDegrees", -270f);
+			needle.transform.localRotation = Quaternion.Euler(0f, 0f, 10f);
+			needle.Init();
+			SpeedHelper cruise = (SpeedHelper)LevelScene.Get(needle, "_cruiseSpeed");
+			Assert.Equal(54f, cruise.transform.localEulerAngles.z, 2);
+			Assert.Equal(0.3f, ((UISprite)LevelScene.Get(cruise, "_sprite")).fillAmount, 3);
+
+			TweenAlpha alert = (TweenAlpha)LevelScene.Get(needle, "_alertTween");
+			needle.SetNeedleValue(100f, 50f);
+			Assert.Equal(235f, needle.transform.localEulerAngles.z, 2);
+			Assert.False(alert.enabled);
+			needle.SetNeedleValue(500f, 50f);
+			Assert.Equal(100f, needle.transform.localEulerAngles.z, 2);
+			needle.SetNeedleValue(-5f, 5f);
+			Assert.Equal(10f, needle.transform.localEulerAngles.z, 2);
+			Assert.False(alert.enabled);
+			needle.SetNeedleValue(30f, 50f);
+			Assert.True(alert.enabled);
+			needle.SetNeedleValue(60f, 50f);
+			Assert.False(alert.enabled);
 		}
 	}
 }
