@@ -57,7 +57,7 @@ public class FreeFlightMissionScreen : MonoBehaviour
 
 	public void ChangeAirplane()
 	{
-		App.SavedObjectives = _objectives.ConvertAll(o => o.Save());
+		App.SavedObjectives = _objectives.Count > 0 ? _objectives.ConvertAll(o => o.Save()) : null;
 		App.GotoAirplaneSelect();
 	}
 }
