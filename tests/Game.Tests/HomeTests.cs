@@ -8,6 +8,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.ServerTestSupport;
+using static Game.Tests.LevelScene;
 
 namespace Game.Tests
 {
@@ -24,29 +25,6 @@ namespace Game.Tests
 		}
 
 		static Home _home;
-
-		static FieldInfo Field(Type type, string name)
-		{
-			for (; type != null; type = type.BaseType)
-			{
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (field != null)
-				{
-					return field;
-				}
-			}
-			return null;
-		}
-
-		static void Set(object target, string name, object value)
-		{
-			Field(target.GetType(), name).SetValue(target, value);
-		}
-
-		static T Get<T>(object target, string name)
-		{
-			return (T)Field(target.GetType(), name).GetValue(target);
-		}
 
 		static GameObject Child(Transform parent, string name)
 		{

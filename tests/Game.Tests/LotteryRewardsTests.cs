@@ -8,6 +8,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Game.Tests.LevelScene;
 
 namespace Game.Tests
 {
@@ -69,22 +70,6 @@ namespace Game.Tests
 			GameObject child = new GameObject(name);
 			child.transform.parent = parent.transform;
 			return child;
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			Type type = target.GetType();
-			FieldInfo info = null;
-			for (; info == null && type != null; type = type.BaseType)
-			{
-				info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			}
-			info.SetValue(target, value);
-		}
-
-		static T Get<T>(object target, string field)
-		{
-			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
 
 		static GameObject Button(GameObject go, EventDelegate.Callback onClick)

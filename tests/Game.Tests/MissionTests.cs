@@ -40,6 +40,11 @@ namespace Game.Tests
 			throw new ArgumentException(field);
 		}
 
+		public static T Get<T>(object target, string field)
+		{
+			return (T)Get(target, field);
+		}
+
 		public static object Get(object target, string field)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)

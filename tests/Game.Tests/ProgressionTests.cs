@@ -44,7 +44,7 @@ namespace Game.Tests
 
 			Transform screens = new GameObject("Screens").AddComponent<ScreenController>().transform;
 			ModeSelect = Scene.Wire(Scene.Child<ModeSelectController>(screens, "ModeSelect"));
-			Scene.Set(ModeSelect, "_freeflightMission", DataLoader.Load("Freeflight"));
+			LevelScene.Set(ModeSelect, "_freeflightMission", DataLoader.Load("Freeflight"));
 			FreeflightButton = Scene.Button(ModeSelect.transform, "Freeflight", ModeSelect.OnFreeflightSelected);
 			MissionsButton = Scene.Button(ModeSelect.transform, "Missions", ModeSelect.OnMissionsSelected);
 
@@ -52,8 +52,8 @@ namespace Game.Tests
 			List = Scene.Child<UIScrollView>(MissionSelect.transform, "List");
 			List.gameObject.AddComponent<UICenterOnChild>();
 			List.horizontalScrollBar = Scene.Child<UIScrollBar>(MissionSelect.transform, "ScrollBar");
-			Scene.Set(MissionSelect, "_listAnchor", List);
-			Scene.Set(MissionSelect, "_listItem", ListItem = BuildListItem());
+			LevelScene.Set(MissionSelect, "_listAnchor", List);
+			LevelScene.Set(MissionSelect, "_listItem", ListItem = BuildListItem());
 			NextButton = Scene.Button(MissionSelect.transform, "Next", MissionSelect.Next);
 			PreviousButton = Scene.Button(MissionSelect.transform, "Previous", MissionSelect.Previous);
 			MissionSelect.gameObject.SetActive(false);
@@ -68,9 +68,9 @@ namespace Game.Tests
 		public static void Tip(Transform parent, string name, bool once)
 		{
 			ObjectEnablerTip tip = Scene.Wire(Scene.Child<ObjectEnablerTip>(parent, name));
-			Scene.Set(tip, "_nameId", name);
-			Scene.Set(tip, "_once", once);
-			Scene.Set(tip, "_tipObject", Scene.Child<UISprite>(parent, name + "Object").gameObject);
+			LevelScene.Set(tip, "_nameId", name);
+			LevelScene.Set(tip, "_once", once);
+			LevelScene.Set(tip, "_tipObject", Scene.Child<UISprite>(parent, name + "Object").gameObject);
 			tip.TipObject.SetActive(false);
 		}
 
@@ -84,7 +84,7 @@ namespace Game.Tests
 			{
 				buttons[i] = Scene.Wire(Scene.Child<MissionButton>(item.transform, "Mission" + i));
 			}
-			Scene.Set(list, "_buttons", buttons);
+			LevelScene.Set(list, "_buttons", buttons);
 			Scene.Wire(list);
 			return item;
 		}
@@ -97,20 +97,6 @@ namespace Game.Tests
 			GameObject go = new GameObject(name);
 			go.transform.parent = parent;
 			return go.AddComponent<T>();
-		}
-
-		public static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		// Gives each unset serialized object or widget field a child object of that name, as the scene's prefab holds.
@@ -201,7 +187,7 @@ namespace Game.Tests
 			{
 				GameObject home = new GameObject("Home");
 				home.SetActive(false);
-				Scene.Set(home.AddComponent<HomeUIController>(), "_startPlane", startPlane);
+				LevelScene.Set(home.AddComponent<HomeUIController>(), "_startPlane", startPlane);
 				home.GetComponent<HomeUIController>().MissionSelect();
 			};
 

@@ -11,6 +11,7 @@ using Servers;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.ServerTestSupport;
+using static Game.Tests.LevelScene;
 
 namespace Game.Tests
 {
@@ -45,17 +46,6 @@ namespace Game.Tests
 			public void PurchaseItemWithValue(string itemId, string value, string currencyCode) { }
 		}
 
-		static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
-		}
-
-		static object Get(object target, string field)
-		{
-			return target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-		}
-
-		// Singleton<T> keeps its quitting flag through EngineHost.Reset, so Analytics would not come back after an earlier test quit.
 		static T Child<T>(GameObject parent, string name) where T : Component
 		{
 			GameObject child = new GameObject(name);

@@ -8,6 +8,7 @@ using Player;
 using Servers;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.LevelScene;
 
 namespace Game.Tests
 {
@@ -387,29 +388,6 @@ namespace Game.Tests
 		static MissionData Mission(int region, int number)
 		{
 			return (MissionData)App.User.Regions[region][number];
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			FieldOf(target.GetType(), field).SetValue(target, value);
-		}
-
-		static T Get<T>(object target, string field)
-		{
-			return (T)FieldOf(target.GetType(), field).GetValue(target);
-		}
-
-		static FieldInfo FieldOf(Type type, string field)
-		{
-			for (; type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, Fields);
-				if (info != null)
-				{
-					return info;
-				}
-			}
-			throw new MissingFieldException(field);
 		}
 
 		// Builds what the scene would hold under a component: its unset serialized objects become children.
