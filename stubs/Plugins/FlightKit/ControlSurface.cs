@@ -1,7 +1,7 @@
 // Stand-in for the flight kit's ControlSurface: input (-1..1) x effectiveness x forward airspeed (m/s) = angular acceleration (rad/s^2) about the aircraft's pitch (+ nose up), roll (+ right wing down) or yaw (+ nose right) axis.
 using UnityEngine;
 
-public class ControlSurface : MonoBehaviour
+public class ControlSurface : FlightPart
 {
 	public enum Axis
 	{
@@ -16,8 +16,6 @@ public class ControlSurface : MonoBehaviour
 	private float _effectiveness = 0.02f;
 
 	private InputController _controller;
-	private Rigidbody _body;
-	private Aircraft _aircraft;
 
 	public InputController Controller
 	{
@@ -26,8 +24,8 @@ public class ControlSurface : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Rigidbody body = FlightParts.Body(this, ref _body);
-		if (!FlightParts.Active(body, FlightParts.Aircraft(this, ref _aircraft)))
+		Rigidbody body = Body;
+		if (!Active)
 		{
 			return;
 		}

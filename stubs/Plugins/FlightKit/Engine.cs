@@ -1,7 +1,7 @@
 // Stand-in for the flight kit's Engine: runs while its start button is held, thrust along its forward = throttle (0..1) x max thrust (N), spooling at a rate; Reverse flips it.
 using UnityEngine;
 
-public class Engine : MonoBehaviour
+public class Engine : FlightPart
 {
 	[SerializeField]
 	private float _maxThrust = 20000f;
@@ -12,8 +12,6 @@ public class Engine : MonoBehaviour
 	private InputController _throttleController;
 	private bool _reversed;
 	private float _power;
-	private Rigidbody _body;
-	private Aircraft _aircraft;
 
 	public InputController EngineStartController
 	{
@@ -51,8 +49,8 @@ public class Engine : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Rigidbody body = FlightParts.Body(this, ref _body);
-		bool active = FlightParts.Active(body, FlightParts.Aircraft(this, ref _aircraft));
+		Rigidbody body = Body;
+		bool active = Active;
 		float target = Running && active ? Mathf.Clamp01(ThrottleController.GetAxis()) : 0f;
 		_power = _spoolRate > 0f ? Mathf.MoveTowards(_power, target, _spoolRate * Time.fixedDeltaTime) : target;
 		if (body != null && !body.isKinematic && _power > 0f)

@@ -1,7 +1,7 @@
 // Stand-in for the flight kit's SteerableNosewheel: on the ground, sets the yaw rate to input x max turn rate (deg/s), scaled by rolling speed up to a full-turn speed (m/s).
 using UnityEngine;
 
-public class SteerableNosewheel : MonoBehaviour
+public class SteerableNosewheel : FlightPart
 {
 	[SerializeField]
 	private float _maxTurnRate = 30f;
@@ -9,8 +9,6 @@ public class SteerableNosewheel : MonoBehaviour
 	private float _fullTurnSpeed = 5f;
 
 	private InputController _controller;
-	private Rigidbody _body;
-	private Aircraft _aircraft;
 
 	public InputController Controller
 	{
@@ -19,8 +17,8 @@ public class SteerableNosewheel : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Rigidbody body = FlightParts.Body(this, ref _body);
-		if (!FlightParts.OnGround(body, FlightParts.Aircraft(this, ref _aircraft)))
+		Rigidbody body = Body;
+		if (!OnGround)
 		{
 			return;
 		}

@@ -1,14 +1,12 @@
 // Stand-in for the flight kit's WheelBrake: while its button is held and the aircraft is on the ground, takes up to a deceleration (m/s^2) off the horizontal velocity.
 using UnityEngine;
 
-public class WheelBrake : MonoBehaviour
+public class WheelBrake : FlightPart
 {
 	[SerializeField]
 	private float _deceleration = 6f;
 
 	private InputController _controller;
-	private Rigidbody _body;
-	private Aircraft _aircraft;
 
 	public InputController Controller
 	{
@@ -17,8 +15,8 @@ public class WheelBrake : MonoBehaviour
 
 	private void FixedUpdate()
 	{
-		Rigidbody body = FlightParts.Body(this, ref _body);
-		if (!Controller.GetButton() || !FlightParts.OnGround(body, FlightParts.Aircraft(this, ref _aircraft)))
+		Rigidbody body = Body;
+		if (!Controller.GetButton() || !OnGround)
 		{
 			return;
 		}
