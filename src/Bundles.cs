@@ -226,6 +226,11 @@ public class Bundles : MonoBehaviour
 				Debug.LogErrorFormat("Error loading included bundle: {0}, {1}", bundle.Name, www.error);
 			}
 		}
+
+		if (EventFinishedRequest != null)
+		{
+			EventFinishedRequest(bundle.Name);
+		}
 	}
 
 	private IEnumerator SetManifest(Manifest manifest)
@@ -409,7 +414,10 @@ public class Bundles : MonoBehaviour
 			}
 		}
 
-		if (EventFinishedRequest != null) EventFinishedRequest(bundle.Name);
+		if (EventFinishedRequest != null)
+		{
+			EventFinishedRequest(bundle.Name);
+		}
 	}
 
 	private IEnumerator DoLoad(BundleState bundleState)
@@ -452,7 +460,10 @@ public class Bundles : MonoBehaviour
 			}
 		}
 
-		if (EventFinishedRequest != null) EventFinishedRequest(bundle.Name);
+		if (EventFinishedRequest != null)
+		{
+			EventFinishedRequest(bundle.Name);
+		}
 	}
 
 	private bool IsCached(Manifest.Bundle bundle)

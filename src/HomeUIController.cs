@@ -36,6 +36,7 @@ private void CreatePlane()
 if (App.User.SelectedAirplane.IsReady || App.User.SelectedAirplane == _startPlane)
 {
 _downloadStatus.SelectedAirplane = null;
+App.Bundles.EventFinishedRequest += SpawnAirplane;
 SpawnAirplane(string.Empty);
 }
 else

@@ -88,7 +88,7 @@ namespace Game.Tests
 
 				plane.Request();
 				Assert.True(RunUntil(() => plane.IsReady));
-				Assert.Equal(new[] { "Airplane2" }, finished);
+				Assert.Equal(new[] { "Airplane1", "Airplane2" }, finished);
 				Assert.Same(hangar, plane.AirplaneHangar);
 				Assert.Equal("__Airplane2AI", plane.AirplaneAI.name);
 				Assert.Equal(Bundles.AirplaneBundleState.Status.Ready, App.Bundles.GetAirplaneState(plane).CurrentStatus);
@@ -145,11 +145,11 @@ namespace Game.Tests
 				List<string> finished = new List<string>();
 				App.Bundles.EventFinishedRequest += finished.Add;
 				AirplaneData plane = Plane("Airplane3");
-				Assert.True(RunUntil(() => App.Bundles.ManifestLoaded));
+				Assert.True(RunUntil(() => Plane("Airplane1").IsReady));
 
 				plane.Request();
-				Assert.True(RunUntil(() => finished.Count > 0));
-				Assert.Equal(new[] { "Airplane3" }, finished);
+				Assert.True(RunUntil(() => finished.Count > 1));
+				Assert.Equal(new[] { "Airplane1", "Airplane3" }, finished);
 				Assert.Equal(Bundles.AirplaneBundleState.Status.ErrorDownloadFailed, App.Bundles.GetAirplaneState(plane).CurrentStatus);
 				Assert.False(plane.IsReady);
 				Assert.Null(plane.Airplane);

@@ -142,13 +142,8 @@ namespace Game.Tests
 		[Fact]
 		public void TheHomeShowsTheSelectedAirplaneAndTheTopBarFollowsTheProfile()
 		{
-			BootHome();
-			Assert.True(RunFramesUntil(() => App.User.SelectedAirplane.IsReady));
-			_home = null;
-			App.GotoHome();
-			Assert.True(RunFramesUntil(() => _home != null && _home.Screens.GetScreen<HangarScreen>().gameObject.activeSelf));
-			Home home = _home;
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType<HangarAirplane>());
+			Home home = BootHome();
+			Assert.True(RunFramesUntil(() => UnityEngine.Object.FindObjectOfType<HangarAirplane>() != null));
 			Assert.Equal(11f, home.HangarCameraObject.GetComponent<HangarCamera>().DistanceMax);
 			Assert.False(GameObject.Find("2BtnPackages") != null);
 
@@ -171,7 +166,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OptionsOpensFromHomeTheTopBarBackReturnsAndTheBackKeyAsksToQuit()
+		public void OptionsOpensFromHomeTheTopBarBackReturnsAndTheBackKeyQuits()
 		{
 			Home home = BootHome();
 			GameObject back = Get<GameObject>(home.TopBar, "_back");
@@ -185,6 +180,10 @@ namespace Game.Tests
 			InfoPopupScreen popup = home.Screens.GetScreen<InfoPopupScreen>();
 			UICamera.Click(home.Controller.gameObject);
 			Assert.False(popup.gameObject.activeSelf);
+			Assert.True(EngineHost.QuitRequested);
+
+			home = BootHome();
+			popup = home.Screens.GetScreen<InfoPopupScreen>();
 			App.ExitSwitch = false;
 			try
 			{

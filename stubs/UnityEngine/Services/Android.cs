@@ -1,4 +1,4 @@
-// Stand-in for Unity's Android Java bridge: no Android device here, so objects are empty, calls do nothing and return default values (null objects, 0, null strings, IntPtr.Zero); only java.util.Locale answers, with the stand-in device's English (en, US) locale.
+// Stand-in for Unity's Android Java bridge: no Android device here, so objects are empty, calls do nothing and return default values (null objects, 0, null strings, IntPtr.Zero); only these answer: java.util.Locale with the stand-in device's English (en, US) locale, com.zalnoro.appdatetime.AppDateTime getBootTime with this machine's boot time (UTC milliseconds), and com.ads.SDKManager exit by quitting the application.
 using System;
 
 #pragma warning disable CS8981
@@ -12,6 +12,8 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		const string Locale = "java.util.Locale";
+		const string DateTimeClass = "com.zalnoro.appdatetime.AppDateTime";
+		const string AdsManager = "com.ads.SDKManager";
 
 		readonly string _className;
 
@@ -37,11 +39,19 @@ namespace UnityEngine
 			{
 				answer = methodName == "getDefault" ? new AndroidJavaObject(Locale) : methodName == "getLanguage" ? "en" : methodName == "getCountry" ? "US" : null;
 			}
+			else if (_className == DateTimeClass && methodName == "getBootTime")
+			{
+				answer = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - Environment.TickCount64;
+			}
 			return answer is ReturnType ? (ReturnType)answer : default(ReturnType);
 		}
 
 		public void CallStatic(string methodName, params object[] args)
 		{
+			if (_className == AdsManager && methodName == "exit")
+			{
+				Application.Quit();
+			}
 		}
 
 		public FieldType GetStatic<FieldType>(string fieldName)
