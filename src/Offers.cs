@@ -119,6 +119,10 @@ public class Offers : MonoBehaviour
 			_timeSpan = DateTime.UtcNow - _timeAtStart;
 		}
 
+        // Only the current offers stay discounted, so a new set is priced from full prices.
+        foreach (AirplaneStoreItem oldOffer in _offersList)
+            oldOffer.IsOffer = false;
+
         // Outdated offers, 6 hours have passed.
         if (_timeSpan.TotalHours >= 6 || timeString == string.Empty)
             // Create new offers

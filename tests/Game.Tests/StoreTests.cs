@@ -188,7 +188,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void OffersRenewAfterSixHoursWithinTheCoinBandAndDiscountThePrice()
+		public void OffersRenewAfterSixHoursWithinTheCoinBandAndDiscountThePriceOnlyWhileCurrent()
 		{
 			Start();
 			AirplaneStoreItem plane2 = (AirplaneStoreItem)Plane("Airplane2").StoreItem;
@@ -206,6 +206,14 @@ namespace Game.Tests
 			Assert.Equal(Store.BuyResult.FailedNotEnoughCurrency, App.Store.CanBuy(plane2));
 			App.User.SoftCurrency = 3750;
 			Assert.Equal(Store.BuyResult.Succeeded, App.Store.CanBuy(plane2));
+
+			App.User.SoftCurrency = 100000;
+			PlayerPrefs.SetString("OfferStartTime", DateTime.UtcNow.AddHours(-7).ToString("o"));
+			EngineHost.ApplicationPause(false);
+			Assert.Empty(App.Offers.OffersList);
+			Assert.Equal(5000, plane2.SoftCurrencyCost);
+			App.Store.Buy(plane2, result => Assert.Equal(Store.BuyResult.Succeeded, result));
+			Assert.Equal(95000, App.User.SoftCurrency);
 		}
 
 		[Fact]
