@@ -66,12 +66,13 @@ public class FreeFlightObjective
 	{
 		if (spot == _to && (_onBoard > 0 || !IsProgressMission))
 		{
+			int delivered = _onBoard;
 			ProgressPartial += _onBoard;
 			_onBoard = 0;
 			MissionSpot = _from;
 			if (IsProgressMission && ProgressEvent != null)
 			{
-				ProgressEvent(ProgressPartial, ProgressTotal);
+				ProgressEvent(delivered, ProgressTotal - ProgressPartial);
 			}
 			if (ProgressPartial >= ProgressTotal && CompletedEvent != null)
 			{

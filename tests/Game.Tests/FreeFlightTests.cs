@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Framework;
+using Servers;
 using UnityEngine;
 using Xunit;
 
@@ -140,18 +141,26 @@ namespace Game.Tests
 			EngineHost.Frame();
 			Assert.False(Screen(scene).gameObject.activeSelf);
 
-			Land(scene, from);
+			do
+			{
+				Land(scene, from);
+			}
+			while (((List<FreeFlightObjective>)LevelScene.Get(Screen(scene), "_objectives"))[0].ProgressTotal == 6);
 			coins = App.User.SoftCurrency;
 			int xp = App.User.XP;
+			int transported = PlayerPrefs.GetInt("TotalTransported", 0);
 			UICamera.Click(Offers(scene)[0]);
 			FreeFlightObjective job = scene.FreeFlight.GetObjective();
 			Assert.False(Screen(scene).gameObject.activeSelf);
 			Assert.Same(to, job.MissionSpot);
-			Assert.True(((UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel")).gameObject.activeSelf);
+			UILabel counter = (UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel");
+			Assert.True(counter.gameObject.activeSelf);
+			Assert.Equal(job.ProgressTotal.ToString(), counter.text);
 			for (int trip = 1; scene.FreeFlight.IsObjectiveActive(); trip++)
 			{
 				Land(scene, to);
 				Assert.Equal(Math.Min(trip * 6, job.ProgressTotal), job.ProgressPartial);
+				Assert.Equal((job.ProgressTotal - job.ProgressPartial).ToString(), counter.text);
 				if (scene.FreeFlight.IsObjectiveActive())
 				{
 					Assert.Same(from, job.MissionSpot);
@@ -160,6 +169,7 @@ namespace Game.Tests
 			}
 			Assert.Equal(coins + job.GetReward(), App.User.SoftCurrency);
 			Assert.Equal(xp + 50, App.User.XP);
+			Assert.Equal(transported + job.ProgressTotal, PlayerPrefs.GetInt("TotalTransported"));
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "savegame")));
 
 			Land(scene, to);
@@ -169,7 +179,7 @@ namespace Game.Tests
 			Assert.True(scene.FreeFlight.IsObjectiveActive());
 			EngineHost.RunSeconds(2f);
 			Assert.False(scene.FreeFlight.IsObjectiveActive());
-			Assert.False(((UILabel)LevelScene.Get(scene.Hud, "_passengerCounterLabel")).gameObject.activeSelf);
+			Assert.False(counter.gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -212,10 +222,18 @@ namespace Game.Tests
 		[Fact]
 		public void ThermalsLiftAGliderAndTheHudRelaunchesItAfterLanding()
 		{
-			MissionTests.FirstMission();
-			LevelScene.Set(App.User.SelectedAirplane, "_isGlider", true);
+			StandInServer server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
+			IDisposable hosts = ServerTestSupport.MapHosts(server.HostMap);
 			try
 			{
+				MissionTests.FirstMission();
+				AirplaneData glider = App.User.Inventory.GetItemsData<AirplaneData>().Single(a => a.IsGlider);
+				App.User.SoftCurrency = glider.StoreItem.SoftCurrencyCost;
+				App.Store.Buy(glider.StoreItem, result => { });
+				Assert.Same(glider, App.User.SelectedAirplane);
+				glider.Request();
+				Assert.True(ServerTestSupport.RunFramesUntil(() => glider.IsReady));
+				LevelScene.RegisterAirplane(glider);
 				LevelScene scene = Fly((s, parent) =>
 				{
 					PushUpAirCurrents currents = LevelScene.Add<PushUpAirCurrents>("AirCurrents");
@@ -249,7 +267,8 @@ namespace Game.Tests
 			}
 			finally
 			{
-				LevelScene.Set(App.User.SelectedAirplane, "_isGlider", false);
+				hosts.Dispose();
+				server.DisposeAsync().AsTask().Wait();
 			}
 		}
 

@@ -50,7 +50,7 @@ namespace Game.Tests
 			}
 			ServerTestSupport.BootInNewFolder();
 			new GameObject("MusicContainer").AddComponent<MusicContainer>(); // clears the quitting flag an earlier test's quit left
-			foreach (string name in new[] { "Airplane1", "Airplane2", "Airplane3", "Airplane4" })
+			foreach (string name in new[] { "Airplane1", "Airplane2", "Airplane3", "Airplane4", "Glider" })
 			{
 				GameObject hangar = EngineHost.CreatePrefab("__" + name + "Hangar");
 				HangarAirplane stats = hangar.AddComponent<HangarAirplane>();
@@ -96,14 +96,26 @@ namespace Game.Tests
 		[Fact]
 		public void EquipTakesTheSelectedAirplaneIntoTheProfileAndStartsTheMission()
 		{
-			Start();
+			Start("Glider");
 			AirplaneSelectUIController select = OpenAirplaneSelect(Mission(0, 0));
 			UICamera.Click(ButtonOf(ListButtons(select), "Airplane1").gameObject);
 			App.User.SelectedAirplane = Plane("Airplane2");
 
 			select.EquipAirplane();
 			Assert.Same(Plane("Airplane1"), App.User.SelectedAirplane);
-			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Region1Mission1"));
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Region1Mission1" && !AutoLoadSingleton<App>.Instance.ChangingScene));
+
+			App.User.Inventory.Add(Plane("Glider"));
+			App.User.SelectedAirplane = Plane("Glider");
+			Localization.Set("English", new Dictionary<string, string> { { "AirplaneSelectUnlocksOn", "{0}" } });
+			select = OpenAirplaneSelect(Mission(0, 0));
+			Localization.Set("English", new Dictionary<string, string>());
+			Assert.False(Get<GameObject>(select, "_equipButton").activeSelf);
+			Assert.Equal("REGION_2_TITLE", Get<GameObject>(select, "_specificMissionsButton").GetComponentInChildren<UILabel>().text);
+			select = OpenAirplaneSelect(Data<MissionData>("Freeflight"));
+			Assert.True(Get<GameObject>(select, "_equipButton").activeSelf);
+			select.EquipAirplane();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Application.loadedLevelName == "Freeflight"));
 		}
 
 		[Fact]
@@ -491,6 +503,7 @@ namespace Game.Tests
 						Set(item.GetComponent<AirplaneButton>(), icon, go);
 					}
 					Set(select, "_listItem", item);
+					Child(Get<GameObject>(select, "_specificMissionsButton").transform, "Label").AddComponent<UILabel>();
 					Card(root.GetComponentsInChildren<StoreBoxScreen>(true)[0], "coinItems", CoinPackCardType, "CoinsPack1");
 					Card(root.GetComponentsInChildren<StoreBoxScreen>(true)[0], "packItems", typeof(PackageCard), "StarterPackage");
 				}, typeof(AirplaneSelectUIController), typeof(StoreBoxScreen), typeof(CoinsPopUp), typeof(InfoPopupScreen)));
