@@ -117,8 +117,13 @@ public class FreeFlightController : MonoBehaviour, ISerializationCallbackReceive
             _flightTime += Time.unscaledDeltaTime;
             _missionFlightTimer += GameTime.DeltaTime;
 
-            if (_currentObjective != null && _currentObjective.TimeLimit > 0 && (_currentObjective.RemainingTime -= GameTime.DeltaTime) <= 0)
-                ObjectiveTimeOut();
+            if (_currentObjective != null && _currentObjective.TimeLimit > 0)
+            {
+                _currentObjective.RemainingTime -= GameTime.DeltaTime;
+
+                if (_currentObjective.RemainingTime <= 0)
+                    ObjectiveTimeOut();
+            }
 
             if (_flightTime > 20f)
             {
