@@ -88,19 +88,11 @@ public class Analytics : AutoCreateSingleton<Analytics>
 		base.OnApplicationQuit();
 	}
 
-	// A failing logger must not break the game or keep the event from the others.
 	void ForEachLogger(Action<IAnalyticsLogger> call)
 	{
 		foreach (IAnalyticsLogger logger in _loggers.ToArray())
 		{
-			try
-			{
-				call(logger);
-			}
-			catch (Exception e)
-			{
-				Debug.LogWarning("Analytics: " + logger.GetType().Name + " failed: " + e.Message);
-			}
+			call(logger);
 		}
 	}
 

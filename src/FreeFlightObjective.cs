@@ -23,7 +23,6 @@ public class FreeFlightObjective
 	public int ProgressTotal { get; private set; }
 	public float TimeLimit { get { return _save._timeLimit; } }
 	public float RemainingTime { get; set; }
-	public MissionSpot Destination { get { return _to; } }
 
 	public FreeFlightObjective(PassengersObjectiveSave save, MissionSpot from, MissionSpot to)
 	{

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 // An analytics back-end: Analytics hands every session change and event to the registered loggers.
 public interface IAnalyticsLogger
 {
-	bool IsSmart { get; }
-
 	void StartSession(string apiKey, bool isFirstSession);
 	void PauseSession();
 	void ResumeSession();
@@ -12,8 +10,6 @@ public interface IAnalyticsLogger
 
 	void LogEvent(string eventId, bool timed = false);
 	void LogEvent(string eventId, Dictionary<string, object> parameters, bool timed = false);
-	void EndTimedEvent(string eventId);
 
-	void SetUserAttributes(Dictionary<string, object> attributes);
 	void PurchaseItemWithValue(string itemId, string value, string currencyCode);
 }

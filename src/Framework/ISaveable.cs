@@ -4,7 +4,5 @@ namespace Framework
 {
 	public interface ISaveable
 	{
-		SaveValue Save(SaveDocument document);
-		void Load(SaveValue saveValue, SaveDocument document);
 	}
 }

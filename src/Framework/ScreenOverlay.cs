@@ -4,16 +4,11 @@ using UnityEngine;
 
 namespace Framework
 {
-	// Full-screen black overlay: Alpha 1 hides the scene, 0 shows it. It starts black, as the screen is before the first scene shows.
+	// Full-screen black overlay: alpha 1 hides the scene, 0 shows it. It starts black, as the screen is before the first scene shows.
 	public class ScreenOverlay : MonoBehaviour
 	{
 		[SerializeField] float _fadeDuration = 0.5f;
 		[SerializeField] float _alpha = 1f;
-
-		public float Alpha
-		{
-			get { return _alpha; }
-		}
 
 		public Coroutine FadeToBlack()
 		{

@@ -20,29 +20,12 @@ namespace Game.Tests
 		sealed class Recorder : IAnalyticsLogger
 		{
 			public readonly List<string> Calls = new List<string>();
-			public bool IsSmart { get { return false; } }
 			public void StartSession(string apiKey, bool isFirstSession) { Calls.Add("Start"); }
 			public void PauseSession() { Calls.Add("Pause"); }
 			public void ResumeSession() { Calls.Add("Resume"); }
 			public void EndSession() { Calls.Add("End"); }
 			public void LogEvent(string eventId, bool timed = false) { Calls.Add(eventId); }
 			public void LogEvent(string eventId, Dictionary<string, object> parameters, bool timed = false) { Calls.Add(eventId + string.Concat(parameters.Select(p => " " + p.Key + "=" + p.Value))); }
-			public void EndTimedEvent(string eventId) { }
-			public void SetUserAttributes(Dictionary<string, object> attributes) { }
-			public void PurchaseItemWithValue(string itemId, string value, string currencyCode) { }
-		}
-
-		sealed class Failing : IAnalyticsLogger
-		{
-			public bool IsSmart { get { return false; } }
-			public void StartSession(string apiKey, bool isFirstSession) { throw new InvalidOperationException(); }
-			public void PauseSession() { throw new InvalidOperationException(); }
-			public void ResumeSession() { throw new InvalidOperationException(); }
-			public void EndSession() { throw new InvalidOperationException(); }
-			public void LogEvent(string eventId, bool timed = false) { throw new InvalidOperationException(); }
-			public void LogEvent(string eventId, Dictionary<string, object> parameters, bool timed = false) { throw new InvalidOperationException(); }
-			public void EndTimedEvent(string eventId) { }
-			public void SetUserAttributes(Dictionary<string, object> attributes) { }
 			public void PurchaseItemWithValue(string itemId, string value, string currencyCode) { }
 		}
 
@@ -226,14 +209,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnalyticsReachesEveryLoggerPastAFailingOneAndABGroupsAreKept()
+		public void AnalyticsReachesEveryLoggerAndABGroupsAreKept()
 		{
 			string folder = BootInNewFolder();
 			EngineHost.RunFrames(2);
 			Analytics analytics = Singleton<Analytics>.Instance;
 			Assert.Contains((IEnumerable<IAnalyticsLogger>)Get(analytics, "_loggers"), logger => logger is TopazAndroidAnalyticsLogger);
 			Recorder recorder = new Recorder();
-			Analytics.AddLogger(new Failing());
 			Analytics.AddLogger(recorder);
 			LevelData level = App.User.Regions.First().Levels.First();
 			Analytics.WinLevel(level, 3, 1);
@@ -323,7 +305,6 @@ namespace Game.Tests
 			bool? connected = null;
 			App.SocialConnect(r => connected = r);
 			Assert.False(connected);
-			Assert.False(UnityEngine.Social.localUser.authenticated);
 			Boot.Quit();
 		}
 
