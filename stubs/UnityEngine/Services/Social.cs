@@ -1,4 +1,4 @@
-// Stand-in for Unity's Social API: the default platform never authenticates (callbacks get false) and shows no UI; a plugin may set Social.Active.
+// Stand-in for Unity's Social API: the default platform (Local, which plugins' platforms build on) never authenticates (callbacks get false) and shows no UI; a plugin may set Social.Active.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -20,11 +20,8 @@ namespace UnityEngine.SocialPlatforms
 		void ReportProgress(string achievementID, double progress, Action<bool> callback);
 		void ShowAchievementsUI();
 	}
-}
 
-namespace UnityEngine
-{
-	public static class Social
+	public class Local : ISocialPlatform
 	{
 		sealed class LocalUser : ILocalUser
 		{
@@ -42,33 +39,36 @@ namespace UnityEngine
 			}
 		}
 
-		sealed class Platform : ISocialPlatform
+		readonly LocalUser _localUser = new LocalUser();
+
+		public ILocalUser localUser
 		{
-			readonly LocalUser _localUser = new LocalUser();
+			get { return _localUser; }
+		}
 
-			public ILocalUser localUser
+		public void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (callback != null)
 			{
-				get { return _localUser; }
-			}
-
-			public void ReportProgress(string achievementID, double progress, Action<bool> callback)
-			{
-				if (callback != null)
-				{
-					callback(false);
-				}
-			}
-
-			public void ShowAchievementsUI()
-			{
+				callback(false);
 			}
 		}
 
+		public void ShowAchievementsUI()
+		{
+		}
+	}
+}
+
+namespace UnityEngine
+{
+	public static class Social
+	{
 		static ISocialPlatform _active;
 
 		public static ISocialPlatform Active
 		{
-			get { return _active ?? (_active = new Platform()); }
+			get { return _active ?? (_active = new Local()); }
 			set { _active = value; }
 		}
 
