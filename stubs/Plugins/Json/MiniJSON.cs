@@ -1,5 +1,4 @@
-// Stand-in for Facebook's MiniJSON: Deserialize gives Dictionary<string,object>/List<object>/string/long/double/bool/null (null on malformed text), Serialize writes them back; System.Text.Json parses.
-using System;
+// Stand-in for Facebook's MiniJSON: Deserialize gives Dictionary<string,object>/List<object>/string/long/double/bool/null (null on malformed text); System.Text.Json parses.
 using System.Text.Json;
 
 namespace Facebook.MiniJSON
@@ -20,11 +19,6 @@ namespace Facebook.MiniJSON
 			{
 				return null;
 			}
-		}
-
-		public static string Serialize(object obj)
-		{
-			return Prime31.JsonTree.Write(obj, e => e.ToString(), false);
 		}
 	}
 }

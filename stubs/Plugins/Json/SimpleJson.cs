@@ -1,4 +1,4 @@
-// Stand-in for Prime31's SimpleJson: decode to Dictionary/List trees (System.Text.Json parses), mapped onto T value by value through the current strategy's virtual deserializeObject; encode back.
+// Stand-in for Prime31's SimpleJson: decode to Dictionary/List trees (System.Text.Json parses), mapped onto T value by value through the current strategy's virtual deserializeObject.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,11 +36,6 @@ namespace Prime31
 				return default(T);
 			}
 			return Map<T>(value);
-		}
-
-		public static string encode(object obj)
-		{
-			return JsonTree.Write(obj, currentJsonSerializerStrategy.SerializeEnumValue, true);
 		}
 
 		private static T Map<T>(object value)
@@ -83,11 +78,6 @@ namespace Prime31
 		protected virtual object serializeEnum(Enum p)
 		{
 			return Convert.ToInt64(p, CultureInfo.InvariantCulture);
-		}
-
-		internal object SerializeEnumValue(Enum p)
-		{
-			return serializeEnum(p);
 		}
 
 		private object ToObject(IDictionary<string, object> obj, Type type)

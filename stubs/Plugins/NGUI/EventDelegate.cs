@@ -94,15 +94,6 @@ public class EventDelegate
 		return added;
 	}
 
-	public static void Set(List<EventDelegate> list, Callback callback)
-	{
-		if (list != null)
-		{
-			list.Clear();
-			list.Add(new EventDelegate(callback));
-		}
-	}
-
 	public static bool Remove(List<EventDelegate> list, Callback callback)
 	{
 		if (list == null)

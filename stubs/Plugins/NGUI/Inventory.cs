@@ -18,7 +18,6 @@ public class InvBaseItem
 	}
 
 	public int id;
-	public string name;
 	public Slot slot = Slot.None;
 	public int minItemLevel = 1;
 	public int maxItemLevel = 50;
@@ -45,16 +44,12 @@ public class InvGameItem
 	public Quality quality = Quality.Sturdy;
 	public int itemLevel = 1;
 
-	private int mBaseItemID;
 	private InvBaseItem mBaseItem;
 
 	public InvGameItem(int id, InvBaseItem bi)
 	{
-		mBaseItemID = id;
 		mBaseItem = bi;
 	}
-
-	public int baseItemID { get { return mBaseItemID; } }
 
 	public InvBaseItem baseItem { get { return mBaseItem; } }
 }
@@ -93,11 +88,5 @@ public class InvEquipment : MonoBehaviour
 		mItems.TryGetValue(item.baseItem.slot, out previous);
 		mItems[item.baseItem.slot] = item;
 		return previous;
-	}
-
-	public InvGameItem GetItem(InvBaseItem.Slot slot)
-	{
-		InvGameItem item;
-		return mItems.TryGetValue(slot, out item) ? item : null;
 	}
 }

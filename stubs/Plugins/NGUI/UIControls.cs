@@ -1,19 +1,9 @@
-// Stand-in for the NGUI library: buttons, toggles (a change made inside another toggle's onChange runs no onChange), progress/scroll bars, event listener, key binding, and UICamera.Click/Press, the host's way to touch a GameObject.
+// Stand-in for the NGUI library: buttons, toggles (a change made inside another toggle's onChange runs no onChange), progress/scroll bars, event listener, key binding, and UICamera.Click, the host's way to touch a GameObject.
 using System.Collections.Generic;
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public static bool Press(GameObject go, bool pressed)
-	{
-		if (!CanTouch(go))
-		{
-			return false;
-		}
-		go.SendMessage("OnPress", pressed, SendMessageOptions.DontRequireReceiver);
-		return true;
-	}
-
 	public static bool Click(GameObject go)
 	{
 		if (!CanTouch(go))
@@ -186,14 +176,6 @@ public class UIEventListener : MonoBehaviour
 		if (onPress != null)
 		{
 			onPress(gameObject, isPressed);
-		}
-	}
-
-	private void OnDrag(Vector2 delta)
-	{
-		if (onDrag != null)
-		{
-			onDrag(gameObject, delta);
 		}
 	}
 }

@@ -16,12 +16,6 @@ public abstract class UITweener : MonoBehaviour
 
 	private float amountPerDelta { get { return (duration > 0f ? 1f / duration : 1000f) * mDirection; } }
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); OnUpdate(mFactor); }
-	}
-
 	protected virtual void OnDisable()
 	{
 		mStarted = false;

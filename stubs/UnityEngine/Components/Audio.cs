@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		internal int m_Samples;
-		internal int m_Channels = 1;
 		internal int m_Frequency = 44100;
 
 		internal AudioClip()
@@ -14,14 +13,6 @@ namespace UnityEngine
 		}
 
 		public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-		public int samples { get { return m_Samples; } }
-		public int channels { get { return m_Channels; } }
-		public int frequency { get { return m_Frequency; } }
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-		{
-			return new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
-		}
 	}
 
 	public class AudioSource : Behaviour

@@ -10,11 +10,8 @@ namespace UnityEngine
 
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public bool layerCullSpherical { get; set; }
 
@@ -32,7 +29,6 @@ namespace UnityEngine
 
 		public Rect pixelRect { get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } }
 		public float aspect { get { Rect p = pixelRect; return m_Aspect > 0f ? m_Aspect : (p.height > 0f ? p.width / p.height : 1f); } set { m_Aspect = value; } }
-		public void ResetAspect() { m_Aspect = 0f; }
 
 		public static Camera main
 		{
@@ -54,24 +50,11 @@ namespace UnityEngine
 			return new Vector3(0.5f + p.x / (2f * h * aspect), 0.5f + p.y / (2f * h), p.z);
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			float h = HalfHeight(position.z);
-			Vector3 p = new Vector3((position.x - 0.5f) * 2f * h * aspect, (position.y - 0.5f) * 2f * h, position.z);
-			return transform.position + transform.rotation * p;
-		}
-
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = WorldToViewportPoint(position);
 			Rect r = pixelRect;
 			return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			Rect r = pixelRect;
-			return ViewportToWorldPoint(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z));
 		}
 	}
 }

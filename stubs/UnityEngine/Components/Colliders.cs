@@ -90,10 +90,6 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float suspensionDistance { get; set; } = 0.3f;
-		public float motorTorque { get; set; }
-		public float brakeTorque { get; set; }
-		public float steerAngle { get; set; }
-		public bool isGrounded { get { WheelHit hit; return GetGroundHit(out hit); } }
 
 		internal override Bounds GetBounds() { return new Bounds(transform.TransformPoint(center), Vector3.one * (2f * radius * MaxScale(transform))); }
 
@@ -146,7 +142,6 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
 		public Bounds bounds { get { return GetBounds(); } }
 
 		internal virtual Bounds GetBounds() { return new Bounds(transform.position, Vector3.zero); }
@@ -180,20 +175,15 @@ namespace UnityEngine
 	{
 		private Collider m_Collider;
 		private ContactPoint[] m_Contacts;
-		private Vector3 m_RelativeVelocity;
 
-		public Collision(Collider collider, ContactPoint[] contacts = null, Vector3 relativeVelocity = default(Vector3))
+		public Collision(Collider collider, ContactPoint[] contacts = null)
 		{
 			m_Collider = collider;
 			m_Contacts = contacts ?? new ContactPoint[0];
-			m_RelativeVelocity = relativeVelocity;
 		}
 
-		public Collider collider { get { return m_Collider; } }
 		public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
 		public GameObject gameObject { get { Rigidbody body = rigidbody; return body != null ? body.gameObject : (m_Collider != null ? m_Collider.gameObject : null); } }
-		public Transform transform { get { GameObject go = gameObject; return go != null ? go.transform : null; } }
 		public ContactPoint[] contacts { get { return m_Contacts; } }
-		public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
 	}
 }

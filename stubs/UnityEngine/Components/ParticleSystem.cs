@@ -1,4 +1,4 @@
-// Stand-in for Unity 4's ParticleSystem: no particles; keeps its settings and play state (playOnAwake counts as playing while active until Play/Stop/Pause is called).
+// Stand-in for Unity 4's ParticleSystem: no particles; keeps its settings and play state (playOnAwake counts as playing while active until Play or Stop is called).
 using System;
 
 namespace UnityEngine
@@ -10,20 +10,12 @@ namespace UnityEngine
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
 		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public float startLifetime { get; set; } = 5f;
 		public Color startColor { get; set; } = Color.white;
-		public float duration { get; set; } = 5f;
-		public bool loop { get; set; } = true;
 		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying { get { return (m_State == 1 || (m_State == 0 && playOnAwake)) && gameObject.activeInHierarchy; } }
-		public bool isPaused { get { return m_State == 2; } }
-		public bool isStopped { get { return !isPlaying && !isPaused; } }
 
 		public void Play(bool withChildren = true) { SetState(1, withChildren); }
 		public void Stop(bool withChildren = true) { SetState(3, withChildren); }
-		public void Pause(bool withChildren = true) { SetState(2, withChildren); }
-		public void Clear(bool withChildren = true) { }
 
 		private void SetState(int state, bool withChildren)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Renderer, MeshRenderer, Material, Mesh and MeshFilter: nothing is drawn; they keep what is set, material/mesh getters make a per-renderer copy as Unity does, and meshes compute bounds and normals.
+// Stand-in for Unity's Renderer, MeshRenderer, Material, Mesh and MeshFilter: nothing is drawn; they keep what is set, material getters make a per-renderer copy as Unity does, and meshes compute their bounds.
 using System;
 
 namespace UnityEngine
@@ -26,7 +26,6 @@ namespace UnityEngine
 	{
 		private Material[] m_Materials = new Material[1];
 
-		public bool enabled { get; set; } = true;
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { Material[] m = Copy(m_Materials, 1); m[0] = value; m_Materials = m; } }
 		public Material[] sharedMaterials { get { return Copy(m_Materials, 0); } set { m_Materials = Copy(value, 0); } }
 		public Material material { get { return materials[0]; } set { sharedMaterial = value; } }
@@ -68,29 +67,21 @@ namespace UnityEngine
 	public sealed class Mesh : Object
 	{
 		private Vector3[] m_Vertices = new Vector3[0];
-		private Vector3[] m_Normals = new Vector3[0];
 		private Vector4[] m_Tangents = new Vector4[0];
 		private Vector2[] m_Uv = new Vector2[0];
-		private Color[] m_Colors = new Color[0];
 		private int[] m_Triangles = new int[0];
-		internal Object m_Owner;
 
 		public Vector3[] vertices { get { return Copy(m_Vertices); } set { m_Vertices = Copy(value); } }
-		public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
 		public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
 		public Vector2[] uv { get { return Copy(m_Uv); } set { m_Uv = Copy(value); } }
-		public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
 		public int[] triangles { get { return Copy(m_Triangles); } set { m_Triangles = Copy(value); RecalculateBounds(); } }
-		public int vertexCount { get { return m_Vertices.Length; } }
 		public Bounds bounds { get; set; }
 
 		public void Clear()
 		{
 			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
 			m_Tangents = new Vector4[0];
 			m_Uv = new Vector2[0];
-			m_Colors = new Color[0];
 			m_Triangles = new int[0];
 			bounds = new Bounds();
 		}
@@ -103,29 +94,7 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]).normalized;
-				n[a] += face;
-				n[b] += face;
-				n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			m_Normals = n;
-		}
-
-		internal Mesh Duplicate(Object owner)
-		{
-			Mesh copy = new Mesh { m_Vertices = m_Vertices, m_Normals = m_Normals, m_Tangents = m_Tangents, m_Uv = m_Uv, m_Colors = m_Colors, m_Triangles = m_Triangles, bounds = bounds };
-			copy.name = name + " Instance";
-			copy.m_Owner = owner;
-			return copy;
-		}
+		public void RecalculateNormals() { }
 
 		private static T[] Copy<T>(T[] source) { return source != null ? (T[])source.Clone() : new T[0]; }
 	}
@@ -133,19 +102,5 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-
-		public Mesh mesh
-		{
-			get
-			{
-				Mesh m = sharedMesh;
-				if (m == null)
-					sharedMesh = m = new Mesh { m_Owner = this };
-				else if (m.m_Owner != this)
-					sharedMesh = m = m.Duplicate(this);
-				return m;
-			}
-			set { sharedMesh = value; }
-		}
 	}
 }

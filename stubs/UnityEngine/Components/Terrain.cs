@@ -1,5 +1,4 @@
-// Stand-in for Unity's Terrain and TerrainData: nothing is drawn; the terrain is flat at its transform's height over terrainData.size (x/z), which TerrainCollider uses for raycasts.
-using System;
+// Stand-in for Unity's Terrain and TerrainData: nothing is drawn; TerrainCollider's raycasts see a flat terrain at its transform's height over terrainData.size (x/z).
 
 namespace UnityEngine
 {
@@ -10,21 +9,7 @@ namespace UnityEngine
 
 	public class Terrain : Behaviour
 	{
-		public TerrainData terrainData { get; set; }
 		public float basemapDistance { get; set; } = 1000f;
 		public float heightmapPixelError { get; set; } = 5f;
-
-		public static Terrain activeTerrain
-		{
-			get
-			{
-				foreach (Terrain terrain in FindObjectsOfType<Terrain>())
-					if (terrain.enabled)
-						return terrain;
-				return null;
-			}
-		}
-
-		public float SampleHeight(Vector3 worldPosition) { return 0f; }
 	}
 }

@@ -13,9 +13,7 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; }
 		public static int targetFrameRate { get; set; }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
-		public static bool isLoadingLevel { get { return EngineHost.s_Operations.Count > 0; } }
 		public static string persistentDataPath { get { return Folder("persistent"); } }
 		public static string temporaryCachePath { get { return Folder("cache"); } }
 		public static string streamingAssetsPath { get { return Folder("streaming"); } }
@@ -44,7 +42,6 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void LoadLevel(string name) { EngineHost.LoadLevel(name, false); }
-		public static void LoadLevelAdditive(string name) { EngineHost.LoadLevel(name, true); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return EngineHost.LoadLevelAsync(levelName, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName) { return EngineHost.LoadLevelAsync(levelName, true); }
 	}

@@ -49,9 +49,6 @@ namespace UnityEngine
 		internal int m_DueFrame;
 
 		public bool isDone { get { return m_IsDone; } }
-		public float progress { get { return m_IsDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 
 	internal static class Scheduler
@@ -231,14 +228,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in s_Invokes)
 				if (e.Target == (object)target && (name == null || e.Name == name))
 					e.Cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string name)
-		{
-			foreach (InvokeEntry e in s_Invokes)
-				if (!e.Cancelled && e.Target == (object)target && (name == null || e.Name == name))
-					return true;
-			return false;
 		}
 
 		internal static void RunInvokes()

@@ -93,25 +93,10 @@ namespace UnityEngine
 			return one ?? none;
 		}
 
-		// mode 0: SendMessage, 1: BroadcastMessage, 2: SendMessageUpwards
-		internal static void Deliver(GameObject go, string name, object value, SendMessageOptions options, int mode)
+		internal static void Deliver(GameObject go, string name, object value, SendMessageOptions options)
 		{
-			bool received = false;
-			if (mode == 1)
-				received = Broadcast(go.transform, name, value);
-			else
-				for (Transform t = go.transform; t != null; t = mode == 2 ? t.m_Parent : null)
-					received |= Send(t.m_GameObject, name, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!Send(go, name, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + name + " has no receiver!");
-		}
-
-		static bool Broadcast(Transform t, string name, object value)
-		{
-			bool received = Send(t.m_GameObject, name, value);
-			foreach (Transform child in t.m_Children.ToArray())
-				received |= Broadcast(child, name, value);
-			return received;
 		}
 
 		static bool Send(GameObject go, string name, object value)

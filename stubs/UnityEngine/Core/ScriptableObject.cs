@@ -1,6 +1,5 @@
 // Stand-in for Unity's ScriptableObject: CreateInstance sends Awake and OnEnable; Destroy sends OnDisable and OnDestroy.
 using System;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -9,16 +8,6 @@ namespace UnityEngine
 		public ScriptableObject()
 		{
 			EngineHost.s_Scriptables.Add(this);
-		}
-
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-				foreach (Type type in SafeTypes(assembly))
-					if ((type.Name == className || type.FullName == className) && typeof(ScriptableObject).IsAssignableFrom(type))
-						return CreateInstance(type);
-			Debug.LogError("Instance of " + className + " couldn't be created because there is no script with that name.");
-			return null;
 		}
 
 		public static ScriptableObject CreateInstance(Type type)
@@ -30,17 +19,5 @@ namespace UnityEngine
 		}
 
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-		static Type[] SafeTypes(Assembly assembly)
-		{
-			try
-			{
-				return assembly.GetTypes();
-			}
-			catch (ReflectionTypeLoadException)
-			{
-				return new Type[0];
-			}
-		}
 	}
 }

@@ -18,9 +18,7 @@ namespace UnityEngine
 
 		public static float time { get { return (float)(s_InFixedStep ? s_FixedTime : s_Time); } }
 		public static float deltaTime { get { return s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime; } }
-		public static float unscaledTime { get { return (float)s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-		public static float fixedTime { get { return (float)s_FixedTime; } }
 		public static float fixedDeltaTime { get { return s_FixedDeltaTime; } set { s_FixedDeltaTime = Math.Max(value, 0.0001f); } }
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = Math.Max(value, 0f); } }
 		public static float realtimeSinceStartup { get { return (float)s_UnscaledTime; } }

@@ -53,9 +53,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Curve.Length; } }
-		public Keyframe this[int index] { get { return m_Curve[index]; } }
-
 		public float Evaluate(float time)
 		{
 			Keyframe[] k = m_Curve;

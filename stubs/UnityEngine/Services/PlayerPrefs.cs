@@ -85,11 +85,6 @@ namespace UnityEngine
 			Values.Remove(key);
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-		}
-
 		public static void Save()
 		{
 			Dictionary<string, Dictionary<string, object>> sections = new Dictionary<string, Dictionary<string, object>>();

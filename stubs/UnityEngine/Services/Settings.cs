@@ -1,6 +1,5 @@
-// Stand-in for Unity's device and render settings (Screen, SystemInfo, QualitySettings, RenderSettings, AudioListener, Shader): fixed defaults, values set are read back, nothing is drawn or heard.
+// Stand-in for Unity's device and render settings (Screen, SystemInfo, QualitySettings, RenderSettings, AudioListener, Shader): fixed defaults, values set are read back (Shader keeps no global textures), nothing is drawn or heard.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -56,19 +55,10 @@ namespace UnityEngine
 
 	public sealed class Shader : Object
 	{
-		static readonly Dictionary<string, Texture> _globalTextures = new Dictionary<string, Texture>();
-
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
 
 		public static void SetGlobalTexture(string propertyName, Texture tex)
 		{
-			_globalTextures[propertyName] = tex;
-		}
-
-		public static Texture GetGlobalTexture(string propertyName)
-		{
-			Texture tex;
-			return _globalTextures.TryGetValue(propertyName, out tex) ? tex : null;
 		}
 	}
 }
