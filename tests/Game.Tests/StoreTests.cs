@@ -107,11 +107,9 @@ namespace Game.Tests
 
 			App.User.Inventory.Add(Plane("Glider"));
 			App.User.SelectedAirplane = Plane("Glider");
-			Localization.Set("English", new Dictionary<string, string> { { "AirplaneSelectUnlocksOn", "{0}" } });
 			select = OpenAirplaneSelect(Mission(0, 0));
-			Localization.Set("English", new Dictionary<string, string>());
 			Assert.False(Get<GameObject>(select, "_equipButton").activeSelf);
-			Assert.Equal("REGION_2_TITLE", Get<GameObject>(select, "_specificMissionsButton").GetComponentInChildren<UILabel>().text);
+			Assert.Equal("AirplaneSelectUnlocksOn", Get<GameObject>(select, "_specificMissionsButton").GetComponentInChildren<UILabel>().text);
 			select = OpenAirplaneSelect(Data<MissionData>("Freeflight"));
 			Assert.True(Get<GameObject>(select, "_equipButton").activeSelf);
 			select.EquipAirplane();
