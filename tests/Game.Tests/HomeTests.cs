@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Framework;
 using Player;
@@ -31,37 +30,6 @@ namespace Game.Tests
 			GameObject go = new GameObject(name);
 			go.transform.parent = parent;
 			return go;
-		}
-
-		// Gives each unset serialized object field of the component an object of its own, a child named after the field.
-		static T Fill<T>(T component) where T : Component
-		{
-			for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(component) is UnityEngine.Object)
-					{
-						continue;
-					}
-					Type ft = field.FieldType;
-					if (ft.IsArray && typeof(Component).IsAssignableFrom(ft.GetElementType()))
-					{
-						field.SetValue(component, Array.CreateInstance(ft.GetElementType(), 0));
-					}
-					else if (ft == typeof(GameObject) || ft == typeof(Transform))
-					{
-						GameObject go = Child(component.transform, field.Name);
-						field.SetValue(component, ft == typeof(GameObject) ? (object)go : go.transform);
-					}
-					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
-					{
-						Component added = Child(component.transform, field.Name).AddComponent(ft);
-						field.SetValue(component, ft.Assembly == component.GetType().Assembly ? Fill(added) : added);
-					}
-				}
-			}
-			return component;
 		}
 
 		static T Screen<T>(ScreenController screens) where T : UIScreen

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Player;
 using Servers;
@@ -29,40 +28,8 @@ namespace Game.Tests
 				go.transform.parent = parent.transform;
 			}
 			T component = go.AddComponent<T>();
-			Wire(component, 2);
+			Fill(component, 2);
 			return component;
-		}
-
-		static void Wire(Component component, int depth)
-		{
-			for (Type type = component.GetType(); type != typeof(MonoBehaviour) && type != null; type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)) || field.GetValue(component) as Object != null)
-					{
-						continue;
-					}
-					Type fieldType = field.FieldType;
-					if (fieldType == typeof(GameObject))
-					{
-						field.SetValue(component, Child(component, field.Name));
-					}
-					else if (typeof(Component).IsAssignableFrom(fieldType) && !fieldType.IsAbstract)
-					{
-						Component child = Child(component, field.Name).AddComponent(fieldType);
-						if (depth > 0 && fieldType.Assembly == typeof(App).Assembly)
-						{
-							Wire(child, depth - 1);
-						}
-						field.SetValue(component, child);
-					}
-					else if (fieldType.IsArray && field.GetValue(component) == null)
-					{
-						field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
-					}
-				}
-			}
 		}
 
 		static GameObject Child(Component parent, string name)

@@ -185,7 +185,7 @@ namespace Game.Tests
 			Assert.Same(Plane("Airplane3"), App.User.SelectedAirplane);
 			EngineHost.RunSeconds(2.5f);
 
-			BuildUi(root => Card(Wire(Child(root.transform, "Starter").AddComponent<StarterPackScreen>()), "packItems", typeof(PackageCard), "StarterPackage"), typeof(InfoPopupScreen));
+			BuildUi(root => Card(Fill(Child(root.transform, "Starter").AddComponent<StarterPackScreen>()), "packItems", typeof(PackageCard), "StarterPackage"), typeof(InfoPopupScreen));
 			StarterPackScreen starter = UnityEngine.Object.FindObjectOfType<StarterPackScreen>();
 			Get<PackageCard[]>(starter, "packItems")[0].Buy();
 			PaidBilling.Pay("starter.package");
@@ -264,7 +264,7 @@ namespace Game.Tests
 			BuildUi(root =>
 			{
 				DiscountStoreScreen store = root.GetComponentsInChildren<DiscountStoreScreen>(true)[0];
-				Set(store, "Items", Enumerable.Range(0, 3).Select(i => Wire(Child(store.transform, "Card" + i).AddComponent<DiscountCard>())).ToArray());
+				Set(store, "Items", Enumerable.Range(0, 3).Select(i => Fill(Child(store.transform, "Card" + i).AddComponent<DiscountCard>())).ToArray());
 				Set(store, "_planes", Enumerable.Range(0, 12).Select(i => Plane(new[] { "Airplane3", "Airplane2", "Airplane4" }[i % 3]).StoreItem).Cast<AirplaneStoreItem>().ToArray());
 				Set(store, "_planeTextures", Enumerable.Range(0, 6).Select(i => (Texture)new Texture2D(1, 1)).ToArray());
 			}, typeof(DiscountStoreScreen), typeof(InfoPopupScreen), typeof(MissionSelectController));
@@ -290,7 +290,7 @@ namespace Game.Tests
 			Start();
 			BuildUi(root =>
 			{
-				WidgetFreeCoins widget = Wire(Child(root.transform, "WidgetFreeCoins").AddComponent<WidgetFreeCoins>());
+				WidgetFreeCoins widget = Fill(Child(root.transform, "WidgetFreeCoins").AddComponent<WidgetFreeCoins>());
 				Child(Get<UILabel>(widget, "labelButtonCoins").transform.parent, "SpriteIcon");
 			}, typeof(AirplaneOffer), typeof(FreeCoinsPopUp));
 			App.User.Regions.SelectedLevel = Mission(0, 1);
@@ -408,37 +408,6 @@ namespace Game.Tests
 			return (MissionData)App.User.Regions[region][number];
 		}
 
-		// Builds what the scene would hold under a component: its unset serialized objects become children.
-		static T Wire<T>(T component) where T : Component
-		{
-			for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-			{
-				foreach (FieldInfo field in type.GetFields(Fields).Where(f => f.IsDefined(typeof(SerializeField)) || f.IsPublic))
-				{
-					Type kind = field.FieldType;
-					if (field.GetValue(component) != null && !(field.GetValue(component) is UnityEngine.Object o && o == null))
-					{
-						continue;
-					}
-					if (kind.IsArray && typeof(Component).IsAssignableFrom(kind.GetElementType()))
-					{
-						field.SetValue(component, Array.CreateInstance(kind.GetElementType(), 0));
-					}
-					else if (kind == typeof(GameObject) || kind == typeof(Transform))
-					{
-						GameObject child = Child(component.transform, field.Name);
-						field.SetValue(component, kind == typeof(GameObject) ? (object)child : child.transform);
-					}
-					else if (typeof(Component).IsAssignableFrom(kind) && !kind.IsAbstract)
-					{
-						Component part = Child(component.transform, field.Name).AddComponent(kind);
-						field.SetValue(component, kind.Assembly == typeof(App).Assembly ? Wire(part) : part);
-					}
-				}
-			}
-			return component;
-		}
-
 		static GameObject Child(Transform parent, string name)
 		{
 			GameObject child = new GameObject(name);
@@ -458,13 +427,13 @@ namespace Game.Tests
 			root.SetActive(false);
 			Child(root.transform, "BgBtnAdd");
 			Child(root.transform, "WidgetAdCoins");
-			_topBar = Wire(Child(root.transform, "TopBar").AddComponent<TopBarController>());
+			_topBar = Fill(Child(root.transform, "TopBar").AddComponent<TopBarController>());
 			_screens = Child(root.transform, "Screens").AddComponent<ScreenController>();
 			foreach (Type type in screens)
 			{
 				GameObject screen = Child(_screens.transform, type.Name);
 				screen.SetActive(type == screens[0]);
-				Wire(screen.AddComponent(type));
+				Fill(screen.AddComponent(type));
 			}
 			Texture blank = new Texture2D(1, 1);
 			foreach (StoreBoxScreen store in root.GetComponentsInChildren<StoreBoxScreen>(true))
@@ -483,7 +452,7 @@ namespace Game.Tests
 
 		static Component Card(Component owner, string field, Type type, string data)
 		{
-			Component card = Wire(Child(owner.transform, field).AddComponent(type));
+			Component card = Fill(Child(owner.transform, field).AddComponent(type));
 			Set(card, type == CoinPackCardType ? "_coinPacks" : "_packagePack", DataLoader.Load(data));
 			Array cards = Array.CreateInstance(type, 1);
 			cards.SetValue(card, 0);
@@ -500,7 +469,7 @@ namespace Game.Tests
 					AirplaneSelectUIController select = root.GetComponentsInChildren<AirplaneSelectUIController>(true)[0];
 					GameObject item = EngineHost.CreatePrefab("AirplaneListItem");
 					item.AddComponent<BoxCollider2D>();
-					Wire(item.AddComponent<AirplaneButton>());
+					Fill(item.AddComponent<AirplaneButton>());
 					foreach (string icon in new[] { "_lotteryIcon", "_powerupThumbnail" })
 					{
 						GameObject go = Child(item.transform, icon);
