@@ -143,6 +143,12 @@ public class AirplaneSelectUIController : UIScreen
 		StartAutoScroll();
 	}
 
+	private void OnDestroy()
+	{
+		if (Framework.Singleton<App>.IsValid)
+			App.Bundles.EventFinishedRequest -= InstantiatePlane;
+	}
+
 	private void TopBarBackPressed()
 	{
 		var infoPopup = _screenController.GetScreen<InfoPopupScreen>();

@@ -47,6 +47,10 @@ public class AnimatedNumericalText : MonoBehaviour
 
 	public void SetValue(float setValue, float animationTime = 1)
 	{
+		if (_animating)
+		{
+			_currentValue = Mathf.Lerp(_currentValue, _goalValue, _currentAnimationTime / _animationTime);
+		}
 		_animating = true;
 		_animationTime = animationTime;
 		_currentAnimationTime = 0;

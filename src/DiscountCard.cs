@@ -32,6 +32,7 @@ _textures.mainTexture = texture;
 _aiplaneName.text = _airplane.Item.Name;
 _discountLabel.text = string.Empty + (_discount * 100) + "%";
 
+_owned = false;
 if (App.User.Inventory.Contains(_airplane.Item as AirplaneData))
 {
 _owned = true;

@@ -108,6 +108,8 @@ private void ClearInfoPopupActions()
 {
 InfoPopupScreen popUp = FindObjectOfType<ScreenController>().GetScreen<InfoPopupScreen>();
 popUp.EventButtonPressed -= PlayVideoAd;
+popUp.EventButtonPressed -= ClearInfoPopupActions;
+popUp.EventCancelPressed -= ClearInfoPopupActions;
 }
 
 private void PopupVideoFailed()

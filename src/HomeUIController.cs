@@ -92,11 +92,6 @@ container.transform.Find("2BtnPackages").gameObject.SetActive(false);
 container.transform.Find("2BtnAchievements").gameObject.SetActive(false);        
 }
 
-void Awake()
-{
-App.RemoteConfig.Changed += OnRemoteConfigChanged;
-}
-
 void OnDisable()
 {
 if (Framework.Singleton<App>.IsValid) App.RemoteConfig.Changed -= OnRemoteConfigChanged;
@@ -228,6 +223,7 @@ App.PlayLevel(App.User.Regions.SelectedLevel);
 
 void OnEnable()
 {
+App.RemoteConfig.Changed += OnRemoteConfigChanged;
 AMenu.mInstance.showBanner(0,1);
 }
 

@@ -108,7 +108,7 @@ public class LotteryScreen : UIScreen
     {        
         UIWidget widget = _baseCell.GetComponent<UIWidget>();
 
-        int cellNum = App.User.LotteryRewardsData.Count;
+        int cellNum = App.User.LotteryRewardsData.Distinct().Count();
 
         _middleCellIndex = (int)Mathf.Ceil((float)cellNum / 2f) - 1;
         _middleCellIndex = Mathf.Max(0, _middleCellIndex);

@@ -33,7 +33,7 @@ public class MissionButtonsListItem : MonoBehaviour {
     if (_freeFlightLockedGroup != null) {
 
       System.TimeSpan time = TimeSpan.FromSeconds(App.User.TotalFlightTime);
-      _freeFlightFlightTimeLabel.text = string.Format(Localization.Get("MissionSelectFreeFlightTotalTime"), time.Hours, time.Minutes);
+      _freeFlightFlightTimeLabel.text = string.Format(Localization.Get("MissionSelectFreeFlightTotalTime"), (int)time.TotalHours, time.Minutes);
 
       _freeFlightLockedGroup.SetActive(App.User.TotalStars() < _region.FreeFlight.StarsNeeded && region.IsUnlocked);
       _freeFlightStarsNeededLabel.text = _region.FreeFlight.StarsNeeded.ToString();

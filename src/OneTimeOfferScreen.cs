@@ -27,6 +27,8 @@ public class OneTimeOfferScreen : UIScreen
 
     private Offer _selected;
 
+    private GameObject _model;
+
     private float _discount;
 
     private ScreenController _screenController;
@@ -129,12 +131,14 @@ public class OneTimeOfferScreen : UIScreen
             _percentage.text = ((int)(_discount * 100)).ToString() + "%";
             _originalPrice.text = string.Format("{0:N0}", _selected.StoreItem.SoftCurrencyCost);;
 
+            Destroy(_model);
             GameObject model = Instantiate(airplane.AirplaneHangar) as GameObject;
             if (model == null)
             {
                 Exit();
                 return;
             }
+            _model = model;
             model.transform.parent = _spawnPoint;
             model.transform.localPosition = Vector3.zero;
             model.transform.localScale = Vector3.one;
@@ -218,7 +222,7 @@ public class OneTimeOfferScreen : UIScreen
                 {
                     App.User.SoftCurrency -= price;
                     App.SaveGame();
-                    Analytics.CurrencyVariation("Airplane", _selected.StoreItem, -_selected.StoreItem.SoftCurrencyCost);
+                    Analytics.CurrencyVariation("Airplane", _selected.StoreItem, -price);
                     Analytics.PurchaseItem(_selected.StoreItem);
                     Analytics.PurchaseOneTimeOffer(_selected.StoreItem);
                     Exit();

@@ -22,6 +22,8 @@ public class StarterPackScreen : UIScreen
 	{	
 		foreach(PackageCard item in packItems)
 		{
+			item.EventBoughtItem 					-= Hide;
+			item.EventBoughtItem					-= BoughtPack;
 			item.EventBoughtItem 					+= Hide;
 			item.EventBoughtItem					+= BoughtPack;
 		}

@@ -115,7 +115,7 @@ public class TipSystemManager : Manager<TipSystemManager>
 						listener.TipDone();
 					}
 				}
-				return;
+				break;
 			}
 		}
 		PlayerPrefs.Save();

@@ -161,7 +161,7 @@ public class TopBarController : MonoBehaviour
 			
 			_specialPackTimeLabel.text		= string.Format("{0:00}:{1:00}:{2:00}", Mathf.FloorToInt(totalSeconds / 3600),  // Hours
 			                                  										(Mathf.FloorToInt(totalSeconds / 60) % 60),	// Minutes
-			                                  										(totalSeconds % 60));						// Seconds
+			                                  										Mathf.FloorToInt(totalSeconds % 60));						// Seconds
 		}
 	}
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 public abstract class UIScreen : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public abstract class UIScreen : MonoBehaviour
 		if (animate) {
 			_dismissing = false;
 			_activeTweeners = 0;
-			foreach (UITweener tweener in Tweeners) {
+			foreach (UITweener tweener in Tweeners.Distinct()) {
 				EventDelegate.Remove(tweener.onFinished, TweenFinished);
 				tweener.PlayForward();
 				tweener.ResetToBeginning();
@@ -48,7 +49,7 @@ public abstract class UIScreen : MonoBehaviour
 		_activeTweeners = 0;
 		if (animate) {
 			if (gameObject.activeInHierarchy) {
-				foreach (UITweener tweener in Tweeners) {
+				foreach (UITweener tweener in Tweeners.Distinct()) {
 					EventDelegate.Remove(tweener.onFinished, TweenFinished);
 					tweener.PlayReverse();
 					tweener.ResetToBeginning();
@@ -87,6 +88,7 @@ public abstract class UIScreen : MonoBehaviour
 		get {
 			UITweener tween = null;
 			Transform icon = null;
+			Transform child = null;
 
 			tween = NGUITools.FindInParents<UITweener>(gameObject);
 			if (tween != null) {
@@ -108,18 +110,21 @@ public abstract class UIScreen : MonoBehaviour
 				}			
 			}
 			
-			tween = transform.Find("Background/IconTarget").GetComponent<UITweener>();
+			child = transform.Find("Background/IconTarget");
+			tween = child != null ? child.GetComponent<UITweener>() : null;
 
 			if (tween != null)
 				yield return tween;
 
-			tween = transform.Find("Background/PanelButtons/ButtonYes").GetComponent<UITweener>();	
+			child = transform.Find("Background/PanelButtons/ButtonYes");
+			tween = child != null ? child.GetComponent<UITweener>() : null;
 			
 			if (tween != null)
 				yield return tween;
 			
 
-			tween = transform.Find("Background/PanelButtons/ButtonNo").GetComponent<UITweener>();	
+			child = transform.Find("Background/PanelButtons/ButtonNo");
+			tween = child != null ? child.GetComponent<UITweener>() : null;
 			
 			if (tween != null)
 				yield return tween;

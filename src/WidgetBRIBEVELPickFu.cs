@@ -282,6 +282,9 @@ public class WidgetBRIBEVELPickFu : MonoBehaviour
 	private void SetupTexture(UITexture textureUI, Texture texture)
 	{
 		textureUI.mainTexture = texture;
+		if (texture == null) {
+			return;
+		}
 
 		int tmpHeightTexture = texture.height;
 		int tmpWidthTexture = texture.width;

@@ -320,6 +320,30 @@ namespace Game.Tests
 
 			screens.Back();
 			Assert.True(popup.gameObject.activeSelf && !hangar.gameObject.activeSelf);
+
+			// An animated screen with no icon target or buttons plays its tweens; a button's tween, found as a child too, is awaited once.
+			GameObject others = new GameObject("Others");
+			CoinsPopUp bare = Fill(Child(others.transform, "Bare").AddComponent<CoinsPopUp>());
+			Set(bare, "animate", true);
+			Child(bare.transform, "Background").AddComponent<TweenScale>().duration = 0.5f;
+			bare.gameObject.SetActive(false);
+			bare.Show();
+			EngineHost.RunSeconds(0.6f);
+			bare.Hide();
+			EngineHost.RunSeconds(0.6f);
+			Assert.False(bare.gameObject.activeSelf || bare.Dismissing);
+
+			InfoPopupScreen buttons = AnimatedScreen<InfoPopupScreen>(others.transform);
+			buttons.transform.Find("Background/PanelButtons/ButtonYes").gameObject.AddComponent<TweenScale>().duration = 0.5f;
+			int finished = 0;
+			buttons.EventAllAnimationsFinished += s => finished++;
+			buttons.Show();
+			EngineHost.RunSeconds(0.6f);
+			Assert.Equal(1, finished);
+			buttons.Hide();
+			EngineHost.RunSeconds(0.6f);
+			Assert.Equal(2, finished);
+			Assert.False(buttons.gameObject.activeSelf || buttons.Dismissing);
 		}
 
 		[Fact]

@@ -137,6 +137,14 @@ namespace Game.Tests
 			Assert.False(Get<GameObject>(lottery, "_spinButton").activeSelf);
 			Assert.False(UICamera.Click(Get<GameObject>(lottery, "_spinButton")));
 
+			// Rewards listed more than once: the roulette has one cell each and stops on its middle one.
+			App.User.LotteryRewardsData.AddRange(Enumerable.Repeat(App.User.LotteryRewardsData[0], 4));
+			App.User.LotteryTickets = 1;
+			lottery.Hide();
+			lottery.Show();
+			Assert.Contains(SpinAndStop(lottery), new[] { "500 PackagesScreenCoins", "SmokePowerupName", "Airplane4" });
+			Assert.Equal(4, App.User.CurrentLotteryPrize);
+
 			Resources.Load<LotteryRewardData>("LotteryAirplane").Award();
 			Assert.True(App.User.Inventory.Contains(Resources.Load<AirplaneData>("Airplane4")));
 			ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>().Award();

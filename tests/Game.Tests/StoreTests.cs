@@ -91,6 +91,15 @@ namespace Game.Tests
 			Assert.Equal("PowerUpPopUpTitle", Get<UILabel>(Screen<InfoPopupScreen>(), "_title").text);
 			lotteryPlane.LotteryIconPressed();
 			Assert.Equal("LotteryPopUpMsg", Get<UILabel>(Screen<InfoPopupScreen>(), "_description").text);
+
+			// The first screen, left while Airplane3 was downloading, spawns nothing once the download ends.
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<HangarAirplane>());
+			_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
+			_hosts = ServerTestSupport.MapHosts(_server.HostMap);
+			Plane("Airplane3").Request();
+			Assert.True(ServerTestSupport.RunFramesUntil(() => Plane("Airplane3").IsReady));
+			EngineHost.Frame();
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<HangarAirplane>());
 		}
 
 		[Fact]
@@ -187,6 +196,10 @@ namespace Game.Tests
 
 			BuildUi(root => Card(Fill(Child(root.transform, "Starter").AddComponent<StarterPackScreen>()), "packItems", typeof(PackageCard), "StarterPackage"), typeof(InfoPopupScreen));
 			StarterPackScreen starter = UnityEngine.Object.FindObjectOfType<StarterPackScreen>();
+			int packsBought = 0;
+			starter.EventBoughtPack += () => packsBought++;
+			starter.gameObject.SetActive(false);
+			starter.gameObject.SetActive(true);
 			Get<PackageCard[]>(starter, "packItems")[0].Buy();
 			PaidBilling.Pay("starter.package");
 			EngineHost.RunSeconds(2.5f);
@@ -195,6 +208,7 @@ namespace Game.Tests
 			Assert.Equal(10000, App.User.SoftCurrency);
 			Assert.Equal(1, PlayerPrefs.GetInt(Notifications.SpecialPackBoughtSaveKey));
 			Assert.False(starter.gameObject.activeSelf);
+			Assert.Equal(1, packsBought);
 		}
 
 		[Fact]
@@ -247,6 +261,9 @@ namespace Game.Tests
 			screen.Show();
 			Assert.Equal(1000.ToString("N0"), Get<UILabel>(screen, "_price").text);
 			Assert.Equal("80%", Get<UILabel>(screen, "_percentage").text);
+			screen.Show();
+			EngineHost.Frame();
+			Assert.Single(Get<Transform>(screen, "_spawnPoint").GetComponentsInChildren<HangarAirplane>(true));
 
 			screen.ButtonPressed();
 			Assert.True(Screen<InfoPopupScreen>().IsActive());
