@@ -748,7 +748,7 @@ public class App : AppBase<App>
 			}
 			else
 			{
-				PlayerPrefs.SetFloat("TotalSessionTimes", PlayerPrefs.GetFloat("TotalSessionTimes", 0) - SessionLength + _pauseTime);
+				PlayerPrefs.SetFloat("TotalSessionTimes", PlayerPrefs.GetFloat("TotalSessionTimes", 0) - (_pauseTime - _sessionStartTime));
 			}
 		}
 	}

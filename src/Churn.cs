@@ -95,9 +95,11 @@ public class Churn : MonoBehaviour
         string country = "BR";
 
         
-            AndroidJavaClass cls = new AndroidJavaClass("java.util.Locale");
-            AndroidJavaObject locale = cls.CallStatic<AndroidJavaObject>("getDefault");
-            country = locale.Call<string>("getCountry");
+            using (AndroidJavaClass cls = new AndroidJavaClass("java.util.Locale"))
+            using (AndroidJavaObject locale = cls.CallStatic<AndroidJavaObject>("getDefault"))
+            {
+                country = locale.Call<string>("getCountry");
+            }
             
             Debug.Log("region: " + country);
             
@@ -157,6 +159,7 @@ public class Churn : MonoBehaviour
 		_data = string.IsNullOrEmpty(www.error) ? www.text : null;
 		if (_data != null)
 		{
+			_objectCache.Clear();
 			PlayerPrefs.SetString(PrefsKeyCacheData, _data);
 			PlayerPrefs.SetString(PrefsKeyCacheVersion, BuildNumber);
 		}

@@ -211,9 +211,11 @@ public class CrossPromo : MonoBehaviour
         string country = "BR";
 
         
-            AndroidJavaClass cls = new AndroidJavaClass("java.util.Locale");
-            AndroidJavaObject locale = cls.CallStatic<AndroidJavaObject>("getDefault");
-            country = locale.Call<string>("getCountry");
+            using (AndroidJavaClass cls = new AndroidJavaClass("java.util.Locale"))
+            using (AndroidJavaObject locale = cls.CallStatic<AndroidJavaObject>("getDefault"))
+            {
+                country = locale.Call<string>("getCountry");
+            }
             
             Debug.Log("region: " + country);
             
@@ -273,6 +275,7 @@ public class CrossPromo : MonoBehaviour
 		_data = string.IsNullOrEmpty(www.error) ? www.text : null;
 		if (_data != null)
 		{
+			_objectCache.Clear();
 			PlayerPrefs.SetString(PrefsKeyCacheData, _data);
 			PlayerPrefs.SetString(PrefsKeyCacheVersion, BuildNumber);
 		}
@@ -345,11 +348,15 @@ public class CrossPromo : MonoBehaviour
 		}
 		else
 		{
-			SaveImageToFile(campaign.ImageCachePath, www.texture);
+			var texture = www.texture;
+			SaveImageToFile(campaign.ImageCachePath, texture);
+			Destroy(texture);
 			campaign.isReady = true;
 			
 			Debug.Log("[CrossPromo] Image for campaign " + campaign.id + " OK! Image saved to cache");
 		}
+		
+		www.Dispose();
 	}
 
 	private void SaveImageToFile(string path, Texture2D texture)

@@ -119,7 +119,7 @@ public class LevelData : ScriptableObject, Framework.ISaveable, ISerializationCa
         } else if (numberOfStars == 2)
         {
             Star1IsCompleted = true;
-            Star3IsCompleted = true;
+            Star2IsCompleted = true;
         } else if (numberOfStars == 3)
         {
             Star1IsCompleted = true;

@@ -165,7 +165,7 @@ public class Notifications : MonoBehaviour
         if (fireTime > DateTime.Now)
         {
             var notification = new GameNotificationServices.GameNotification(_currentId++, StarterPackNotificationId);
-            notification.fireUTCDate = fireTime;
+            notification.fireUTCDate = fireTime.ToUniversalTime();
             notification.badgeCount = _currentId - 1;
             notification.alertBody = "Pilot, this is your last chance to get the starter pack";
             GameNotificationServices.ScheduleLocalNotification(notification);

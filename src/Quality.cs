@@ -112,7 +112,7 @@ public class Quality : MonoBehaviour
                                 break;
 
                             case 1: // medium
-                                QualitySettings.SetQualityLevel(2);
+                                QualitySettings.SetQualityLevel(1);
                                 break;
 
                             case 2: // low

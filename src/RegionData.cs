@@ -119,7 +119,7 @@ public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnu
         SelectedLevelChanged = null;
         Unlocked = null;
 		NumberProvider = null;
-        LevelCompleted = LevelWon = LevelFailed = null;
+        LevelCompleted = LevelWillWin = LevelWon = LevelFailed = null;
     }
 
     public bool Contains(LevelData level) { return _levels.Contains(level); }

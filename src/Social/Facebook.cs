@@ -228,6 +228,9 @@ namespace Social
 			
 			if(_localUser.Score == null) {
 				_ranking.QueryFacebookUser(_localUser.Id, (rankUser, res) => {
+					if (_localUser == null){
+						return;
+					}
 					if(rankUser == null) {
 						if(res) {
 							_localUser.Score = 0;
@@ -341,7 +344,7 @@ namespace Social
 				}
 
 				_ranking.QueryFacebookUserList(_friends.Keys, (rankUsers, res) => {
-					if(rankUsers == null) {
+					if(rankUsers == null || _friends == null) {
 						return;
 					}
 
