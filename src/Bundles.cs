@@ -161,6 +161,11 @@ public class Bundles : MonoBehaviour
 
 		yield return manifestOverrideLoaded;
 
+		if (manifestOverrideLoaded)
+		{
+			yield break;
+		}
+
 		string manifestUrl = BundlesUrl + ManifestName;
 
 		using (WWW www = new WWW(manifestUrl))
@@ -207,6 +212,8 @@ public class Bundles : MonoBehaviour
 	{
 		string bundleUrl = IncludedBundlesUrl + bundle.Name;
 
+		_bundlesStates[bundle].CurrentStatus = BundleState.Status.Loading;
+
 		using (WWW www = new WWW(bundleUrl))
 		{
 			while (!www.isDone)
@@ -223,6 +230,7 @@ public class Bundles : MonoBehaviour
 			}
 			else
 			{
+				bundleState.CurrentStatus = BundleState.Status.ErrorInvalidBundle;
 				Debug.LogErrorFormat("Error loading included bundle: {0}, {1}", bundle.Name, www.error);
 			}
 		}
@@ -334,7 +342,7 @@ public class Bundles : MonoBehaviour
 		{
 			_idleTime = 0;
 			var bundlesInQueue = _downloadQueue.Where(b => b.Www == null);
-			int checkDownloadOngoing = Mathf.Abs(MaxConnections - (bundlesInQueue.Count() - _downloadQueue.Count));
+			int checkDownloadOngoing = MaxConnections - (_downloadQueue.Count - bundlesInQueue.Count());
 
 			if (checkDownloadOngoing > 0)
 			{

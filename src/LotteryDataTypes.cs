@@ -91,7 +91,7 @@ public class DropPowerupLotteryRewardData : LotteryRewardData, ISerializationCal
 
     public override bool IsAvailable()
     {
-        return App.User.HasUnlockedPowerup(User.Profile.PowerupType.DROP);
+        return !App.User.HasUnlockedPowerup(User.Profile.PowerupType.DROP);
     }
 
     public void OnBeforeSerialize()
@@ -124,7 +124,7 @@ public class FlaresPowerupLotteryRewardData : LotteryRewardData, ISerializationC
 
     public override bool IsAvailable()
     {
-        return App.User.HasUnlockedPowerup(User.Profile.PowerupType.FLARES);
+        return !App.User.HasUnlockedPowerup(User.Profile.PowerupType.FLARES);
     }
 
     public void OnBeforeSerialize()

@@ -222,7 +222,7 @@ namespace User {
 
 			while(amount-->0) {
 				foreach(var i in pack.Items) {
-					if(!CanAdd(i.Item, i.Amount, out exceeded)) {
+					if(!CanAdd(i.Item, i.Amount * (amount + 1), out exceeded)) {
 						return false;
 					}
 				}

@@ -107,7 +107,7 @@ namespace User
                 bool completed = IsCompleted;
 
                 IsCompleted = true;
-                Stars = stars;
+                Stars = Mathf.Max(Stars, stars);
 
                 if (!completed && Completed != null)
                 {

@@ -469,7 +469,7 @@ namespace User
             saveData[SaveTag.Level]                = _userLevel;
             saveData[SaveTag.LotteryTickets]       = _lotteryTickets;
             saveData[SaveTag.CurrentLotteryPrize]  = _currentLotteryPrize;
-            saveData[SaveTag.LotteryRewardDate]    = _lotteryRewardDate.ToString("yyyy-MM-ddTHH:mm:sszzz");
+            saveData[SaveTag.LotteryRewardDate]    = _lotteryRewardDate.ToString("yyyy-MM-ddTHH:mm:ssZ");
 
 			saveData[SaveTag.SmokePowerup] = _unlockedSmokePowerUp;
 			saveData[SaveTag.WaterPowerup] = _unlockedWaterPowerUp;
@@ -511,7 +511,7 @@ namespace User
                 LotteryTickets = (int)saveData[SaveTag.LotteryTickets];
 
             if( saveData.Has(SaveTag.LotteryRewardDate) )
-                LotteryRewardDate = DateTime.Parse( (string) saveData[SaveTag.LotteryRewardDate]);
+                LotteryRewardDate = DateTime.Parse( (string) saveData[SaveTag.LotteryRewardDate], null, System.Globalization.DateTimeStyles.AdjustToUniversal);
 
             if (saveData.Has(SaveTag.CurrentLotteryPrize))
                 CurrentLotteryPrize = (int)saveData[SaveTag.CurrentLotteryPrize];

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -125,6 +126,13 @@ namespace Game.Tests
 				Assert.True(RunUntil(() => PlayerPrefs.GetString(CacheKey) != string.Empty));
 				cached = PlayerPrefs.GetString(CacheKey);
 			});
+			Play(root, false, folder, () =>
+			{
+				List<string> finished = new List<string>();
+				App.Bundles.EventFinishedRequest += finished.Add;
+				Assert.False(RunUntil(() => finished.Count > 1));
+				Assert.Equal(new[] { "Airplane1" }, finished);
+			});
 			File.WriteAllText(Path.Combine(root, HostManifest), "{ \"Bundles\": [ oops");
 
 			Play(root, false, folder, () =>
@@ -154,6 +162,28 @@ namespace Game.Tests
 				Assert.False(plane.IsReady);
 				Assert.Null(plane.Airplane);
 				Assert.Null(App.Bundles.FindPrefab("NoSuchAirplane"));
+			});
+		}
+
+		[Fact]
+		public void NoMoreThanFourDownloadsRunAtOnce()
+		{
+			string root = CopyOfHost();
+			string manifest = Path.Combine(root, HostManifest);
+			File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("\"Included\": true", "\"Included\": false"));
+			Play(root, false, null, () =>
+			{
+				Assert.True(RunUntil(() => App.Bundles.ManifestLoaded));
+				Plane("Airplane1").Request();
+				Plane("Airplane2").Request();
+				EngineHost.Frame();
+				foreach (string name in new[] { "Airplane3", "Airplane4", "Glider" })
+				{
+					Plane(name).Request();
+				}
+				EngineHost.Frame();
+				Assert.Single(LevelScene.Get<IList>(App.Bundles, "_downloadQueue").Cast<object>(), b => LevelScene.Get(b, "Www") == null);
+				Assert.True(RunUntil(() => Plane("Glider").IsReady));
 			});
 		}
 	}

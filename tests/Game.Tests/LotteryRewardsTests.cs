@@ -396,5 +396,15 @@ namespace Game.Tests
 			Assert.True(rewarded);
 			Assert.Equal(1, PlayerPrefs.GetInt("keyBRIBEVELPickFuSubmissions"));
 		}
+
+		[Fact]
+		public void APowerupPrizeIsAvailableUntilThePowerupIsUnlocked()
+		{
+			ServerTestSupport.BootInNewFolder();
+			LotteryRewardData[] prizes = { ScriptableObject.CreateInstance<DropPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<FlaresPowerupLotteryRewardData>() };
+			Assert.All(prizes, prize => Assert.True(prize.IsAvailable()));
+			Array.ForEach(prizes, prize => prize.Award());
+			Assert.All(prizes, prize => Assert.False(prize.IsAvailable()));
+		}
 }
 }

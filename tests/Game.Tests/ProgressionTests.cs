@@ -480,6 +480,12 @@ namespace Game.Tests
 			Assert.Same(regions[0][2], regions[0].Levels.Top);
 			Assert.Same(regions[0][2], regions.SelectedLevel);
 			Assert.Equal(3, App.User.TotalStars());
+
+			Levels.Level replayed = new Levels.Level(regions[0][2]);
+			replayed.Win(3);
+			replayed.Win(1);
+			Assert.Equal(3, replayed.Stars);
+			Assert.Equal(3, (int)((SaveObject)replayed.Save(null))["Stars"]);
 		}
 
 		[Fact]
@@ -488,7 +494,7 @@ namespace Game.Tests
 			Boot();
 			Profile user = App.User;
 			AirplaneData plane = (AirplaneData)DataLoader.Load("Airplane2");
-			DateTime rewardDate = new DateTime(2030, 1, 2, 3, 4, 5);
+			DateTime rewardDate = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
 			user.Inventory.Add(plane);
 			user.SelectedAirplane = plane;
 			user.SoftCurrency = 1234;
@@ -503,7 +509,18 @@ namespace Game.Tests
 			user.Regions[0][1].Win(true, false, true);
 			user.Regions[1].Unlock();
 
-			Restart();
+			string zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo"); // saved and loaded on a device east of UTC
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				Restart();
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
 			user = App.User;
 			plane = (AirplaneData)DataLoader.Load("Airplane2");
 			Assert.Same(plane, user.SelectedAirplane);

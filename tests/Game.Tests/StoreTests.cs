@@ -554,5 +554,22 @@ namespace Game.Tests
 				}
 			}
 		}
+
+		[Fact]
+		public void APackCanBeBoughtOnlyInAQuantityWhoseItemsAllFit()
+		{
+			Start();
+			ItemPackData.PackItem entry = new ItemPackData.PackItem();
+			Set(entry, "_item", Plane("Airplane2"));
+			Set(entry, "_amount", 1);
+			ItemPackData pack = ScriptableObject.CreateInstance<ItemPackData>();
+			Set(pack, "_items", new List<ItemPackData.PackItem> { entry });
+			StoreItem storeItem = ScriptableObject.CreateInstance<StoreItem>();
+			Set(storeItem, "_item", pack);
+
+			Assert.Equal(Store.BuyResult.Succeeded, App.Store.CanBuy(storeItem, 1));
+			Assert.Equal(Store.BuyResult.FailedCantBuyApply, App.Store.CanBuy(storeItem, 2));
+			Assert.False(App.User.Inventory.CanAdd(pack, 2));
+		}
 	}
 }
