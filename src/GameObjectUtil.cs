@@ -22,6 +22,12 @@ public class GameObjectUtil
 
         if (childRenders != null && childRenders.Length > 0)
         {
+            // Without a renderer of its own, the box starts at the first child's bounds, not at the origin.
+            if (r == null)
+            {
+                totalBounds = childRenders[0].bounds;
+            }
+
             for (int i = 0; i < childRenders.Length; i++)
             {
                 totalBounds.Encapsulate(childRenders[i].bounds);

@@ -1,6 +1,6 @@
 /*
- * Copies another transform's world position, rotation or active state each frame, as chosen by the
- * flags. Start applies the first copy at once.
+ * Copies another transform's world position, rotation or active state (the last onto this object's
+ * children) each frame, as chosen by the flags. Start applies the first copy at once.
  */
 using UnityEngine;
 
@@ -38,10 +38,12 @@ public class MirrorTransform : MonoBehaviour {
 		}
 
 		if (_activeState) {
-			// Once this object is inactive its own Update stops, so it cannot reactivate itself.
-			if(this.transform.gameObject.activeInHierarchy != _transform.gameObject.activeInHierarchy) {
-				this.transform.gameObject.SetActive(_transform.gameObject.activeInHierarchy);
-				Debug.Log ("aaa");
+			// The children take the target's active state: this object stays active, so its Update keeps following.
+			foreach (Transform child in transform) {
+				if(child.gameObject.activeSelf != _transform.gameObject.activeInHierarchy) {
+					child.gameObject.SetActive(_transform.gameObject.activeInHierarchy);
+					Debug.Log ("aaa");
+				}
 			}
 		}
 	}

@@ -45,13 +45,13 @@ public class RotateChildren : MonoBehaviour
 
     private void Update()
     {
+        // One easing step a frame, shared by all children: with speed 1 and delta 0.02 it covers 2% of
+        // the remaining gap.
+        _currentFactor = Mathf.Lerp(_currentFactor, _targetFactor, GameTime.DeltaTime * _speed);
+        float angle = Mathf.LerpAngle(_angleMin, _angleMax, _currentFactor);
         int i = 0;
         foreach( Transform child in transform )
         {
-            // This advances once per child, so three children move the factor three easing steps
-            // per frame: with speed 1 and delta 0.02, each step covers 2% of the remaining gap.
-            _currentFactor = Mathf.Lerp(_currentFactor, _targetFactor, GameTime.DeltaTime * _speed);
-            float angle = Mathf.LerpAngle(_angleMin, _angleMax, _currentFactor);
             // The angle is applied on top of the stored base rotation.
             child.localRotation = _rotation[i++] * Quaternion.AngleAxis(angle, _axis);
         }

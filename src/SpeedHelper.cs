@@ -28,7 +28,7 @@ public class SpeedHelper : MonoBehaviour
 		
 		transform.localEulerAngles	= new Vector3(0, 0, -degrees);
 		
-		endSpeed			/= maxValue;
+		endSpeed			= (endSpeed - minValue) / (maxValue - minValue);
 		endSpeed			-= startPercent;
 		
 		_sprite.fillAmount 	= endSpeed;

@@ -106,7 +106,8 @@ public class Spline : MonoBehaviour
 	void GenerateGeometry()
 	{
 		Mesh mesh = meshFilter.sharedMesh;
-		if (!mesh)
+		// Only a mesh this component made is rewritten; any other (e.g. a project asset) is replaced, not changed.
+		if (!mesh || mesh.name != "GeneratedMesh")
 		{
 			mesh = new Mesh();
 			mesh.name = "GeneratedMesh";
@@ -117,7 +118,7 @@ public class Spline : MonoBehaviour
 		tangents = new Vector4[2 * points.Count];
 		uvs = new Vector2[2 * points.Count];
 		// Two triangles per gap between consecutive samples, three indices each.
-		triangles = new int[3 * (2 * points.Count - 2)];
+		triangles = new int[3 * Mathf.Max(0, 2 * points.Count - 2)];
 		float uf = 1.0f / points.Count;
 		
 		for (int i = 0; i < points.Count; i++)
@@ -181,10 +182,10 @@ public class Spline : MonoBehaviour
 		if (Application.isPlaying)
 			return;
 		
-		if (meshFilter && meshFilter.sharedMesh)
+		if (meshFilter && meshFilter.sharedMesh && meshFilter.sharedMesh.name == "GeneratedMesh")
 		{
-			// Passing true allows the mesh to be destroyed even when it is an asset.
-			DestroyImmediate(meshFilter.sharedMesh, true);
+			// Only the generated mesh is destroyed; assets are never allowed to be.
+			DestroyImmediate(meshFilter.sharedMesh);
 			meshFilter.sharedMesh = null;
 		}
 	}

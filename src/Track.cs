@@ -113,7 +113,7 @@ public class Track : MonoBehaviour
     {
         if ( _helper != null )
         {
-            _helper.LookAt(forward, Vector3.up);
+            _helper.LookAt(_helper.position + forward, Vector3.up);
             _helper.Rotate(0f, 0f, zAngle);
             
             return _helper.right;
@@ -155,7 +155,7 @@ public class Track : MonoBehaviour
             
             Vector3 forward = (nextNodePos - nodePos);
             Vector3 nextForward = forward;
-            if ( i < render_nodes.Length - 3 )
+            if ( i < render_nodes.Length - 2 )
             {
                 nextForward = (render_nodes[ i + 2] - render_nodes[i + 1]);
                

@@ -66,9 +66,9 @@ public class WorldToScreenIcon : MonoBehaviour
         // z is depth in front of the camera, so zero or less means the target is behind it.
         _visual.SetActive(screenPoint.z > 0f);  
 
-        // Example: min 10, max 1000, depth 505 gives (505-10)/1000 = 0.495, so the scale sits
-        // about halfway between max and min.
-        float distanceFactor = (Mathf.Clamp(screenPoint.z, _minDistance, _maxDistance) - _minDistance) / _maxDistance;
+        // Example: min 10, max 1000, depth 505 gives (505-10)/(1000-10) = 0.5, so the scale sits
+        // halfway between max and min.
+        float distanceFactor = (Mathf.Clamp(screenPoint.z, _minDistance, _maxDistance) - _minDistance) / (_maxDistance - _minDistance);
 
         Vector3 scale = Vector3.Lerp(_scaleMin, _scaleMax, 1f - distanceFactor);
 

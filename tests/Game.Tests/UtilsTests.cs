@@ -85,6 +85,36 @@ namespace Game.Tests
 			Assert.True(broken);
 		}
 
+		[Fact]
+		public void BoundsEncloseOnlyTheRenderersAndMirroredActiveStateComesBack()
+		{
+			EngineHost.Reset();
+			var holder = new GameObject("holder");
+			foreach (float x in new[] { 100f, 110f })
+			{
+				var part = new GameObject("part");
+				part.AddComponent<MeshRenderer>();
+				part.transform.parent = holder.transform;
+				part.transform.position = new Vector3(x, 50f, 0f);
+			}
+			Bounds bounds = GameObjectUtil.FindGameObjectBounds(holder);
+			Assert.True(bounds.min == new Vector3(100f, 50f, 0f) && bounds.max == new Vector3(110f, 50f, 0f), bounds.min + " " + bounds.max);
+
+			var target = new GameObject("target");
+			var mirror = new GameObject("mirror").AddComponent<MirrorTransform>();
+			var content = new GameObject("content");
+			content.transform.parent = mirror.transform;
+			LevelScene.Set(mirror, "_transform", target.transform);
+			LevelScene.Set(mirror, "_activeState", true);
+			EngineHost.Frame();
+			target.SetActive(false);
+			EngineHost.RunFrames(2);
+			Assert.False(content.activeInHierarchy);
+			target.SetActive(true);
+			EngineHost.RunFrames(2);
+			Assert.True(content.activeInHierarchy);
+		}
+
 		static IEnumerator Run(IEnumerator wait, System.Action then)
 		{
 			yield return wait;
