@@ -24,7 +24,7 @@ public class SmokePowerupLotteryRewardData : LotteryRewardData, ISerializationCa
 
     public override bool IsAvailable()
     {
-        return App.User.HasUnlockedPowerup(User.Profile.PowerupType.SMOKE);
+        return !App.User.HasUnlockedPowerup(User.Profile.PowerupType.SMOKE);
     }
 
     #region Serialization callbacks

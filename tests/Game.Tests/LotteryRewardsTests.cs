@@ -409,7 +409,7 @@ namespace Game.Tests
 		public void APowerupPrizeIsAvailableUntilThePowerupIsUnlocked()
 		{
 			ServerTestSupport.BootInNewFolder();
-			LotteryRewardData[] prizes = { ScriptableObject.CreateInstance<DropPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<FlaresPowerupLotteryRewardData>() };
+			LotteryRewardData[] prizes = { ScriptableObject.CreateInstance<DropPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<WaterPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<FlaresPowerupLotteryRewardData>(), ScriptableObject.CreateInstance<SmokePowerupLotteryRewardData>() };
 			Assert.All(prizes, prize => Assert.True(prize.IsAvailable()));
 			Array.ForEach(prizes, prize => prize.Award());
 			Assert.All(prizes, prize => Assert.False(prize.IsAvailable()));
