@@ -372,6 +372,10 @@ public class Airplane : MonoBehaviour
         {
             _visual.SetActive(true);
             _groundExploder.gameObject.SetActive(false);
+            if (_waterExploder != null)
+            {
+                _waterExploder.gameObject.SetActive(false);
+            }
         }
         
         _isWater = App.User.SelectedAirplane.IsWater;
@@ -964,11 +968,11 @@ public class Airplane : MonoBehaviour
         if (EventStateChanged != null)
         {
             EventStateChanged(this, previousState, currentState);
+        }
 
-            if (_powerUp!=null)
-            {
-                _powerUp.OnAirplaneStateChange(previousState, currentState);
-            }
+        if (_powerUp!=null)
+        {
+            _powerUp.OnAirplaneStateChange(previousState, currentState);
         }
     }
 
@@ -1237,7 +1241,7 @@ public class Airplane : MonoBehaviour
         _currentState = snapshot.State;
         rigidbody.isKinematic = true;
         transform.position = snapshot.Position;
-        transform.forward = new Vector3(snapshot.Velocity.x, 0, snapshot.Velocity.z);
+        transform.rotation = Quaternion.Euler(0, snapshot.Direction.y, 0);
         rigidbody.freezeRotation = true;
 
         rigidbody.isKinematic = false;
@@ -1282,7 +1286,10 @@ public class Airplane : MonoBehaviour
         if (!_paused)
         {
             _paused = true;
-            _speedEffect.gameObject.SetActive(false);
+            if (_speedEffect != null)
+            {
+                _speedEffect.gameObject.SetActive(false);
+            }
             StopMovement();
 
             if (_powerUp!=null)

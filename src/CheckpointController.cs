@@ -62,6 +62,11 @@ public class CheckpointController : MonoBehaviour
 	}
 	
 	[ContextMenu("RestoreCheckpoint")]
+	void RestoreLastCheckPointMenu()
+	{
+		RestoreLastCheckPoint();
+	}
+
 	public CheckpointTrigger RestoreLastCheckPoint(int selected = 0)
 	{
 		if (_airplane != null) 

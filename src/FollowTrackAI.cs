@@ -49,7 +49,7 @@ public class FollowTrackAI : MonoBehaviour
 		_pathPoints = _track.GetPath();
 		_controlPoints = _track.ControlPoints;
 		_betweenNodeCount = _track.BetweenNodeCount+1;
-		_currentPathPoint = initialNode*_track.BetweenNodeCount;
+		_currentPathPoint = initialNode*_betweenNodeCount;
 
 		if (_currentPositionAsInitial == false)
 		{

@@ -238,7 +238,7 @@ public class MissionController:MonoBehaviour,ISerializationCallbackReceiver
 		{
 			if(_currentMissionIndex>0)
 			{
-				_objectives[_currentMissionIndex].EventPositionCutscene -= new System.Action<List<Vector3>>(RepositionCutscene);
+				_objectives[_currentMissionIndex-1].EventPositionCutscene -= new System.Action<List<Vector3>>(RepositionCutscene);
 			}
 			_objectives[_currentMissionIndex].EventPositionCutscene += new System.Action<List<Vector3>>(RepositionCutscene);
 			_objectives[_currentMissionIndex].EventCompleted+= new System.Action(ObjectiveCompleted);

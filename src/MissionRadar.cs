@@ -57,6 +57,8 @@ public class MissionRadar
             _objectives.Clear();
         if(_visbleOnRadar != null)
             _visbleOnRadar.Clear();
+        if(_freeFlightObjectives != null)
+            _freeFlightObjectives.Clear();
         _items.Clear();
     }
 

@@ -37,6 +37,8 @@ public class Powerup : MonoBehaviour
     public void OnResume() {
         
         if(_state == State.ACTIVE) {
+            // A pause fade still pending would disable the object again after Activate.
+            StopAllCoroutines();
             Activate();
         }
     }

@@ -50,7 +50,7 @@ public class PushUpAirTrigger : MonoBehaviour
 
     private void OnTriggerEnter(Collider collider)
     {
-        if (_changed || AirplanecolliderTag != collider.tag)
+        if (AirplanecolliderTag != collider.tag)
             return;
         _changed = true;
         _state = TriggerState.Enter;
@@ -58,7 +58,7 @@ public class PushUpAirTrigger : MonoBehaviour
 
     private void OnTriggerExit(Collider collider)
     {
-        if (_changed || AirplanecolliderTag != collider.tag)
+        if (AirplanecolliderTag != collider.tag)
             return;
         _changed = true;
         _state = TriggerState.Exit;
@@ -69,7 +69,7 @@ public class PushUpAirTrigger : MonoBehaviour
         if (_changed && _changedStateTimer < .5f)
         {
             _changedStateTimer += GameTime.DeltaTime;
-            if (_changedStateTimer >= GameTime.DeltaTime)
+            if (_changedStateTimer >= .5f)
             {
                 _changed = false;
                 _changedStateTimer = 0;
@@ -92,13 +92,13 @@ public class PushUpAirTrigger : MonoBehaviour
         var parent = gameObject.transform.parent;
         while (parent != null)
         {
-            if (parent.parent && parent.parent.rigidbody)
+            if (parent.rigidbody)
             {
-                return parent.parent.gameObject;
+                return parent.gameObject;
             }
             parent = parent.parent;
         }
-        return parent.gameObject;
+        return gameObject.transform.root.gameObject;
     }
 	
     public void PlaceRandom()

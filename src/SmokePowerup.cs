@@ -1,6 +1,7 @@
 /*
  * Smoke powerup that runs until toggled again. A second Toggle while active marks it STOPPING,
- * which blocks further toggles until the fade ends at INACTIVE.
+ * which blocks further toggles until the fade ends at INACTIVE; with the object inactive in the
+ * hierarchy no fade can run, so it is INACTIVE at once.
  */
 using UnityEngine;
 
@@ -14,6 +15,9 @@ public class SmokePowerup : Powerup
         else if (_state == State.ACTIVE) {
             if (!this.gameObject.activeInHierarchy) {
                 Debug.Log("attempt to stop while inactive");
+                // No coroutine can run here, so stop at once.
+                Reset();
+                return;
             }
             _state = State.STOPPING;
             StartCoroutine(Stop(0, 0.5f, State.INACTIVE));

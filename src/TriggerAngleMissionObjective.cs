@@ -124,7 +124,7 @@ public class TriggerAngleMissionObjective : MissionObjective
         // 355 and the gate at 3, angle3 is -8 and the pass succeeds.
         angle1 = collider.transform.eulerAngles.z > 180 ? collider.transform.eulerAngles.z - 360 : collider.transform.eulerAngles.z;
         angle2 = this.transform.eulerAngles.z > 180 ? this.transform.eulerAngles.z - 360 : this.transform.eulerAngles.z;
-        angle3=angle1-angle2;
+        angle3=Mathf.DeltaAngle(angle2, angle1);
         // Only enter events reach the angle check, so completion needs _triggerState set to Enter.
         CheckCompleted(TriggerState.Enter, collider,angle3);
     }

@@ -136,7 +136,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheControlSchemeIsChosenOnThePauseAndOptionsScreensAndTheTiltIsCalibrated()
 		{
-			LevelScene scene = Fly();
+			LevelScene scene = Fly(prefab => LevelScene.Set(prefab.GetComponent<Airplane>(), "_speedEffect", null));
 			Airplane airplane = scene.Airplane;
 			Assert.NotNull(airplane.GetComponent<ArcadeAirplaneController>());
 			string save = System.IO.Path.Combine(Application.persistentDataPath, "savegame");
@@ -205,7 +205,6 @@ namespace Game.Tests
 			{
 				AddPowerup<SmokePowerup>(prefab);
 				((LotteryRewardData)Resources.Load("LotterySmoke")).Award();
-				prefab.transform.Find("_waterExploder").gameObject.SetActive(false);
 			}, (s, parent) =>
 			{
 				MissionTests.Gate(s, parent);
@@ -306,6 +305,17 @@ namespace Game.Tests
 			Assert.False(smoke.gameObject.activeSelf);
 			smoke.Toggle(Airplane.State.Flying);
 			Assert.True(smoke.gameObject.activeSelf);
+			smoke.OnPause();
+			EngineHost.RunSeconds(0.2f);
+			smoke.OnResume();
+			EngineHost.RunSeconds(0.6f);
+			Assert.True(smoke.gameObject.activeSelf && Emitting(smoke));
+			smoke.OnPause();
+			EngineHost.RunSeconds(0.6f);
+			smoke.Toggle(Airplane.State.Flying);
+			Assert.False(smoke.gameObject.activeSelf);
+			smoke.Toggle(Airplane.State.Flying);
+			Assert.True(smoke.gameObject.activeSelf && Emitting(smoke));
 		}
 
 		[Fact]

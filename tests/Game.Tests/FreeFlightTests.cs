@@ -180,6 +180,12 @@ namespace Game.Tests
 			EngineHost.RunSeconds(2f);
 			Assert.False(scene.FreeFlight.IsObjectiveActive());
 			Assert.False(counter.gameObject.activeSelf);
+
+			MissionRadar radar = new MissionRadar(new List<MissionObjective>(), new List<VisibleOnRadar>());
+			radar.AddFreeFlightObjective(job);
+			Assert.Single(radar.GetRadarItems(Vector2.zero, 1000f, 1f));
+			radar.ClearAll();
+			Assert.Empty(radar.GetRadarItems(Vector2.zero, 1000f, 1f));
 		}
 
 		[Fact]
@@ -248,12 +254,15 @@ namespace Game.Tests
 				Collider wing = LevelScene.Add<BoxCollider>("Wing", LevelScene.Add<Transform>("Model", scene.Airplane.transform));
 				wing.tag = "AirplaneBody";
 				trigger.SendMessage("OnTriggerEnter", wing);
-				EngineHost.Frame();
+				EngineHost.RunSeconds(0.6f);
 				Assert.True(((GameObject)LevelScene.Get(scene.Hud, "_gliderWind")).activeSelf);
 				scene.Airplane.rigidbody.isKinematic = true;
 				float height = scene.Airplane.Position.y;
 				trigger.SendMessage("OnTriggerStay", wing);
 				Assert.Equal(height + 20f * Time.deltaTime, scene.Airplane.Position.y, 3);
+				LevelScene.Set(trigger, "_parent", null);
+				trigger.SendMessage("OnTriggerStay", scene.Body);
+				Assert.Equal(height + 40f * Time.deltaTime, scene.Airplane.Position.y, 3);
 				scene.Airplane.rigidbody.isKinematic = false;
 				((UIProgressBar)LevelScene.Get(scene.Hud, "_throttleBar")).value = 0f;
 				scene.Hud.ThrottleChanged();

@@ -621,6 +621,9 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(0f, 100f, 500f), path[5]);
 			Assert.Equal(new Vector3(500f, 100f, 1000f), path[10]);
 			Assert.InRange(path[2].z, 150f, 250f);
+			FollowTrackAI second = new GameObject("AIPlane2").AddComponent<FollowTrackAI>();
+			second.Init(track, false, false, 100f, 1);
+			Assert.Equal(path[5], second.transform.position);
 
 			Vector3 start = ai.position;
 			EngineHost.RunSeconds(2f);
