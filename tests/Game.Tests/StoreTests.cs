@@ -40,13 +40,19 @@ namespace Game.Tests
 			}
 		}
 
+		// Starts the bundle host and maps the game's hosts to it; Dispose stops it.
+		void ServeBundles()
+		{
+			_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
+			_hosts = ServerTestSupport.MapHosts(_server.HostMap);
+		}
+
 		// Boots the game; with readyPlanes, the bundle host serves them and they are downloaded first.
 		void Start(params string[] readyPlanes)
 		{
 			if (readyPlanes.Length > 0)
 			{
-				_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
-				_hosts = ServerTestSupport.MapHosts(_server.HostMap);
+				ServeBundles();
 			}
 			ServerTestSupport.BootInNewFolder();
 			new GameObject("MusicContainer").AddComponent<MusicContainer>(); // clears the quitting flag an earlier test's quit left
@@ -94,8 +100,7 @@ namespace Game.Tests
 
 			// The first screen, left while Airplane3 was downloading, spawns nothing once the download ends.
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<HangarAirplane>());
-			_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
-			_hosts = ServerTestSupport.MapHosts(_server.HostMap);
+			ServeBundles();
 			Plane("Airplane3").Request();
 			Assert.True(ServerTestSupport.RunFramesUntil(() => Plane("Airplane3").IsReady));
 			EngineHost.Frame();
