@@ -119,14 +119,14 @@ public class TriggerAngleMissionObjective : MissionObjective
 
     void OnTriggerEnter(Collider collider)
     {
-        float angle1, angle2, angle3;
+        float airplaneRoll, gateRoll, rollDifference;
         // Maps eulerAngles.z from 0..360 to -180..180, e.g. 355 becomes -5; with the airplane at
-        // 355 and the gate at 3, angle3 is -8 and the pass succeeds.
-        angle1 = collider.transform.eulerAngles.z > 180 ? collider.transform.eulerAngles.z - 360 : collider.transform.eulerAngles.z;
-        angle2 = this.transform.eulerAngles.z > 180 ? this.transform.eulerAngles.z - 360 : this.transform.eulerAngles.z;
-        angle3=Mathf.DeltaAngle(angle2, angle1);
+        // 355 and the gate at 3, rollDifference is -8 and the pass succeeds.
+        airplaneRoll = collider.transform.eulerAngles.z > 180 ? collider.transform.eulerAngles.z - 360 : collider.transform.eulerAngles.z;
+        gateRoll = this.transform.eulerAngles.z > 180 ? this.transform.eulerAngles.z - 360 : this.transform.eulerAngles.z;
+        rollDifference=Mathf.DeltaAngle(gateRoll, airplaneRoll);
         // Only enter events reach the angle check, so completion needs _triggerState set to Enter.
-        CheckCompleted(TriggerState.Enter, collider,angle3);
+        CheckCompleted(TriggerState.Enter, collider,rollDifference);
     }
 
     void OnTriggerExit(Collider collider)
@@ -196,22 +196,22 @@ public class TriggerAngleMissionObjective : MissionObjective
     }
     void setShadow()
     {
-        float aPlaneZ;
+        float rollChange;
         // Turns by the previous roll minus the current one, so turns accumulate as the negated
         // airplane roll: the plane at 30 and then 40 gives turns of -30 and then -10.
-        aPlaneZ = this.planeZrotation - _airplane.transform.rotation.eulerAngles.z;
+        rollChange = this.planeZrotation - _airplane.transform.rotation.eulerAngles.z;
         this.planeZrotation = _airplane.transform.rotation.eulerAngles.z;
-        _shadow.transform.Rotate(Vector3.forward, aPlaneZ);
+        _shadow.transform.Rotate(Vector3.forward, rollChange);
     }
     bool isGreen()
     {
-        float angle1, angle2, angle3;
-        angle1 = _shadow.transform.eulerAngles.z;
-        angle2 = this.transform.eulerAngles.z;
+        float shadowRoll, gateRoll, rollDifference;
+        shadowRoll = _shadow.transform.eulerAngles.z;
+        gateRoll = this.transform.eulerAngles.z;
         // DeltaAngle wraps the difference into -180..180, so 355 and 5 differ by 10 and land just
         // outside the tolerance.
-        angle3 = Mathf.DeltaAngle(angle1, angle2);
-        return Mathf.Abs(angle3) < _maxAngleDifference;
+        rollDifference = Mathf.DeltaAngle(shadowRoll, gateRoll);
+        return Mathf.Abs(rollDifference) < _maxAngleDifference;
     }
     void Update()
     {
