@@ -41,7 +41,7 @@ public class PushUpAirTrigger : MonoBehaviour
         {
             if (_parent == null)
             {
-                _parent = FindParetnWithRigidBody(collider.gameObject);
+                _parent = FindParentWithRigidBody(collider.gameObject);
             }
 
             _parent.transform.Translate(Vector3.up * _force * Time.deltaTime);
@@ -87,9 +87,9 @@ public class PushUpAirTrigger : MonoBehaviour
         }
     }
 
-    private GameObject FindParetnWithRigidBody(GameObject gameObject)
+    private GameObject FindParentWithRigidBody(GameObject child)
     {
-        var parent = gameObject.transform.parent;
+        var parent = child.transform.parent;
         while (parent != null)
         {
             if (parent.rigidbody)
@@ -98,7 +98,7 @@ public class PushUpAirTrigger : MonoBehaviour
             }
             parent = parent.parent;
         }
-        return gameObject.transform.root.gameObject;
+        return child.transform.root.gameObject;
     }
 	
     public void PlaceRandom()

@@ -20,17 +20,17 @@ public class SetActiveDelay : MonoBehaviour
 		ActiveDelay (_gameObject, _active, _delay);
 	}
 
-	private void ActiveDelay (GameObject gameObject , bool active , float delay)
+	private void ActiveDelay (GameObject target , bool active , float delay)
 	{
 		// The coroutine runs on this component, so disabling or destroying it first cancels the
 		// switch.
-		StartCoroutine( SetActiveDelayCoroutine(gameObject, active, delay) );
+		StartCoroutine( SetActiveDelayCoroutine(target, active, delay) );
 	}
 
-	private IEnumerator SetActiveDelayCoroutine(GameObject gameObject, bool active, float delay) 
+	private IEnumerator SetActiveDelayCoroutine(GameObject target, bool active, float delay) 
 	{
 			yield return new WaitForSeconds (delay);
-			gameObject.SetActive (active);
+			target.SetActive (active);
 	}
 
 }
