@@ -19,7 +19,7 @@ public class ObjectsEnabler : MonoBehaviour
 	{
 		foreach (GameObject go in _objects)
 		{
-			go.SetActive((true));
+			go.SetActive(true);
 		}
 	}
 

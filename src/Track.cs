@@ -100,10 +100,10 @@ public class Track : MonoBehaviour
         
         int itemsPerNode = ( _betweenNodeCount + 1 );
         int endPointIndex = Mathf.FloorToInt( pathIndex / itemsPerNode );
-        float itemIndex = (pathIndex % itemsPerNode) / itemsPerNode;
+        float segmentFraction = (pathIndex % itemsPerNode) / itemsPerNode;
         if ( endPointIndex < controlPoints.Length - 1 )
         {
-            angle = Mathf.LerpAngle( controlPoints[endPointIndex].Angle, controlPoints[endPointIndex + 1].Angle, itemIndex);
+            angle = Mathf.LerpAngle( controlPoints[endPointIndex].Angle, controlPoints[endPointIndex + 1].Angle, segmentFraction);
         }   
         
         return angle;
