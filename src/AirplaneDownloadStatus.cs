@@ -99,33 +99,33 @@ public class AirplaneDownloadStatus : MonoBehaviour
 
 	}
 	
-	private string FormatBytes (long a, long b)
+	private string FormatBytes (long current, long total)
 	{
-		if ( a < 0 || b < 0 )
+		if ( current < 0 || total < 0 )
 		{
 			return "";
 		}
 		
-		if ( b < 512)
+		if ( total < 512)
 		{
-			return string.Format("{0} / {1} B", a, b);
+			return string.Format("{0} / {1} B", current, total);
 		}
 		
-		if ( b < ( 512 * 1024 ) )
+		if ( total < ( 512 * 1024 ) )
 		{
-			return string.Format("{0:0.00} / {1:0.0} KB", (( double ) a) / 1024.0, (( double ) b) / 1024.0);
+			return string.Format("{0:0.00} / {1:0.0} KB", (( double ) current) / 1024.0, (( double ) total) / 1024.0);
 		}
 		
-		a /= 1024;
-		b /= 1024;
+		current /= 1024;
+		total /= 1024;
 
-		if ( b < ( 512 * 1024 ) )
+		if ( total < ( 512 * 1024 ) )
 		{
-			return string.Format("{0:0.00} / {1:0.0} MB", (( double ) a) / 1024.0, (( double ) b) / 1024.0);
+			return string.Format("{0:0.00} / {1:0.0} MB", (( double ) current) / 1024.0, (( double ) total) / 1024.0);
 		}
   
-        a /= 1024;
-        b /= 1024;             
-        return string.Format("{0:0.00} / {1:0.00} GB", (( double ) a ) / 1024.0, (( double ) b ) / 1024.0);
+        current /= 1024;
+        total /= 1024;             
+        return string.Format("{0:0.00} / {1:0.00} GB", (( double ) current ) / 1024.0, (( double ) total ) / 1024.0);
 	}
 }
