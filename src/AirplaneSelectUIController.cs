@@ -473,8 +473,8 @@ public class AirplaneSelectUIController : UIScreen
 				_autoScrollTime = 0;
 			
 				float temp = _autoScrollInitial;
-				_autoScrollInitial = (_autoScrollTarget);
-				_autoScrollTarget = (temp);
+				_autoScrollInitial = _autoScrollTarget;
+				_autoScrollTarget = temp;
 			}
 		}
 	}
@@ -484,8 +484,8 @@ public class AirplaneSelectUIController : UIScreen
 		if (PlayerPrefs.GetInt(StartAutoScrollSaveKey, 1) == 1 && _listAnchor.shouldMoveHorizontally)
 		{
 			_autoScrollTime = 0f;
-			_autoScrollInitial = (0f);
-			_autoScrollTarget = (1f);
+			_autoScrollInitial = 0f;
+			_autoScrollTarget = 1f;
 		
 			_autoScroll = true;
 		}
@@ -542,9 +542,9 @@ public class AirplaneSelectUIController : UIScreen
 		instance.transform.localPosition = Vector3.zero;
 		instance.transform.localScale = Vector3.one;
 		
-		float height = instance.collider2D.bounds.size.x*instance.transform.localScale.x;
+		float width = instance.collider2D.bounds.size.x*instance.transform.localScale.x;
 		instance.transform.Translate(new Vector3(pos, 0, 0));
-		pos += height;
+		pos += width;
 
 		return instance;
 	}

@@ -54,6 +54,6 @@ public class AnimatedNumericalText : MonoBehaviour
 		_animating = true;
 		_animationTime = animationTime;
 		_currentAnimationTime = 0;
-		_goalValue = (setValue);
+		_goalValue = setValue;
 	}
 }
