@@ -268,7 +268,7 @@ public class HudScreen : UIScreen
 
         _mRoot = NGUITools.FindInParents<UIRoot>(this.gameObject);
 
-        _ratio = (float)(_mRoot.activeHeight/(float)Screen.height);
+        _ratio = _mRoot.activeHeight/(float)Screen.height;
 
         _width = Mathf.Ceil(Screen.width * _ratio);
 
@@ -670,7 +670,7 @@ public class HudScreen : UIScreen
 
     public void ChangeRadarSize()
     {
-        if ((_currentRadarViewScale = _currentRadarViewScale + 1) > 3)
+        if (++_currentRadarViewScale > 3)
         {
             _currentRadarViewScale = 1;
         }
@@ -715,7 +715,7 @@ public class HudScreen : UIScreen
 
     public void UpdateTargetFocus(Vector3 targetPos)
     {
-        if (!_targetFocus.gameObject.activeSelf || !(bool)_targetFocusTransform) return;
+        if (!_targetFocus.gameObject.activeSelf || !_targetFocusTransform) return;
 
         Vector3 tempVector = Camera.main.WorldToScreenPoint(targetPos);
 
@@ -843,27 +843,27 @@ public class HudScreen : UIScreen
         instance.GetComponent<WorldToScreenIcon>().SetTarget(target);
     }
     
-    public void ChangePosition(int obj)
+    public void ChangePosition(int position)
     {
         if (!(_racePositionLabel.gameObject.activeSelf))
         {
             _racePositionLabel.gameObject.SetActive(true);
         }
-        if (obj == 1)
+        if (position == 1)
         {
-            _racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationFirst");
+            _racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationFirst");
         }
-        else if (obj == 2)
+        else if (position == 2)
         {
-            _racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationSecond");
+            _racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationSecond");
         }
-        else if (obj == 3)
+        else if (position == 3)
         {
-            _racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationThird");
+            _racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationThird");
         }
         else
         {
-            _racePositionLabel.text = obj.ToString() + Localization.Get("HudRaceAbreviationForth");
+            _racePositionLabel.text = position.ToString() + Localization.Get("HudRaceAbreviationForth");
         }
     }
     
