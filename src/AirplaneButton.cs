@@ -157,7 +157,7 @@ public class AirplaneButton : MonoBehaviour
     {
         
         AirplaneStoreItem storeItem = App.Offers.OffersList.Find(x => x.Item.UniqueId == _airplane.UniqueId);
-        if ( (bool)storeItem )
+        if ( storeItem )
         {
             if ( App.User.Inventory[_airplane].Amount > 0 )
             {

@@ -39,13 +39,13 @@ public class BuyButton : MonoBehaviour
 			_softBG.SetActive(true);
 			_Offer.SetActive(false);
 		
-			AirplaneStoreItem offeri = App.Offers.OffersList.Find(x => x.Item.UniqueId == storeItem.Item.UniqueId);
-			if(offeri)
+			AirplaneStoreItem offer = App.Offers.OffersList.Find(x => x.Item.UniqueId == storeItem.Item.UniqueId);
+			if(offer)
 			{
 				_Offer.SetActive(true);
 				_price.text = string.Format("{0:N0}", storeItem.SoftCurrencyCost); 
-				_percentage.text = ((int)(offeri.SoftCurrencyDiscount*100)).ToString()+"%";
-				_originalPrice.text = string.Format("{0:N0}", offeri.OriginalPrice); 
+				_percentage.text = ((int)(offer.SoftCurrencyDiscount*100)).ToString()+"%";
+				_originalPrice.text = string.Format("{0:N0}", offer.OriginalPrice); 
 			}
 			else
 			{

@@ -182,13 +182,13 @@ public class LotteryScreen : UIScreen
 
         lotteryPrizes.Remove(middleRewardData);
 
-        LotteryRewardData rewardDataU = lotteryPrizes[UnityEngine.Random.Range(0, lotteryPrizes.Count)];
-        lotteryPrizes.Remove(rewardDataU);
+        LotteryRewardData upperRewardData = lotteryPrizes[UnityEngine.Random.Range(0, lotteryPrizes.Count)];
+        lotteryPrizes.Remove(upperRewardData);
 
-        LotteryRewardData rewardDataD = lotteryPrizes[UnityEngine.Random.Range(0, lotteryPrizes.Count)];
+        LotteryRewardData bottomRewardData = lotteryPrizes[UnityEngine.Random.Range(0, lotteryPrizes.Count)];
 
-        _upperResultCell.GetComponent<LotteryCell>().Setup(rewardDataU);
-        _bottomResultCell.GetComponent<LotteryCell>().Setup(rewardDataD);
+        _upperResultCell.GetComponent<LotteryCell>().Setup(upperRewardData);
+        _bottomResultCell.GetComponent<LotteryCell>().Setup(bottomRewardData);
     }
 
     private void ShowResultCells(bool show)
