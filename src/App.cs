@@ -124,9 +124,9 @@ public class App : AppBase<App>
 		return _savedObjectives;
 	}
 
-	void SetSavedObjectives(List<PassengersObjectiveSave> s)
+	void SetSavedObjectives(List<PassengersObjectiveSave> objectives)
 	{
-		_savedObjectives = s;
+		_savedObjectives = objectives;
 	}
 
 	#region Debug
@@ -545,7 +545,7 @@ public class App : AppBase<App>
 	{
 		base.Awake();
 		
-		Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		_audioEnabled = (PlayerPrefs.GetInt("AudioEnabled", 1) == 1);
 		_musicEnabled = (PlayerPrefs.GetInt("MusicEnabled", 1) == 1);
@@ -597,14 +597,14 @@ public class App : AppBase<App>
 	
 	public static void SocialConnect(Action<bool> callBack)
 	{
-		UnityEngine.Social.localUser.Authenticate((bool r) =>
+		UnityEngine.Social.localUser.Authenticate((bool success) =>
 		{
 			if(callBack != null)
 			{
-				callBack(r);
+				callBack(success);
 			}
 			
-			if (r)
+			if (success)
 			{
 				Achievements.Refresh();
 			}

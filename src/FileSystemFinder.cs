@@ -79,20 +79,20 @@ public class FileSystemFinder
 
 	public static string GetFilePath()
 	{
-		string datainfosPath1, ex1 = string.Empty;
-		datainfosPath1 = GetAndroidDataPathWay1(out ex1);
+		string path, error = string.Empty;
+		path = GetAndroidDataPathWay1(out error);
 		
-		if(string.IsNullOrEmpty(datainfosPath1))
+		if(string.IsNullOrEmpty(path))
 		{
-			datainfosPath1 = GetAndroidDataPathWay2(out ex1);
+			path = GetAndroidDataPathWay2(out error);
 		}
 		
 		// By using Unity API
-		if(string.IsNullOrEmpty(datainfosPath1))
+		if(string.IsNullOrEmpty(path))
 		{
-			datainfosPath1 = Application.persistentDataPath;
+			path = Application.persistentDataPath;
 		}
 		
-		return datainfosPath1;
+		return path;
 	}
 }
