@@ -342,11 +342,11 @@ public class Bundles : MonoBehaviour
 		{
 			_idleTime = 0;
 			var bundlesInQueue = _downloadQueue.Where(b => b.Www == null);
-			int checkDownloadOngoing = MaxConnections - (_downloadQueue.Count - bundlesInQueue.Count());
+			int freeConnections = MaxConnections - (_downloadQueue.Count - bundlesInQueue.Count());
 
-			if (checkDownloadOngoing > 0)
+			if (freeConnections > 0)
 			{
-				foreach (var bundleState in bundlesInQueue.Take(checkDownloadOngoing))
+				foreach (var bundleState in bundlesInQueue.Take(freeConnections))
 				{
 					StartCoroutine(DoDownload(bundleState));
 				}
@@ -358,12 +358,12 @@ public class Bundles : MonoBehaviour
 			{
 				if (!_allAirplanesReady && App.State != App.AppState.Level && UnityEngine.Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork)
 				{
-					AirplaneData ungeneratedAirplane = App.User.Inventory.GetItemsData<AirplaneData>().FirstOrDefault(w => !IsAirplaneCached(w));
+					AirplaneData uncachedAirplane = App.User.Inventory.GetItemsData<AirplaneData>().FirstOrDefault(w => !IsAirplaneCached(w));
 
-					if (ungeneratedAirplane != null)
+					if (uncachedAirplane != null)
 					{
 						_allAirplanesReady = false;
-						RequestAirplane(ungeneratedAirplane);
+						RequestAirplane(uncachedAirplane);
 					}
 					else
 					{
@@ -556,8 +556,8 @@ public class Bundles : MonoBehaviour
 			return null;
 		}
 
-		UnityEngine.Object reward = _bundlesStates[bundle].AssetBundle.Load(AssetNamePrefix + prefabName, typeof(GameObject));
-		return reward as GameObject;
+		UnityEngine.Object asset = _bundlesStates[bundle].AssetBundle.Load(AssetNamePrefix + prefabName, typeof(GameObject));
+		return asset as GameObject;
 	}
 
 	private IEnumerable<Manifest.Bundle> GetAirplaneBundles(AirplaneData airplane)
