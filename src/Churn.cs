@@ -112,10 +112,7 @@ public class Churn : MonoBehaviour
 	{
 		get
 		{
-			bool isTablet = false;
-
-			isTablet = GetScreenSizeInches() > 6;
-			return isTablet;
+			return GetScreenSizeInches() > 6;
 		}
 	}
 	
@@ -186,14 +183,14 @@ public class Churn : MonoBehaviour
 	{
 		if (_churnsList == null) return;
 		
-		int campaigns = 0;
+		int count = 0;
 		
-		foreach(var campaign in _churnsList)
+		foreach(var userInfo in _churnsList)
 		{
-			if (campaigns++ >= MAX_CAMPAIGNS_REQUEST)
+			if (count++ >= MAX_CAMPAIGNS_REQUEST)
 				break;
 		
-			Debug.Log("usuario está no segmento: " + campaign.segment);
+			Debug.Log("usuario está no segmento: " + userInfo.segment);
 		}
 	}
 	

@@ -228,10 +228,7 @@ public class CrossPromo : MonoBehaviour
 	{
 		get
 		{
-			bool isTablet = false;
-
-			isTablet = GetScreenSizeInches() > 6;
-			return isTablet;
+			return GetScreenSizeInches() > 6;
 		}
 	}
 	
@@ -310,11 +307,11 @@ public class CrossPromo : MonoBehaviour
 				break;
 				
 			if (!campaign.isReady)
-				DownloadtImage(campaign);
+				RequestImage(campaign);
 		}
 	}
 	
-	private void DownloadtImage(Campaign campaign)
+	private void RequestImage(Campaign campaign)
 	{
 		if (campaign.ImageCachePath == null)
 		{
