@@ -15,25 +15,25 @@ public class AirplaneOffer : UIScreen {
 	public void ShowOffer ()
     {
         MissionData data = App.User.Regions.SelectedLevel as MissionData;
-        AirplaneData output = null;
+        AirplaneData offerAirplane = null;
         foreach ( AirplaneData item in data.MissionAirplanes )
         {
             if ( item.StoreItem.IapId != null && !App.User.Inventory.Contains(item) )
             {               
-                output = item;
+                offerAirplane = item;
                 break;
             }   
         }
 
-        if ( output != null )
+        if ( offerAirplane != null )
         {
-            _offerAirplane    = output;
+            _offerAirplane    = offerAirplane;
             _image.mainTexture = _offerAirplane.Thumbnail2D;
             _title.text = string.Format(Localization.Get("MissionFailOfferDesc"), _offerAirplane.Name);
             
-            if ( !output.IsReady )
+            if ( !offerAirplane.IsReady )
             {
-                output.Request();
+                offerAirplane.Request();
             }
             
             Show ();    

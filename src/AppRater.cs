@@ -37,10 +37,10 @@ public class AppRater : Framework.AutoCreateSingleton<AppRater>
                 return null;
             }
 
-            string language = SystemInfo.operatingSystem;
+            string operatingSystem = SystemInfo.operatingSystem;
             foreach (var pair in Url)
             {
-                if (language.Contains(pair.Key))
+                if (operatingSystem.Contains(pair.Key))
                 {
                     return pair.Value;
                 }
