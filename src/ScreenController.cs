@@ -96,10 +96,10 @@ public class ScreenController : MonoBehaviour
 	{
 		foreach (UIScreen screen in _screenList)
 		{
-			UIScreen type = screen.GetComponent(screenType) as UIScreen;
+			UIScreen found = screen.GetComponent(screenType) as UIScreen;
 			
-			if (type != null)
-				return type;
+			if (found != null)
+				return found;
 		}
 
 		return null;

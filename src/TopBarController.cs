@@ -61,8 +61,8 @@ public class TopBarController : MonoBehaviour
 
         if (AMenu.hide_something_ctr)
         {
-            GameObject obj5 = GameObject.Find("WidgetAdCoins");
-            obj5.SetActive(false);
+            GameObject adCoinsWidget = GameObject.Find("WidgetAdCoins");
+            adCoinsWidget.SetActive(false);
         }
 
     }

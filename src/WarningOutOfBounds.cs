@@ -5,15 +5,15 @@ public class WarningOutOfBounds : UIScreen
 	[SerializeField]
 	private UILabel _countDown;
 
-	string text;
+	string _countDownFormat;
 
 	private void Awake()
 	{
-		text = Localization.Get("HudOutOfBoundsTime");
+		_countDownFormat = Localization.Get("HudOutOfBoundsTime");
 	}
 
 	public void SetCountDownValue(int value)
 	{
-		_countDown.text = string.Format(text, value);
+		_countDown.text = string.Format(_countDownFormat, value);
 	}
 }
