@@ -34,7 +34,7 @@ public class RouletteScreen : UIScreen
     private int[] divisions = { 360, 34, 71, 107, 143, 178, 215, 250, 287, 322 };
     private int _spinning =-1;
     private int soundPointer;
-    private int i;
+    private int _prizeIndex;
     private bool _d40=true;
     #region Unity Methods
 
@@ -61,9 +61,9 @@ public class RouletteScreen : UIScreen
 
 		_topBarController.ShowCoins(false);
 
-        foreach (var _roulettes in _roulettet)
+        foreach (var highlight in _roulettet)
         {
-            _roulettes.gameObject.SetActive(false);
+            highlight.gameObject.SetActive(false);
 
         }
 		
@@ -122,7 +122,7 @@ public class RouletteScreen : UIScreen
             if (_roulette.transform.rotation.eulerAngles.z > spots[0] &&
                 _roulette.transform.rotation.eulerAngles.z < spots[1])
             {
-                i = 0;
+                _prizeIndex = 0;
 
                 _d40 = false;
                 StartCoroutine ("blink");
@@ -133,7 +133,7 @@ public class RouletteScreen : UIScreen
             else if (_roulette.transform.rotation.eulerAngles.z > spots[2] &&
                      _roulette.transform.rotation.eulerAngles.z < spots[3])
             {
-                i = 1;
+                _prizeIndex = 1;
                 _d40 = true;
                 StartCoroutine ("blink");
                 _spinning = 3;
@@ -142,7 +142,7 @@ public class RouletteScreen : UIScreen
             else if (_roulette.transform.rotation.eulerAngles.z > spots[4] &&
                      _roulette.transform.rotation.eulerAngles.z < spots[5])
             {
-                i = 2;
+                _prizeIndex = 2;
                 _d40 = false;
                 StartCoroutine ("blink");
                 _spinning = 3;
@@ -151,7 +151,7 @@ public class RouletteScreen : UIScreen
             else if (_roulette.transform.rotation.eulerAngles.z > spots[6] &&
                      _roulette.transform.rotation.eulerAngles.z < spots[7])
             {
-                i = 3;
+                _prizeIndex = 3;
                 _d40 = true;
                 StartCoroutine ("blink");
                 _spinning = 3;
@@ -186,24 +186,24 @@ public class RouletteScreen : UIScreen
     }
 
     IEnumerator blink() {
-        _roulettet[i].gameObject.SetActive(true);
+        _roulettet[_prizeIndex].gameObject.SetActive(true);
         yield return new WaitForSeconds(.3f);
 
-        _roulettet[i].gameObject.SetActive(false);
+        _roulettet[_prizeIndex].gameObject.SetActive(false);
         yield return new WaitForSeconds(.3f);
 
-        _roulettet[i].gameObject.SetActive(true);
+        _roulettet[_prizeIndex].gameObject.SetActive(true);
         yield return new WaitForSeconds(.3f);
 
-        _roulettet[i].gameObject.SetActive(false);
+        _roulettet[_prizeIndex].gameObject.SetActive(false);
         yield return new WaitForSeconds(.3f);
 
-        _roulettet[i].gameObject.SetActive(true);
+        _roulettet[_prizeIndex].gameObject.SetActive(true);
         yield return new WaitForSeconds(.3f);
 
-        _roulettet[i].gameObject.SetActive(false);
+        _roulettet[_prizeIndex].gameObject.SetActive(false);
         yield return new WaitForSeconds(.3f);
-        _roulettet[i].gameObject.SetActive(true);
+        _roulettet[_prizeIndex].gameObject.SetActive(true);
         yield return new WaitForSeconds(.3f);
 		_rouletteDiscountStore.setDiscount(_d40);
 		_rouletteDiscountStore.gameObject.SetActive(true);
@@ -255,9 +255,9 @@ public class RouletteScreen : UIScreen
                 rouletteSound();
                 if (Input.GetKeyDown(KeyCode.Space))
 				{
-                    foreach (var _roulettes in _roulettet)
+                    foreach (var highlight in _roulettet)
                     {
-                        _roulettes.gameObject.SetActive(false);
+                        highlight.gameObject.SetActive(false);
 
                     }
 
@@ -269,9 +269,9 @@ public class RouletteScreen : UIScreen
             case 3:
                 if (Input.GetKeyDown(KeyCode.Space))
 				{
-                        foreach (var _roulettes in _roulettet)
+                        foreach (var highlight in _roulettet)
                         {
-                            _roulettes.gameObject.SetActive(false);
+                            highlight.gameObject.SetActive(false);
 
                         }
 
