@@ -385,19 +385,19 @@ public class MissionSelectController : UIScreen
 	/// <param name="pos">Pos.</param>
 	private void BuildHorizontalList(User.RegionList items, ref float pos)
 	{
-		foreach (var it in items)
+		foreach (var region in items)
 		{
-			if (!it.Hidden)
+			if (!region.Hidden)
 			{
 				// add item to list and buttons to dictionary
 				var buttonCollection = InstantiateListItem(ref pos, _listItem, _listAnchor.transform);
-				var list = buttonCollection.GetComponent<MissionButtonsListItem>();
-				list.Setup(it);
-				list.EventFreeFlightSelected += OnFreeflightSelected;
-				_regions.Add(it, buttonCollection.transform);
+				var listItem = buttonCollection.GetComponent<MissionButtonsListItem>();
+				listItem.Setup(region);
+				listItem.EventFreeFlightSelected += OnFreeflightSelected;
+				_regions.Add(region, buttonCollection.transform);
 
 				// add the starting tip to the card thingy
-				if (it.Number == 0)
+				if (region.Number == 0)
 				{
 					GameObject tip;
 					tip = ((ObjectEnablerTip)TipSystemManager.GetTip("StartMission")).TipObject;
@@ -409,7 +409,7 @@ public class MissionSelectController : UIScreen
 					tip.transform.localPosition = new Vector3(269,-230, 0);
 				}
 				
-				if(it.Number == 1)
+				if(region.Number == 1)
 				{
 					GameObject tip;
 					tip = ((ObjectEnablerTip)TipSystemManager.GetTip("LandMission")).TipObject;
@@ -440,9 +440,7 @@ public class MissionSelectController : UIScreen
 		newItem.transform.localPosition = Vector3.zero;
 		newItem.transform.localScale = Vector3.one;
 		float size;
-		var bounds = newItem.collider2D.bounds;
-		var items = bounds.size;
-		size = items.x * newItem.transform.localScale.x;
+		size = newItem.collider2D.bounds.size.x * newItem.transform.localScale.x;
 		newItem.transform.Translate(new Vector3(pos ,0,0));
 		pos += size;
 		return newItem;
@@ -497,7 +495,7 @@ public class MissionSelectController : UIScreen
 			if(count > interval)
 			{
 				PlayerPrefs.SetInt("RouletteCount", 0);
-				Invoke("ShowRouletteScreen", (float)0);
+				Invoke("ShowRouletteScreen", 0f);
 				return true;
 			}
 		}
@@ -513,7 +511,7 @@ public class MissionSelectController : UIScreen
 			if(count > interval && this.GetComponentInParent<ScreenController>().GetScreen<OneTimeOfferScreen>().FindOffer())
 			{
 				PlayerPrefs.SetInt("OneTimeOfferCount", 0);
-				Invoke("ShowOntTimeOfferScreen", (float)0);
+				Invoke("ShowOntTimeOfferScreen", 0f);
 				return true;
 			}
 		}
