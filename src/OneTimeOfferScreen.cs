@@ -129,7 +129,7 @@ public class OneTimeOfferScreen : UIScreen
             _name.text = _selected.StoreItem.Item.Name;
             _price.text = string.Format("{0:N0}", price);
             _percentage.text = ((int)(_discount * 100)).ToString() + "%";
-            _originalPrice.text = string.Format("{0:N0}", _selected.StoreItem.SoftCurrencyCost);;
+            _originalPrice.text = string.Format("{0:N0}", _selected.StoreItem.SoftCurrencyCost);
 
             Destroy(_model);
             GameObject model = Instantiate(airplane.AirplaneHangar) as GameObject;
@@ -176,8 +176,8 @@ public class OneTimeOfferScreen : UIScreen
     private Offer FindOffer(float discount)
     {
         int current = App.User.SoftCurrency;
-        Offer item = null;
-        int result = int.MaxValue;
+        Offer bestOffer = null;
+        int smallestDiff = int.MaxValue;
 
         foreach(Offer offer in _possibleOffers)
         {
@@ -187,14 +187,14 @@ public class OneTimeOfferScreen : UIScreen
             int price = Mathf.RoundToInt(offer.StoreItem.SoftCurrencyCost * (1 - discount));
             int diff = price - current;
 
-            if (diff > 0 && diff < _maxDiff && diff < result)
+            if (diff > 0 && diff < _maxDiff && diff < smallestDiff)
             {
-                result = diff;
-                item = offer;
+                smallestDiff = diff;
+                bestOffer = offer;
             }
         }
 
-        return item;
+        return bestOffer;
     }
 
     public void ButtonPressed()
