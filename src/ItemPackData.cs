@@ -50,28 +50,28 @@ public class ItemPackData : ItemData
     {
         get
         {
-            int num = 0;
-            foreach (PackItem items in _items)
+            int total = 0;
+            foreach (PackItem packItem in _items)
             {
-                num += items.Amount;
+                total += packItem.Amount;
             }
-            return num;
+            return total;
         }
     }
 
     public int AmountOfType<T>() where T : InventoryItemData
     {
-        int num = 0;
-        foreach (PackItem items in this._items)
+        int total = 0;
+        foreach (PackItem packItem in this._items)
         {
             // The is test also matches subclasses of T and fails for null items. For example,
             // entries T:3 and other:2 give 3.
-            if (items.Item is T)
+            if (packItem.Item is T)
             {
-                num += items.Amount;
+                total += packItem.Amount;
             }
         }
-        return num;
+        return total;
     }
 
     public static bool IsPackOf<T>(ItemData item) where T : InventoryItemData
