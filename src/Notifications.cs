@@ -68,8 +68,8 @@ public class Notifications : MonoBehaviour
         wwwForm.AddField("fields[locale]", locale);
         wwwForm.AddField("fields[region]", region);
         OAuthManager oauth = new OAuthManager(RemotePushConsumerKey, RemotePushConsumerSecret);
-        string _apiUrl = RemotePushBaseUrl + "/" + SystemInfo.deviceUniqueIdentifier;
-        string url = oauth.generateURL("PUT", _apiUrl, null);
+        string apiUrl = RemotePushBaseUrl + "/" + SystemInfo.deviceUniqueIdentifier;
+        string url = oauth.generateURL("PUT", apiUrl, null);
         var headers = new Dictionary<string, string> { { "x-li-format", "json" } };
         using (var www = new WWW(url, wwwForm.data, headers))
         {
@@ -174,10 +174,10 @@ public class Notifications : MonoBehaviour
 
     private void ScheduleComeBackForDays(params int[] days)
     {
-        foreach (var i in days)
+        foreach (var day in days)
         {
             var notification = new GameNotificationServices.GameNotification(_currentId++, RemindAboutItNotificationId);
-            notification.fireUTCDate = DateTime.UtcNow.AddDays(i);
+            notification.fireUTCDate = DateTime.UtcNow.AddDays(day);
             notification.badgeCount = _currentId - 1;
             notification.alertBody = Localization.Get(_comeBackMessages[UnityEngine.Random.Range(0, _comeBackMessages.Count)]);
             GameNotificationServices.ScheduleLocalNotification(notification);
@@ -189,24 +189,23 @@ public class Notifications : MonoBehaviour
         Analytics.RemoteNotificationsAccepted();
 
         Debug.Log("OnRegistrationSucceeded: " + registrationId);
-        var registerIdCopy = registrationId;
 
-        if (string.IsNullOrEmpty(registerIdCopy))
+        if (string.IsNullOrEmpty(registrationId))
         {
             GoogleCloudMessaging.register(_gcmSenderID);
         }
         else
         {
-            var _locale = new AndroidJavaClass("java.util.Locale");
-            var _defLocale = _locale.CallStatic<AndroidJavaObject>("getDefault");
-            var region = _defLocale.Call<string>("getCountry");
-            var language = _defLocale.Call<string>("getLanguage");
+            var localeClass = new AndroidJavaClass("java.util.Locale");
+            var defaultLocale = localeClass.CallStatic<AndroidJavaObject>("getDefault");
+            var region = defaultLocale.Call<string>("getCountry");
+            var language = defaultLocale.Call<string>("getLanguage");
 
             Debug.Log("region: " + region + " locale: " + language);
             if (string.IsNullOrEmpty(region) || string.IsNullOrEmpty(language))
                 return;
 
-            StartCoroutine(SendDeviceToken(registerIdCopy, language, region, string.Empty));
+            StartCoroutine(SendDeviceToken(registrationId, language, region, string.Empty));
         }
     }
 
@@ -227,9 +226,9 @@ public class Notifications : MonoBehaviour
     {
         Debug.Log("Notification Received");
 
-        foreach (var key in message)
+        foreach (var entry in message)
         {
-            Debug.Log(key.Key + ": " + key.Value);
+            Debug.Log(entry.Key + ": " + entry.Value);
         }
     }
 
