@@ -43,12 +43,12 @@ public class Offers : MonoBehaviour
 	/// <summary>
 	/// String reference to offer 1.
 	/// </summary>
-	private string _Offer1 = string.Empty;
+	private string _offer1Id = string.Empty;
 
 	/// <summary>
 	/// String reference to offer 2.
 	/// </summary>
-	private string _Offer2 = string.Empty;
+	private string _offer2Id = string.Empty;
 
     /// <summary>
     /// Possible offers list.
@@ -107,8 +107,8 @@ public class Offers : MonoBehaviour
 		// The constants are PlayerPrefs keys; the underscored fields hold the saved airplane ids.
 		string timeString = PlayerPrefs.GetString(OfferStartTime, string.Empty);
 		_coinsAtStart = PlayerPrefs.GetInt(OfferStartCoins, 0);
-		_Offer1 = PlayerPrefs.GetString(Offer1, string.Empty);
-		_Offer2 = PlayerPrefs.GetString(Offer2, string.Empty);
+		_offer1Id = PlayerPrefs.GetString(Offer1, string.Empty);
+		_offer2Id = PlayerPrefs.GetString(Offer2, string.Empty);
 
         if(timeString != string.Empty)
 		{
@@ -132,21 +132,21 @@ public class Offers : MonoBehaviour
         List<AirplaneStoreItem> items = new List<AirplaneStoreItem>(App.Store.GetItems<AirplaneStoreItem>());
 
         //Offer 1 looping through oll items to find our item.
-        AirplaneStoreItem _offer1 = items.Find(x => x.Item.UniqueId == _Offer1);
+        AirplaneStoreItem offer1 = items.Find(x => x.Item.UniqueId == _offer1Id);
 		// Rebuilt from scratch on each check, so the list holds only the currently saved offers.
 		_offersList.Clear();
-		if (_offer1 != null)
+		if (offer1 != null)
 		{
-			_offersList.Add(_offer1);
-			_offer1.IsOffer = true;
+			_offersList.Add(offer1);
+			offer1.IsOffer = true;
 		}
 
         //Offer 2 looping through oll items to find our item.
-        AirplaneStoreItem _offer2 = items.Find(x => x.Item.UniqueId == _Offer2);
-		if (_offer2 != null)
+        AirplaneStoreItem offer2 = items.Find(x => x.Item.UniqueId == _offer2Id);
+		if (offer2 != null)
 		{
-			_offer2.IsOffer = true;
-			_offersList.Add(_offer2);
+			offer2.IsOffer = true;
+			_offersList.Add(offer2);
 		}
 
     }
@@ -183,8 +183,8 @@ public class Offers : MonoBehaviour
 		_coinsAtStart = App.User.SoftCurrency;
         // Reset before saving so the six-hour window and the price band both start now.
         _timeAtStart = DateTime.UtcNow;
-		_Offer1 = string.Empty;
-		_Offer2 = string.Empty;
+		_offer1Id = string.Empty;
+		_offer2Id = string.Empty;
 		
 		// save prefs
         PlayerPrefs.SetInt(OfferStartCoins, _coinsAtStart);
@@ -196,8 +196,8 @@ public class Offers : MonoBehaviour
 
 		// Saved after CreateOffers has run; if no candidate qualifies, the empty ids are what gets
 		// stored.
-		PlayerPrefs.SetString(Offer1, _Offer1);
-		PlayerPrefs.SetString(Offer2, _Offer2);
+		PlayerPrefs.SetString(Offer1, _offer1Id);
+		PlayerPrefs.SetString(Offer2, _offer2Id);
     }
 
     private void CreateOffers()
@@ -245,25 +245,25 @@ public class Offers : MonoBehaviour
 
         // Indices 0 to Count - 1; the int overload of Random.Range excludes its maximum, so every
         // index can be picked, and removing the first choice keeps the second offer distinct.
-        List<int> _offerCounters = new List<int>();
+        List<int> offerIndices = new List<int>();
         for (int i = 0; i < _possibleOffersList.Count; i++)
         {
-            _offerCounters.Add(i);
+            offerIndices.Add(i);
         }
 
         // Pick first offer.
-        int offer1Counter = _offerCounters[UnityEngine.Random.Range(0, _offerCounters.Count)];
-        _Offer1 = _possibleOffersList[offer1Counter].Item.UniqueId;
+        int offer1Index = offerIndices[UnityEngine.Random.Range(0, offerIndices.Count)];
+        _offer1Id = _possibleOffersList[offer1Index].Item.UniqueId;
 
         // Only a single offer, no reason to pick a second one.
         if (_possibleOffersList.Count < 2)
             return;
 
         // Prevent offering the first offer again, that would be pointless.
-        _offerCounters.Remove(offer1Counter);
+        offerIndices.Remove(offer1Index);
 
         // Pick a second offer.
-        int offer2Counter = _offerCounters[UnityEngine.Random.Range(0, _offerCounters.Count)];
-        _Offer2 = _possibleOffersList[offer2Counter].Item.UniqueId;
+        int offer2Index = offerIndices[UnityEngine.Random.Range(0, offerIndices.Count)];
+        _offer2Id = _possibleOffersList[offer2Index].Item.UniqueId;
     }
 }
