@@ -34,7 +34,7 @@ public class GameRanking
 
 	public void QueryFacebookUser(string facebookId, Action<RankUser, bool> done)
 	{
-		QueryFacebookUserList(new string[] { facebookId }, (users, res) => done(res ? users.FirstOrDefault(user => user.FacebookId == facebookId) : null, res));
+		QueryFacebookUserList(new string[] { facebookId }, (users, succeeded) => done(succeeded ? users.FirstOrDefault(user => user.FacebookId == facebookId) : null, succeeded));
 	}
 
 	public void QueryFacebookUserList(IEnumerable<string> facebookIds, Action<IEnumerable<RankUser>, bool> done)
