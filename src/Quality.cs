@@ -76,10 +76,10 @@ public class Quality : MonoBehaviour
                 s = SystemInfo.graphicsDeviceName;
                 if (s != null)
                 {
-                    int usage;
-                    if (OpenGlPerformance.TryGetValue(s, out usage))
+                    int performance;
+                    if (OpenGlPerformance.TryGetValue(s, out performance))
                     {
-                        switch (usage)
+                        switch (performance)
                         {
                             case 0: // high
                                 QualitySettings.SetQualityLevel(2);
@@ -102,10 +102,10 @@ public class Quality : MonoBehaviour
                 s = SystemInfo.deviceModel;
                 if (s != null)
                 {
-                    int usage;
-                    if (ModelPerformance.TryGetValue(s, out usage))
+                    int performance;
+                    if (ModelPerformance.TryGetValue(s, out performance))
                     {
-                        switch (usage)
+                        switch (performance)
                         {
                             case 0: // high
                                 QualitySettings.SetQualityLevel(2);

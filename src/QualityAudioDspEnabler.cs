@@ -20,9 +20,9 @@ public class QualityAudioDspEnabler : QualityEnablerBase
     {
         foreach (Type type in DspTypes)
         {
-            Behaviour reverbZone = GetComponent(type) as Behaviour;
-            if (reverbZone != null)
-                reverbZone.enabled = App.Quality.AudioDsp;
+            Behaviour dspBehaviour = GetComponent(type) as Behaviour;
+            if (dspBehaviour != null)
+                dspBehaviour.enabled = App.Quality.AudioDsp;
         }
     }
 }
