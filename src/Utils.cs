@@ -258,7 +258,7 @@ public static class Utils
         value.mainTexture = texture;
         value.transform.localScale = new Vector3(
 			value.transform.localScale.x,
-			texture.height * (float)value.transform.localScale.x / texture.width,
+			texture.height * value.transform.localScale.x / texture.width,
 			value.transform.localScale.z);
     }
 
@@ -269,7 +269,7 @@ public static class Utils
     {
         value.mainTexture = texture;
         value.transform.localScale = new Vector3(
-			texture.width * (float)value.transform.localScale.y / texture.height,
+			texture.width * value.transform.localScale.y / texture.height,
 			value.transform.localScale.y,
 			value.transform.localScale.z);
     }

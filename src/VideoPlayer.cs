@@ -38,26 +38,26 @@ public class VideoPlayer : MonoBehaviour {
   private void SetState(bool state) {
     _playButton.GetComponent<UIButton>().enabled = state;
     _playButton.GetComponent<UISprite>().alpha = state ? 1f : 0f;
-    float num = state ? 0f : 1f;
-    Color col = new Color(num, num, num);
+    float shade = state ? 0f : 1f;
+    Color col = new Color(shade, shade, shade);
     foreach(UILabel label in gameObject.GetComponentsInChildren<UILabel>()) {
       label.color = col;
     }
   }
 
   public bool canShow() {
-    bool flag = false;
+    bool show = false;
     if (App.Ads.IsVideoEnabled && isAvailable()) {
       _managerIconVideoOrSurvey.UpdateIconAndCheckForSurvey();
       if (_videoCounter <= 0) {
-        flag = true;
+        show = true;
       } else if (App.User.HasCompletedMission) {
         App.User.HasCompletedMission = false;
         _videoCounter--;
         SaveVideoCounter();
       }
     }
-    return flag;
+    return show;
   }
 
   public void Show() {
