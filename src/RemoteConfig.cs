@@ -88,10 +88,10 @@ public class RemoteConfig : MonoBehaviour
 
     public T Get<T>(string rootElement) where T : new()
     {
-        object obj;
-        if (_objectCache.TryGetValue(rootElement, out obj) && obj is T)
+        object cached;
+        if (_objectCache.TryGetValue(rootElement, out cached) && cached is T)
         {
-            return (T)obj;
+            return (T)cached;
         }
 
         if (string.IsNullOrEmpty(_data))

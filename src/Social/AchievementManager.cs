@@ -145,19 +145,17 @@ namespace Social
 
         public void UpdateAchievement(AchievementType achievementType, float step)
         {
-            var achievements = _achievements;
-            var index = achievements.FindIndex(a => a.AchievementType == achievementType);
-            RegisterAchievement(achievementType, (step * 100) / achievements[index].Steps);
+            var index = _achievements.FindIndex(a => a.AchievementType == achievementType);
+            RegisterAchievement(achievementType, (step * 100) / _achievements[index].Steps);
         }
 
         public void RegisterAchievement(AchievementType achievementType, float percent = 100f)
         {
-            var achievements = _achievements;
-            var index = achievements.FindIndex(a => a.AchievementType == achievementType);
+            var index = _achievements.FindIndex(a => a.AchievementType == achievementType);
 
             if (index != -1 && UnityEngine.Social.localUser.authenticated)
             {
-                UnityEngine.Social.ReportProgress(achievements[index].AchievementId, percent, r => { });
+                UnityEngine.Social.ReportProgress(_achievements[index].AchievementId, percent, r => { });
             }
         }
 
