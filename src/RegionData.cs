@@ -94,9 +94,9 @@ public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnu
     }
 
     public int CollectedStars() {
-        int t, c;
-        CountStars(out t, out c);
-        return c;
+        int total, collected;
+        CountStars(out total, out collected);
+        return collected;
     }
 
     public void CountStars(out int total, out int collected) {
@@ -273,10 +273,10 @@ public class RegionData : ScriptableObject, ISerializationCallbackReceiver, IEnu
 
         public LevelData Top {
             get {
-                var max = this[Count - 1];
+                var last = this[Count - 1];
 
-                if (max.IsCompleted)
-                    return max;
+                if (last.IsCompleted)
+                    return last;
                 else
                     return Unlocked.LastOrDefault();
             }

@@ -359,13 +359,13 @@ namespace User
                 return;
             }
             
-            foreach (var key in saveFrame)
+            foreach (var pair in saveFrame)
             {
-                var levelData = _data.FindLevel(key.Key);
+                var levelData = _data.FindLevel(pair.Key);
                 Level level;
                 if (levelData != null && _levels.TryGetValue(levelData, out level))
                 {
-                    level.Load(key.Value, document);
+                    level.Load(pair.Value, document);
                 }
             }
         }
