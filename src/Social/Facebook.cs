@@ -285,8 +285,8 @@ namespace Social
 					var installed = data.ContainsKey("installed");
 
 					if(installed) {
-						IUser miuser;
-						if(!_friends.TryGetValue(id, out miuser)) {
+						IUser friend;
+						if(!_friends.TryGetValue(id, out friend)) {
 							// If we have too many friends, ignore subsequent ones.
 							if(_friends.Count >= MaxFriends) {
 								continue;
@@ -296,12 +296,12 @@ namespace Social
 							user.Name = name;
 							user.Picture = _emptyProfilePicture;
 							_friends.Add(id, user);
-							miuser = user;
+							friend = user;
 
 							OnUserChanged(user);
 						}
 						
-						var asUser = (User)miuser;
+						var asUser = (User)friend;
 						if(asUser.Picture == _emptyProfilePicture) {
 							API(GetSquarePictureURL(id), HttpMethod.GET, (fbPictureResult) => {
 								if(fbPictureResult.Error != null) {
@@ -349,9 +349,9 @@ namespace Social
 					}
 
 					foreach(var rankUser in rankUsers) {
-						IUser miuser;
-	 					if(_friends.TryGetValue(rankUser.FacebookId, out miuser)) {
-							var user = (User)miuser;
+						IUser friend;
+	 					if(_friends.TryGetValue(rankUser.FacebookId, out friend)) {
+							var user = (User)friend;
 							user.Score = rankUser.Score;
 							OnUserChanged(user);
 						}
