@@ -109,8 +109,8 @@ public class FollowTrackAI : MonoBehaviour
 		transform.LookAt(transform.position + _currentHeading);
 
 
-		int currentIndex = Mathf.FloorToInt((float)(_currentPathPoint/_betweenNodeCount));
-		float currentInTotal = (float)_currentPathPointFactor + _currentPathPoint%_betweenNodeCount;
+		int currentIndex = Mathf.FloorToInt(_currentPathPoint/_betweenNodeCount);
+		float currentInTotal = _currentPathPointFactor + _currentPathPoint%_betweenNodeCount;
 		float factorInTotal = currentInTotal/_betweenNodeCount;
 		if (currentIndex < _controlPoints.Length - 1)
 		{

@@ -84,7 +84,7 @@ public class IntersectingMissionObjective : MissionObjective
 
     public override float GetProgress()
     {
-        return Mathf.Min(_completionTimer / (float)_timeNeeded, 1f);
+        return Mathf.Min(_completionTimer / _timeNeeded, 1f);
     }
 
     private void StartPassing()
