@@ -42,8 +42,7 @@ public class FreeFlightController : MonoBehaviour, ISerializationCallbackReceive
 
     public MissionSpot GetMissionSpot(string s)
     {
-        MissionSpot creat = _missionSpots.Find(x => x.SpotName == s);
-        return creat;
+        return _missionSpots.Find(x => x.SpotName == s);
     }
 
     public MissionSpot GetMissionSpot(int i)
