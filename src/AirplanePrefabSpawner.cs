@@ -106,12 +106,12 @@ public class AirplanePrefabSpawner : MonoBehaviour
         }
         if (_smokePowerUp != null)
         {
-            GameObject obj = Instantiate(_smokePowerUp) as GameObject;
-            ParticleSystem ps = obj.GetComponent<ParticleSystem>();
+            GameObject smoke = Instantiate(_smokePowerUp) as GameObject;
+            ParticleSystem ps = smoke.GetComponent<ParticleSystem>();
             ps.startColor = new Color(_smokeColor.r, _smokeColor.g, _smokeColor.b, _smokeColor.a);
             // The smoke follows the plane from its origin.
-            obj.transform.SetParent(_instance.transform);
-            obj.transform.localPosition = Vector3.zero;
+            smoke.transform.SetParent(_instance.transform);
+            smoke.transform.localPosition = Vector3.zero;
         }
     }
 

@@ -65,9 +65,9 @@ public class DropMissionObjective : MissionObjective {
         if (!Active || Completed || collider.tag != _tag)
             return;
     
-        var a = NGUITools.FindInParents<Airplane>(collider.gameObject);
-        a.EventObjectDropped += ObjectDropped;
-        a.EnterDropZone(_dropObject, _dropZone);
+        var airplane = NGUITools.FindInParents<Airplane>(collider.gameObject);
+        airplane.EventObjectDropped += ObjectDropped;
+        airplane.EnterDropZone(_dropObject, _dropZone);
     }
 
     void OnTriggerExit(Collider collider)
@@ -75,9 +75,9 @@ public class DropMissionObjective : MissionObjective {
         if(collider.tag != _tag)
             return;
 
-        var a = NGUITools.FindInParents<Airplane>(collider.gameObject);
-        a.EventObjectDropped -= ObjectDropped;
-        a.ExitDropZone();
+        var airplane = NGUITools.FindInParents<Airplane>(collider.gameObject);
+        airplane.EventObjectDropped -= ObjectDropped;
+        airplane.ExitDropZone();
     }
 
     public void ObjectDropped(DropObject dropObject)
