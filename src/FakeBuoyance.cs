@@ -9,7 +9,7 @@ public class FakeBuoyance : MonoBehaviour {
 	[SerializeField]
 	private UnityEngine.Vector3 _flowDirection;
 
-	private float randomInterval;
+	private float randomFrequency;
 	
 	[SerializeField]
 	private float frequencyMin = 1.0f; 
@@ -31,7 +31,7 @@ public class FakeBuoyance : MonoBehaviour {
 		_startStateRot = transform.localRotation;
 		_startStatePos = transform.localPosition;
 		
-		randomInterval = Random.Range(frequencyMin, frequencyMax);
+		randomFrequency = Random.Range(frequencyMin, frequencyMax);
 		
 		_flowDirection.Normalize();
 
@@ -46,8 +46,8 @@ public class FakeBuoyance : MonoBehaviour {
 		
 		if(_play)
 		{
-			transform.position += new Vector3(0f, Mathf.Cos(Time.time * randomInterval) * magnitude, 0f);
-			transform.eulerAngles += Mathf.Cos(Time.time * randomInterval) * _rotationMagnitude * _flowDirection;
+			transform.position += new Vector3(0f, Mathf.Cos(Time.time * randomFrequency) * magnitude, 0f);
+			transform.eulerAngles += Mathf.Cos(Time.time * randomFrequency) * _rotationMagnitude * _flowDirection;
 		}
 		else
 		{
