@@ -447,11 +447,8 @@ public class LevelController : MonoBehaviour
 		}
 		if (App.User.SelectedAirplane.IsGlider)
 		{
-			PushUpAirTrigger[] array = UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>();
-			PushUpAirTrigger[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (PushUpAirTrigger pushUpAirTrigger in UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>())
 			{
-				PushUpAirTrigger pushUpAirTrigger = array2[i];
 				pushUpAirTrigger.EventEnterAirCurrent += new Action(this.EnterAirCurrent);
 				pushUpAirTrigger.EventExitAirCurrent += new Action(this.ExitAirCurrent);
 			}
@@ -520,11 +517,8 @@ public class LevelController : MonoBehaviour
 		this.ShowHud();
 		if (App.User.SelectedAirplane.IsGlider)
 		{
-			PushUpAirTrigger[] array = UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>();
-			PushUpAirTrigger[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			foreach (PushUpAirTrigger pushUpAirTrigger in UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>())
 			{
-				PushUpAirTrigger pushUpAirTrigger = array2[i];
 				pushUpAirTrigger.EventEnterAirCurrent += new Action(this.EnterAirCurrent);
 				pushUpAirTrigger.EventExitAirCurrent += new Action(this.ExitAirCurrent);
 			}
@@ -581,23 +575,23 @@ public class LevelController : MonoBehaviour
 
 	private void ProcessOut()
 	{
-		int num = 0;
+		int processed = 0;
 		while (this._currentOutRegionIndex < this._regionsDiffOut.Count)
 		{
 			SpaceSubdivisionData.SubdivisionRegion subdivisionRegion = this._regionsDiffOut[this._currentOutRegionIndex];
-			int num2 = Mathf.Clamp(this._currentOutElementIndex + this._InOutAmountPerFrame - num, 0, subdivisionRegion.Elements.Count);
-			while (this._currentOutElementIndex < num2)
+			int elementEnd = Mathf.Clamp(this._currentOutElementIndex + this._InOutAmountPerFrame - processed, 0, subdivisionRegion.Elements.Count);
+			while (this._currentOutElementIndex < elementEnd)
 			{
 				SpaceSubdivisionData.SubdivisionElement subdivisionElement = subdivisionRegion.Elements[this._currentOutElementIndex];
 				if (subdivisionElement.Instance == null)
 				{
-					num2 = Mathf.Clamp(num2 + 1, 0, subdivisionRegion.Elements.Count);
+					elementEnd = Mathf.Clamp(elementEnd + 1, 0, subdivisionRegion.Elements.Count);
 				}
 				else
 				{
 					SceneGameObjectPool.Pool.Destroy(subdivisionElement.Instance, 0f);
 					subdivisionElement.Instance = null;
-					num++;
+					processed++;
 				}
 				this._currentOutElementIndex++;
 			}
@@ -606,7 +600,7 @@ public class LevelController : MonoBehaviour
 				this._currentOutElementIndex = 0;
 				this._currentOutRegionIndex++;
 			}
-			if (num == this._InOutAmountPerFrame)
+			if (processed == this._InOutAmountPerFrame)
 			{
 				break;
 			}
@@ -615,22 +609,22 @@ public class LevelController : MonoBehaviour
 
 	private void ProcessIn()
 	{
-		int num = 0;
+		int processed = 0;
 		while (this._currentInRegionIndex < this._regionsDiffIn.Count)
 		{
 			SpaceSubdivisionData.SubdivisionRegion subdivisionRegion = this._regionsDiffIn[this._currentInRegionIndex];
-			int num2 = Mathf.Clamp(this._currentInElementIndex + this._InOutAmountPerFrame - num, 0, subdivisionRegion.Elements.Count);
-			while (this._currentInElementIndex < num2)
+			int elementEnd = Mathf.Clamp(this._currentInElementIndex + this._InOutAmountPerFrame - processed, 0, subdivisionRegion.Elements.Count);
+			while (this._currentInElementIndex < elementEnd)
 			{
 				SpaceSubdivisionData.SubdivisionElement subdivisionElement = subdivisionRegion.Elements[this._currentInElementIndex];
 				if (subdivisionElement.Instance != null)
 				{
-					num2 = Mathf.Clamp(num2 + 1, 0, subdivisionRegion.Elements.Count);
+					elementEnd = Mathf.Clamp(elementEnd + 1, 0, subdivisionRegion.Elements.Count);
 				}
 				else
 				{
 					subdivisionElement.Instance = (SceneGameObjectPool.Pool.Instantiate(subdivisionElement.Object, subdivisionElement.Position, subdivisionElement.Rotation) as GameObject);
-					num++;
+					processed++;
 				}
 				this._currentInElementIndex++;
 			}
@@ -639,7 +633,7 @@ public class LevelController : MonoBehaviour
 				this._currentInElementIndex = 0;
 				this._currentInRegionIndex++;
 			}
-			if (num == this._InOutAmountPerFrame)
+			if (processed == this._InOutAmountPerFrame)
 			{
 				break;
 			}
@@ -1137,13 +1131,9 @@ public class LevelController : MonoBehaviour
 		this._hudScreen.ShowMissionCompleted(objective.GetReward(), missionXpReward);
 		Analytics.CurrencyVariation("FreeflightMissionReward", null, objective.GetReward());
 		this.CheckEnoughtCoins();
-		using (List<VisibleOnRadar>.Enumerator enumerator = this._visibleOnRadar.GetEnumerator())
+		foreach (VisibleOnRadar visibleOnRadar in this._visibleOnRadar)
 		{
-			while (enumerator.MoveNext())
-			{
-				VisibleOnRadar current = enumerator.Current;
-				current.enabled = true;
-			}
+			visibleOnRadar.enabled = true;
 		}
 		this._hudScreen.ClearRadarObjectives();
 		if (objective.IsProgressMission)
@@ -1162,13 +1152,9 @@ public class LevelController : MonoBehaviour
 
 	private void FreeflightObjectiveStarted(FreeFlightObjective objective)
 	{
-		using (List<VisibleOnRadar>.Enumerator enumerator = this._visibleOnRadar.GetEnumerator())
+		foreach (VisibleOnRadar visibleOnRadar in this._visibleOnRadar)
 		{
-			while (enumerator.MoveNext())
-			{
-				VisibleOnRadar current = enumerator.Current;
-				current.enabled = (current.gameObject == objective.MissionSpot.gameObject);
-			}
+			visibleOnRadar.enabled = (visibleOnRadar.gameObject == objective.MissionSpot.gameObject);
 		}
 		this._hudScreen.AddFreeFlightObjective(objective);
 		this._radio.Clear();
@@ -1180,13 +1166,9 @@ public class LevelController : MonoBehaviour
 
 	private void FreeflightObjectiveTimeOut(FreeFlightObjective objective)
 	{
-		using (List<VisibleOnRadar>.Enumerator enumerator = this._visibleOnRadar.GetEnumerator())
+		foreach (VisibleOnRadar visibleOnRadar in this._visibleOnRadar)
 		{
-			while (enumerator.MoveNext())
-			{
-				VisibleOnRadar current = enumerator.Current;
-				current.enabled = true;
-			}
+			visibleOnRadar.enabled = true;
 		}
 		this._hudScreen.ClearRadarObjectives();
 		if (objective.IsProgressMission)
@@ -1408,10 +1390,8 @@ public class LevelController : MonoBehaviour
 		GameTime.Resume();
 		this._airPlaneController.Calibrate();
 		this._airPlaneController.Resume();
-		FollowTrackAI[] movingObjects = this._movingObjects;
-		for (int i = 0; i < movingObjects.Length; i++)
+		foreach (FollowTrackAI followTrackAI in this._movingObjects)
 		{
-			FollowTrackAI followTrackAI = movingObjects[i];
 			followTrackAI.Resume();
 		}
 		this._missionFailScreen.Hide();
@@ -1509,10 +1489,8 @@ public class LevelController : MonoBehaviour
 		{
 			this._airplane.Pause();
 		}
-		FollowTrackAI[] movingObjects = this._movingObjects;
-		for (int i = 0; i < movingObjects.Length; i++)
+		foreach (FollowTrackAI followTrackAI in this._movingObjects)
 		{
-			FollowTrackAI followTrackAI = movingObjects[i];
 			followTrackAI.Pause();
 		}
 	}
@@ -1552,10 +1530,8 @@ public class LevelController : MonoBehaviour
 		this._airPlaneController.Calibrate();
 		this._airPlaneController.Resume();
 		this._airplane.Resume();
-		FollowTrackAI[] movingObjects = this._movingObjects;
-		for (int i = 0; i < movingObjects.Length; i++)
+		foreach (FollowTrackAI followTrackAI in this._movingObjects)
 		{
-			FollowTrackAI followTrackAI = movingObjects[i];
 			followTrackAI.Resume();
 		}
 	}
