@@ -219,10 +219,10 @@ public class LevelController : MonoBehaviour
 	{
 		Vector3 initialPosition = this._airplane.Model.transform.localPosition;
 		Vector3 finalPosition = new Vector3(0f, 0f, 0f);
-		int quarterOfSecond = 60;
-		for (int i = 0; i < quarterOfSecond; i++)
+		int steps = 60;
+		for (int i = 0; i < steps; i++)
 		{
-			float progresso = Mathf.Clamp01((float)(i + 1) / (float)quarterOfSecond);
+			float progresso = Mathf.Clamp01((float)(i + 1) / (float)steps);
 			this._airplane.Model.transform.localPosition = Vector3.Lerp(initialPosition, finalPosition, progresso);
 			yield return new WaitForSeconds(0.016666668f);
 		}
@@ -524,13 +524,13 @@ public class LevelController : MonoBehaviour
 			}
 			this._hudScreen.SetThrottleState(false);
 		}
-		string text = "FreeFlight";
+		string tip = "FreeFlight";
 		if (App.User.SelectedAirplane.IsGlider)
 		{
-			text += "Glider";
+			tip += "Glider";
 		}
-		TipSystemManager.ShowTip(text, 0f);
-		TipSystemManager.Hide(text, 5f);
+		TipSystemManager.ShowTip(tip, 0f);
+		TipSystemManager.Hide(tip, 5f);
 		TipSystemManager.ShowTip("FreeFlightLeaveTip", 30f);
 		TipSystemManager.Hide("FreeFlightLeaveTip", 35f);
 		this._hudScreen.SetupPowerup(App.User.SelectedAirplane.PowerupData);
@@ -653,18 +653,18 @@ public class LevelController : MonoBehaviour
 		this._currentInRegionIndex = 0;
 		if (this._surroundingRegions != null)
 		{
-			foreach (SpaceSubdivisionData.SubdivisionRegion current in this._surroundingRegions)
+			foreach (SpaceSubdivisionData.SubdivisionRegion region in this._surroundingRegions)
 			{
-				this._regionsDiffIn.Add(current);
+				this._regionsDiffIn.Add(region);
 			}
 		}
 		if (this._lastSurroundingRegions != null)
 		{
-			foreach (SpaceSubdivisionData.SubdivisionRegion current2 in this._lastSurroundingRegions)
+			foreach (SpaceSubdivisionData.SubdivisionRegion lastRegion in this._lastSurroundingRegions)
 			{
-				if (this._surroundingRegions == null || !this._surroundingRegions.Contains(current2))
+				if (this._surroundingRegions == null || !this._surroundingRegions.Contains(lastRegion))
 				{
-					this._regionsDiffOut.Add(current2);
+					this._regionsDiffOut.Add(lastRegion);
 				}
 			}
 		}
@@ -947,49 +947,49 @@ public class LevelController : MonoBehaviour
 		}
 		this._hudScreen.Hide();
 		this.BackToBounds();
-		bool star = true;
+		bool star1 = true;
 		bool star2 = this._collectedStars > 0;
 		bool star3 = this._usedRetrys == 0;
 		int xp = App.User.XP;
 		int xpReward = this.ApplyXpReward();
-		int reward = this.ApplyReward(star, star2, star3);
-		int num = 0;
+		int reward = this.ApplyReward(star1, star2, star3);
+		int videoReward = 0;
 		if (App.User.VideoRewardAvailable)
 		{
 			App.User.VideoRewardAvailable = false;
-			num = Mathf.RoundToInt((float)App.Ads.VideoBonusPercentage * (float)reward);
-			num = Mathf.Max(0, num);
-			App.User.SoftCurrency += num;
+			videoReward = Mathf.RoundToInt(App.Ads.VideoBonusPercentage * (float)reward);
+			videoReward = Mathf.Max(0, videoReward);
+			App.User.SoftCurrency += videoReward;
 		}
 		this.CheckRegionUnlocked();
 		App.SaveGame();
-		int num2 = PlayerPrefs.GetInt("OneTimeOfferCount", 0);
-		PlayerPrefs.SetInt("OneTimeOfferCount", num2 + 1);
-		num2 = PlayerPrefs.GetInt("RouletteCount", 0);
-		PlayerPrefs.SetInt("RouletteCount", num2 + 1);
+		int count = PlayerPrefs.GetInt("OneTimeOfferCount", 0);
+		PlayerPrefs.SetInt("OneTimeOfferCount", count + 1);
+		count = PlayerPrefs.GetInt("RouletteCount", 0);
+		PlayerPrefs.SetInt("RouletteCount", count + 1);
 		Analytics.WinLevel(App.LastPlayedLevel.Level, App.LastPlayedLevel.Level.NumberOfStars, this._usedRetrys);
-		Analytics.CurrencyVariation("MissionReward", null, reward + num);
-		base.StartCoroutine(this.EndMissionCutscene(star, star2, star3, reward, num, xp, xpReward));
+		Analytics.CurrencyVariation("MissionReward", null, reward + videoReward);
+		base.StartCoroutine(this.EndMissionCutscene(star1, star2, star3, reward, videoReward, xp, xpReward));
 		App.User.HasCompletedMission = true;
 		AMenu.mInstance.showInterstitial(3, 1);
 	}
 
 	private void CheckRegionUnlocked()
 	{
-		int num = App.User.TotalStars();
-		foreach (RegionData current in App.User.Regions)
+		int totalStars = App.User.TotalStars();
+		foreach (RegionData region in App.User.Regions)
 		{
-			if (current.LevelRequiredToUnlock != null)
+			if (region.LevelRequiredToUnlock != null)
 			{
-				if (!current.IsUnlocked && current.LevelRequiredToUnlock.IsCompleted)
+				if (!region.IsUnlocked && region.LevelRequiredToUnlock.IsCompleted)
 				{
-					current.Unlock();
+					region.Unlock();
 					this._regionJustUnlocked = true;
 				}
 			}
-			else if (num >= current.StarsNeeded && !current.IsUnlocked)
+			else if (totalStars >= region.StarsNeeded && !region.IsUnlocked)
 			{
-				current.Unlock();
+				region.Unlock();
 				this._regionJustUnlocked = true;
 			}
 		}
@@ -998,34 +998,34 @@ public class LevelController : MonoBehaviour
 	private int ApplyReward(bool star1, bool star2, bool star3)
 	{
 		MissionData missionData = App.User.Regions.SelectedLevel as MissionData;
-		int num = missionData.FixedReward;
+		int reward = missionData.FixedReward;
 		if (star1 && !missionData.Star1IsCompleted)
 		{
-			num += missionData.ApplyRewardForStar(0);
+			reward += missionData.ApplyRewardForStar(0);
 		}
 		if (star2 && !missionData.Star2IsCompleted)
 		{
-			num += missionData.ApplyRewardForStar(1);
+			reward += missionData.ApplyRewardForStar(1);
 		}
 		if (star3 && !missionData.Star3IsCompleted)
 		{
-			num += missionData.ApplyRewardForStar(2);
+			reward += missionData.ApplyRewardForStar(2);
 		}
 		App.User.SoftCurrency += missionData.FixedReward;
 		App.User.Regions.SelectedLevel.Win(star1, star2, star3);
-		return num;
+		return reward;
 	}
 
 	private int ApplyXpReward()
 	{
 		MissionData missionData = App.User.Regions.SelectedLevel as MissionData;
-		int num = missionData.FixedXpReward;
+		int xpReward = missionData.FixedXpReward;
 		if (!missionData.xpAwarded)
 		{
-			num += missionData.XpReward;
+			xpReward += missionData.XpReward;
 		}
-		App.User.XP += num;
-		return num;
+		App.User.XP += xpReward;
+		return xpReward;
 	}
 
 	private void OnRadioMessage(RadioMsg msg)
@@ -1037,9 +1037,9 @@ public class LevelController : MonoBehaviour
 	private void ObjectiveStarted(MissionObjective started)
 	{
 		this._currentObjective = started;
-		foreach (RadioMsg current in started.RadioMessages)
+		foreach (RadioMsg msg in started.RadioMessages)
 		{
-			this._radio.EnqueueMsg(current);
+			this._radio.EnqueueMsg(msg);
 		}
 		if (started.RadioMessages.Count == 0)
 		{
@@ -1110,10 +1110,10 @@ public class LevelController : MonoBehaviour
 	private void MissionSpotsLoaded(List<MissionSpot> spots)
 	{
 		this._spots = spots;
-		foreach (MissionSpot current in spots)
+		foreach (MissionSpot spot in spots)
 		{
-			current.LandedSpotEvent += new Action<MissionSpot>(this.OnLandedSpot);
-			current.LeaveSpotEvent += new Action<MissionSpot>(this.OnLeaveSpot);
+			spot.LandedSpotEvent += new Action<MissionSpot>(this.OnLandedSpot);
+			spot.LeaveSpotEvent += new Action<MissionSpot>(this.OnLeaveSpot);
 		}
 	}
 
@@ -1158,9 +1158,9 @@ public class LevelController : MonoBehaviour
 		}
 		this._hudScreen.AddFreeFlightObjective(objective);
 		this._radio.Clear();
-		foreach (RadioMsg current2 in objective.RadioMessages())
+		foreach (RadioMsg msg in objective.RadioMessages())
 		{
-			this._radio.EnqueueMsg(current2);
+			this._radio.EnqueueMsg(msg);
 		}
 	}
 
@@ -1301,24 +1301,24 @@ public class LevelController : MonoBehaviour
 	private void MissionFail(int position)
 	{
 		this.FailLogic();
-		string str = position.ToString();
+		string place = position.ToString();
 		if (position == 1)
 		{
-			str += Localization.Get("HudRaceAbreviationFirst");
+			place += Localization.Get("HudRaceAbreviationFirst");
 		}
 		else if (position == 2)
 		{
-			str += Localization.Get("HudRaceAbreviationSecond");
+			place += Localization.Get("HudRaceAbreviationSecond");
 		}
 		else if (position == 3)
 		{
-			str += Localization.Get("HudRaceAbreviationThird");
+			place += Localization.Get("HudRaceAbreviationThird");
 		}
 		else
 		{
-			str += Localization.Get("HudRaceAbreviationForth");
+			place += Localization.Get("HudRaceAbreviationForth");
 		}
-		this.ShowMissionFail(string.Format(Localization.Get("MissionFailRacePlace"), str), true);
+		this.ShowMissionFail(string.Format(Localization.Get("MissionFailRacePlace"), place), true);
 	}
 
 	private void MissionFailWing()
@@ -1339,9 +1339,9 @@ public class LevelController : MonoBehaviour
 		AMenu.mInstance.showInterstitial(3, 0);
 	}
 
-	private void ChangedRacePosition(int obj)
+	private void ChangedRacePosition(int position)
 	{
-		this._hudScreen.ChangePosition(obj);
+		this._hudScreen.ChangePosition(position);
 	}
 
 	private void ShowHud()
@@ -1655,11 +1655,11 @@ public class LevelController : MonoBehaviour
 	{
 		if (this._currentLevelNumber == 0)
 		{
-			float num = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
+			float distance = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
 			this._tutorial2StartTrigger.CheckCondition((this._airplane.GetCurrentState() == Airplane.State.Takeoff || this._airplane.GetCurrentState() == Airplane.State.GainAltitude) && this._airplane.Aircraft.GetAirspeedKnots() > 70f);
-			this._tutorial3StartTrigger.CheckCondition(num > 700f || this._airplane.GetRelativeAltitude() > 40f);
-			this._tutorial9StartTrigger.CheckCondition(num > 1200f);
-			this._tutorial10StartTrigger.CheckCondition(num > 2700f);
+			this._tutorial3StartTrigger.CheckCondition(distance > 700f || this._airplane.GetRelativeAltitude() > 40f);
+			this._tutorial9StartTrigger.CheckCondition(distance > 1200f);
+			this._tutorial10StartTrigger.CheckCondition(distance > 2700f);
 		}
 	}
 
@@ -1667,8 +1667,8 @@ public class LevelController : MonoBehaviour
 	{
 		if (this._currentLevelNumber == 11)
 		{
-			float num = Vector3.Distance(this._airplane.Position, this._missionController.GetLastObjective().transform.position);
-			this._tutorial5StartTrigger.CheckCondition(num < 2000f);
+			float distance = Vector3.Distance(this._airplane.Position, this._missionController.GetLastObjective().transform.position);
+			this._tutorial5StartTrigger.CheckCondition(distance < 2000f);
 			this._tutorial6StartTrigger.CheckCondition(this._tutorial5StartTrigger.Activated && (this._airplane.GetCurrentState() == Airplane.State.Landing || this._airplane.GetCurrentState() == Airplane.State.Taxing || this._airplane.GetCurrentState() == Airplane.State.Takeoff));
 		}
 	}
@@ -1677,8 +1677,8 @@ public class LevelController : MonoBehaviour
 	{
 		if (this._currentLevelNumber == 3)
 		{
-			float num = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
-			this._tutorial8StartTrigger.CheckCondition(num > 700f && this._airplane.GetCurrentState() == Airplane.State.Flying);
+			float distance = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
+			this._tutorial8StartTrigger.CheckCondition(distance > 700f && this._airplane.GetCurrentState() == Airplane.State.Flying);
 		}
 	}
 
@@ -1686,8 +1686,8 @@ public class LevelController : MonoBehaviour
 	{
 		if (this._currentLevelNumber == 1)
 		{
-			float num = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
-			this._tutorial4StartTrigger.CheckCondition(num > 900f);
+			float distance = Vector3.Distance(this._airplane.Position, this._missionController.GetFirstObjective().transform.position);
+			this._tutorial4StartTrigger.CheckCondition(distance > 900f);
 		}
 	}
 
@@ -1699,9 +1699,9 @@ public class LevelController : MonoBehaviour
 		}
 		if (this._airplane != null)
 		{
-			float num = this._airplane.Aircraft.GetAirspeedKnots();
-			this._hudScreen.SetHudInfo(num, this._airplane.GetRelativeAltitude(), this._airplane.Aircraft.GetRateOfClimbFPM());
-			this._achievementTrigger.CheckCondition(num > 659f);
+			float airspeed = this._airplane.Aircraft.GetAirspeedKnots();
+			this._hudScreen.SetHudInfo(airspeed, this._airplane.GetRelativeAltitude(), this._airplane.Aircraft.GetRateOfClimbFPM());
+			this._achievementTrigger.CheckCondition(airspeed > 659f);
 			if (TipSystemManager.Enabled)
 			{
 				this.CheckTutorial1Conditions();
@@ -1716,7 +1716,7 @@ public class LevelController : MonoBehaviour
 				this.ProcessOut();
 				this.ProcessIn();
 			}
-			if (this._airplane.GetRelativeAltitude() > 10f && this._airplane.GetRelativeAltitude() < 250f && num < App.User.SelectedAirplane.CruiseSpeedEnd * 0.8f && this._airplane.Aircraft.GetRateOfClimbFPM() < 0f)
+			if (this._airplane.GetRelativeAltitude() > 10f && this._airplane.GetRelativeAltitude() < 250f && airspeed < App.User.SelectedAirplane.CruiseSpeedEnd * 0.8f && this._airplane.Aircraft.GetRateOfClimbFPM() < 0f)
 			{
 				if (!this._airplane.LandingGearEnabled)
 				{
@@ -1727,7 +1727,7 @@ public class LevelController : MonoBehaviour
 					this._hudScreen.SetLandingGearAlertState(false);
 				}
 			}
-			else if (this._airplane.GetRelativeAltitude() > 250f && num < App.User.SelectedAirplane.CruiseSpeedEnd * 0.7f)
+			else if (this._airplane.GetRelativeAltitude() > 250f && airspeed < App.User.SelectedAirplane.CruiseSpeedEnd * 0.7f)
 			{
 				if (this._airplane.LandingGearEnabled)
 				{
@@ -1823,18 +1823,18 @@ public class LevelController : MonoBehaviour
 
 	private void BalloonCollected()
 	{
-		int num = Mathf.Max(100, App.User.Regions.Selected.FreeFlight.BalloonReward);
-		this._hudScreen.GainedCash(num);
-		App.User.SoftCurrency += num;
-		Analytics.CurrencyVariation("FreeflightBalloon", null, num);
+		int reward = Mathf.Max(100, App.User.Regions.Selected.FreeFlight.BalloonReward);
+		this._hudScreen.GainedCash(reward);
+		App.User.SoftCurrency += reward;
+		Analytics.CurrencyVariation("FreeflightBalloon", null, reward);
 		AudioSourceExtensions.PlayOneShot(this.audio, this._collectBalloonAudio);
 		this.CheckEnoughtCoins();
-		int num2 = Mathf.Clamp(App.User.Regions.Selected.FreeFlight.BalloonXpReward, 0, 10);
-		if (num2 > 0)
+		int xpReward = Mathf.Clamp(App.User.Regions.Selected.FreeFlight.BalloonXpReward, 0, 10);
+		if (xpReward > 0)
 		{
 			App.User.EventLevelUP += new Action<int>(this.LevelUp);
-			App.User.XP += num2;
-			this._hudScreen.GainedXp(num2);
+			App.User.XP += xpReward;
+			this._hudScreen.GainedXp(xpReward);
 			App.User.EventLevelUP -= new Action<int>(this.LevelUp);
 		}
 	}
@@ -1856,23 +1856,23 @@ public class LevelController : MonoBehaviour
 	{
 		MissionData missionData = App.User.Regions.Top[3] as MissionData;
 		int softCurrency = App.User.SoftCurrency;
-		bool flag = false;
-		foreach (AirplaneData current in missionData.MissionAirplanes)
+		bool enoughCoins = false;
+		foreach (AirplaneData airplane in missionData.MissionAirplanes)
 		{
-			if (current.StoreItem.IapId == null && !App.User.Inventory.Contains(current))
+			if (airplane.StoreItem.IapId == null && !App.User.Inventory.Contains(airplane))
 			{
-				if (this._startSoftCurrency < current.StoreItem.SoftCurrencyCost)
+				if (this._startSoftCurrency < airplane.StoreItem.SoftCurrencyCost)
 				{
-					if (softCurrency >= current.StoreItem.SoftCurrencyCost)
+					if (softCurrency >= airplane.StoreItem.SoftCurrencyCost)
 					{
 						this._startSoftCurrency = softCurrency;
-						flag = true;
+						enoughCoins = true;
 						break;
 					}
 				}
 			}
 		}
-		if (flag)
+		if (enoughCoins)
 		{
 			base.Invoke("AlertEnoughCoins", 2f);
 		}
