@@ -168,8 +168,7 @@ public class MissionController:MonoBehaviour,ISerializationCallbackReceiver
 		yield return Framework.AppBase<App>.LoadSceneAdditiveAsync(_baseSceneName,null);
 		
 		_missionStars = FindObjectsOfType<CollectableStar>();
-		CollectableStar[] cs = _missionStars;
-		foreach( CollectableStar s in cs)
+		foreach( CollectableStar s in _missionStars)
 			s.OnStarCollected+=delegate(CollectableStar s1) { if (EventStarCollected!=null) EventStarCollected(s1);};
 		Restart();
 		if(_isRace)
@@ -196,10 +195,10 @@ public class MissionController:MonoBehaviour,ISerializationCallbackReceiver
 	{
 		_currentMissionIndex = 0;
 		int i=0;
-		foreach( MissionObjective obj in _objectives)
+		foreach( MissionObjective objective in _objectives)
 		{
-			obj.Number=i++;
-			obj.Deactivate();
+			objective.Number=i++;
+			objective.Deactivate();
 		}
 	}
 
@@ -326,19 +325,19 @@ public class MissionController:MonoBehaviour,ISerializationCallbackReceiver
 			if(_currentObjectiveTransform && _player)
 			{
 				int position=_opponents.Length+1;
-				float _currentDistance=(_currentObjectiveTransform.position-_player.position).magnitude;
+				float playerDistance=(_currentObjectiveTransform.position-_player.position).magnitude;
 				Vector3 direction=Vector3.zero;
-				Vector3 _normalized=Vector3.zero;
+				Vector3 normalized=Vector3.zero;
 				for (int i=0;i<_opponents.Length;i++)
 				{
 					direction=_currentObjectiveTransform.position-_opponents[i].position;
-					_normalized=direction.normalized;
-					float _m=1;
-					if(Vector3.Dot(_normalized,_currentObjectiveTransform.forward)<0)
+					normalized=direction.normalized;
+					float sign=1;
+					if(Vector3.Dot(normalized,_currentObjectiveTransform.forward)<0)
 					{
-						_m=-1;
+						sign=-1;
 					}
-					if(direction.magnitude*_m>=_currentDistance)
+					if(direction.magnitude*sign>=playerDistance)
 						position--;
 				}
 				if(_currentPosition!=position)
@@ -349,10 +348,10 @@ public class MissionController:MonoBehaviour,ISerializationCallbackReceiver
 			}
 		}
 	}
-	private bool CheckUpNormal(Transform _player ,float _maxAngle)
+	private bool CheckUpNormal(Transform target ,float maxAngle)
 	{
-		float rotValue=Mathf.DeltaAngle(_player.eulerAngles.z,0);
-		if (rotValue > _maxAngle || rotValue < -_maxAngle)
+		float rotValue=Mathf.DeltaAngle(target.eulerAngles.z,0);
+		if (rotValue > maxAngle || rotValue < -maxAngle)
 		{
 			return false;
 		}

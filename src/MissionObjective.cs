@@ -202,18 +202,18 @@ public abstract class MissionObjective : MonoBehaviour {
 	{
 		if(_shouldRepositionCutscene==false)
 			return;
-		Vector3 player=_airplane.transform.position;
-		Vector3 rotationx=_airplane.transform.eulerAngles;
+		Vector3 startPos=_airplane.transform.position;
+		Vector3 startRot=_airplane.transform.eulerAngles;
 
 		Vector3 endPos=_airplane.transform.position + _airplane.transform.forward*700+Vector3.up*-50;
-		Vector3 endRot=rotationx;
+		Vector3 endRot=startRot;
 
-		Vector3 cameraPos=(endPos+player)/2;
-		Vector3 cameraRot = (player-endPos).normalized;
+		Vector3 cameraPos=(endPos+startPos)/2;
+		Vector3 cameraRot = (startPos-endPos).normalized;
 
 		var list = new List<Vector3>();
-		list.Add(player);
-		list.Add(rotationx);
+		list.Add(startPos);
+		list.Add(startRot);
 		list.Add(endPos);
 		list.Add(endRot);
 		list.Add(cameraPos);
