@@ -61,7 +61,7 @@ public class LevelController : MonoBehaviour
 	private AirplaneController _airPlaneController;
 	private AirplaneSpawner _airplaneSpawner;
 	private MapBounds _mapBounds;
-	private float _remaning;
+	private float _outOfBoundsTimer;
 	private bool _outOfBounds;
 	private MissionObjective _currentObjective;
 	private FollowAirplaneTracker _airplaneTracker;
@@ -889,7 +889,7 @@ public class LevelController : MonoBehaviour
 	{
 		if (this._airplane.GetCurrentState() != Airplane.State.Crashed)
 		{
-			this._remaning = this._outOfBoundsTime;
+			this._outOfBoundsTimer = this._outOfBoundsTime;
 			this._outOfBounds = true;
 			this._warningOutOfBounds.Show();
 		}
@@ -1758,15 +1758,15 @@ public class LevelController : MonoBehaviour
 		}
 		if (this._outOfBounds)
 		{
-			this._remaning -= GameTime.DeltaTime;
-			if (this._remaning < 0f)
+			this._outOfBoundsTimer -= GameTime.DeltaTime;
+			if (this._outOfBoundsTimer < 0f)
 			{
 				this._outOfBounds = false;
 				this.ShowMissionFailOutOfBounds();
 			}
 			else
 			{
-				this._warningOutOfBounds.SetCountDownValue(Mathf.CeilToInt(this._remaning));
+				this._warningOutOfBounds.SetCountDownValue(Mathf.CeilToInt(this._outOfBoundsTimer));
 			}
 		}
 		if (this._isOverMaxAltitude)
