@@ -240,26 +240,26 @@ public class LevelController : MonoBehaviour
 		AudioListener.volume = 1f;
 		GameTime.Resume();
 		this._startSoftCurrency = App.User.SoftCurrency;
-		this._pauseScreen.EventCalibrate += new Action(this.Calibrate);
-		this._pauseScreen.EventExitMission += new Action(this.ExitMission);
-		this._pauseScreen.EventRestartMission += new Action(this.RestartMission);
-		this._pauseScreen.EventTogglePause += new Action(this.ToglePauseGame);
-		this._pauseScreen.EventSetControlArcade += new Action(this.SetControlArcade);
-		this._pauseScreen.EventSetControlSimulation += new Action(this.SetControlSimulation);
-		this._hudScreen.EventThrottleChanged += new Action<float>(this.ThrottleChanged);
-		this._hudScreen.EventToggleEngines += new Action<bool>(this.ToggleEngines);
-		this._hudScreen.EventToggleBrakes += new Action<bool>(this.ToggleBrakes);
-		this._hudScreen.EventToggleLandingGear += new Action<bool>(this.ToggleLandingGear);
-		this._hudScreen.EventRudderChanged += new Action<float>(this.RudderChanged);
-		this._hudScreen.EventTogglePause += new Action(this.ToglePauseGame);
-		this._hudScreen.EventDropPressed += new Action(this.DropPressed);
-		this._hudScreen.EventToggleTimeScale += new Action(this.ToggleTimeScale);
-		this._hudScreen.EventPowerUpButtonPressed += new Action(this.TogglePowerUp);
-		this._missionCompleteScreen.EventContinue += new Action(this.MissionContinue);
-		this._missionFailScreen.EventContinue += new Action(this.ExitMission);
-		this._missionFailScreen.EventRestartMission += new Action(this.RestartMission);
-		this._missionFailScreen.EventRetryMission += new Action(this.RetryMission);
-		this._checkpointController.OnEnterCheckpoint += new Action(this.OnEnterCheckpoint);
+		this._pauseScreen.EventCalibrate += this.Calibrate;
+		this._pauseScreen.EventExitMission += this.ExitMission;
+		this._pauseScreen.EventRestartMission += this.RestartMission;
+		this._pauseScreen.EventTogglePause += this.ToglePauseGame;
+		this._pauseScreen.EventSetControlArcade += this.SetControlArcade;
+		this._pauseScreen.EventSetControlSimulation += this.SetControlSimulation;
+		this._hudScreen.EventThrottleChanged += this.ThrottleChanged;
+		this._hudScreen.EventToggleEngines += this.ToggleEngines;
+		this._hudScreen.EventToggleBrakes += this.ToggleBrakes;
+		this._hudScreen.EventToggleLandingGear += this.ToggleLandingGear;
+		this._hudScreen.EventRudderChanged += this.RudderChanged;
+		this._hudScreen.EventTogglePause += this.ToglePauseGame;
+		this._hudScreen.EventDropPressed += this.DropPressed;
+		this._hudScreen.EventToggleTimeScale += this.ToggleTimeScale;
+		this._hudScreen.EventPowerUpButtonPressed += this.TogglePowerUp;
+		this._missionCompleteScreen.EventContinue += this.MissionContinue;
+		this._missionFailScreen.EventContinue += this.ExitMission;
+		this._missionFailScreen.EventRestartMission += this.RestartMission;
+		this._missionFailScreen.EventRetryMission += this.RetryMission;
+		this._checkpointController.OnEnterCheckpoint += this.OnEnterCheckpoint;
 		this._missionController = UnityEngine.Object.FindObjectOfType<MissionController>();
 		this._freeFlightController = UnityEngine.Object.FindObjectOfType<FreeFlightController>();
 		this._airplaneSpawner = UnityEngine.Object.FindObjectOfType<AirplaneSpawner>();
@@ -269,33 +269,33 @@ public class LevelController : MonoBehaviour
 		this._airCurrents = UnityEngine.Object.FindObjectOfType<PushUpAirCurrents>();
 		this._rain = UnityEngine.Object.FindObjectOfType<Rain>();
 		this._tutorial1EndTrigger = new TriggerHelper();
-		this._tutorial1EndTrigger.ResultEvent = new Action(this.OnTutorial1Trigger);
+		this._tutorial1EndTrigger.ResultEvent = this.OnTutorial1Trigger;
 		this._tutorial2StartTrigger = new TriggerHelper();
-		this._tutorial2StartTrigger.ResultEvent = new Action(this.OnTutorial2Trigger);
+		this._tutorial2StartTrigger.ResultEvent = this.OnTutorial2Trigger;
 		this._tutorial3StartTrigger = new TriggerHelper();
-		this._tutorial3StartTrigger.ResultEvent = new Action(this.OnTutorial3Trigger);
+		this._tutorial3StartTrigger.ResultEvent = this.OnTutorial3Trigger;
 		this._tutorial4StartTrigger = new TriggerHelper();
-		this._tutorial4StartTrigger.ResultEvent = new Action(this.OnTutorial4Trigger);
+		this._tutorial4StartTrigger.ResultEvent = this.OnTutorial4Trigger;
 		this._tutorial5StartTrigger = new TriggerHelper();
-		this._tutorial5StartTrigger.ResultEvent = new Action(this.OnTutorial5Trigger);
+		this._tutorial5StartTrigger.ResultEvent = this.OnTutorial5Trigger;
 		this._tutorial6StartTrigger = new TriggerHelper();
-		this._tutorial6StartTrigger.ResultEvent = new Action(this.OnTutorial6Trigger);
+		this._tutorial6StartTrigger.ResultEvent = this.OnTutorial6Trigger;
 		this._tutorial7StartTrigger = new TriggerHelper();
-		this._tutorial7StartTrigger.ResultEvent = new Action(this.OnTutorial7Trigger);
+		this._tutorial7StartTrigger.ResultEvent = this.OnTutorial7Trigger;
 		this._tutorial8StartTrigger = new TriggerHelper();
-		this._tutorial8StartTrigger.ResultEvent = new Action(this.OnTutorial8Trigger);
+		this._tutorial8StartTrigger.ResultEvent = this.OnTutorial8Trigger;
 		this._tutorial9StartTrigger = new TriggerHelper();
-		this._tutorial9StartTrigger.ResultEvent = new Action(this.OnTutorial9Trigger);
+		this._tutorial9StartTrigger.ResultEvent = this.OnTutorial9Trigger;
 		this._tutorial10StartTrigger = new TriggerHelper();
-		this._tutorial10StartTrigger.ResultEvent = new Action(this.OnTutorial10Trigger);
+		this._tutorial10StartTrigger.ResultEvent = this.OnTutorial10Trigger;
 		this._achievementTrigger = new TriggerHelper();
-		this._achievementTrigger.ResultEvent = new Action(this.OnAchievementTrigger);
+		this._achievementTrigger.ResultEvent = this.OnAchievementTrigger;
 		if (this._mapBounds != null)
 		{
-			this._mapBounds.EventOutOfBounds += new Action(this.OutOfBounds);
-			this._mapBounds.EventBackToBounds += new Action(this.BackToBounds);
+			this._mapBounds.EventOutOfBounds += this.OutOfBounds;
+			this._mapBounds.EventBackToBounds += this.BackToBounds;
 		}
-		this._radio.DisplayMessageEvent += new Action<RadioMsg>(this.OnRadioMessage);
+		this._radio.DisplayMessageEvent += this.OnRadioMessage;
 		SpacePartition spacePartition = UnityEngine.Object.FindObjectOfType<SpacePartition>();
 		if (spacePartition != null)
 		{
@@ -303,7 +303,7 @@ public class LevelController : MonoBehaviour
 			if (this._subdivisionData != null)
 			{
 				this._navigator = new SpaceSubdivisionNavigator(this._subdivisionData);
-				this._navigator.EventRegionsChanged += new Action(this.OnRegionsChanged);
+				this._navigator.EventRegionsChanged += this.OnRegionsChanged;
 				this._surroundingRegions = new List<SpaceSubdivisionData.SubdivisionRegion>();
 				this._lastSurroundingRegions = new List<SpaceSubdivisionData.SubdivisionRegion>();
 				this._regionsDiffIn = new List<SpaceSubdivisionData.SubdivisionRegion>();
@@ -313,46 +313,46 @@ public class LevelController : MonoBehaviour
 		this._visibleOnRadar = new List<VisibleOnRadar>(UnityEngine.Object.FindObjectsOfType<VisibleOnRadar>());
 		if (this._missionController != null)
 		{
-			this._missionController.EventMissionCompleted += new Action(this.MissionCompleted);
-			this._missionController.EventObjectiveCompleted += new Action<MissionObjective, MissionObjective>(this.ObjectiveCompleted);
-			this._missionController.EventObjectiveStarted += new Action<MissionObjective>(this.ObjectiveStarted);
-			this._missionController.EventObjectiveTimeOut += new Action<MissionObjective>(this.ObjectiveTimeOut);
-			this._missionController.EventMissionTimeOut += new Action(this.MissionTimeOut);
-			this._missionController.EventStarCollected += new Action<CollectableStar>(this.StarCollected);
+			this._missionController.EventMissionCompleted += this.MissionCompleted;
+			this._missionController.EventObjectiveCompleted += this.ObjectiveCompleted;
+			this._missionController.EventObjectiveStarted += this.ObjectiveStarted;
+			this._missionController.EventObjectiveTimeOut += this.ObjectiveTimeOut;
+			this._missionController.EventMissionTimeOut += this.MissionTimeOut;
+			this._missionController.EventStarCollected += this.StarCollected;
 			if (this._missionController.IsRace)
 			{
-				this._missionController.EventObjectiveFailRace += new Action<int>(this.MissionFail);
-				this._missionController.EventChangedRacePosition += new Action<int>(this.ChangedRacePosition);
+				this._missionController.EventObjectiveFailRace += this.MissionFail;
+				this._missionController.EventChangedRacePosition += this.ChangedRacePosition;
 			}
 			if (this._missionController.IsWingWalking)
 			{
-				this._missionController.EventObjectiveFailWing += new Action(this.MissionFailWing);
+				this._missionController.EventObjectiveFailWing += this.MissionFailWing;
 			}
 			this._hudScreen.Setup(this._missionController.Objectives, this._visibleOnRadar, this._missionController.RadarViewScale);
 			this._hudScreen.SetTargetFocusState(false);
 		}
 		else if (this._freeFlightController != null)
 		{
-			this._freeFlightController.EventObjectiveCompleted += new Action<FreeFlightObjective>(this.FreeflightObjectiveCompleted);
-			this._freeFlightController.EventObjectiveStarted += new Action<FreeFlightObjective>(this.FreeflightObjectiveStarted);
-			this._freeFlightController.EventObjectiveTimeOut += new Action<FreeFlightObjective>(this.FreeflightObjectiveTimeOut);
-			this._freeFlightController.EventObjectiveProgress += new Action<int, int>(this.FreeflightObjectiveProgress);
-			this._freeFlightController.EventObjectiveProgressPrepare += new Action<int>(this.FreeflightObjectiveProgressPrepare);
-			this._freeFlightController.EventSpotsLoaded += new Action<List<MissionSpot>>(this.MissionSpotsLoaded);
-			this._freeFlightMissionScreen.EventMissionSelected += new Action<FreeFlightObjective>(this.StartFreeFlightMission);
+			this._freeFlightController.EventObjectiveCompleted += this.FreeflightObjectiveCompleted;
+			this._freeFlightController.EventObjectiveStarted += this.FreeflightObjectiveStarted;
+			this._freeFlightController.EventObjectiveTimeOut += this.FreeflightObjectiveTimeOut;
+			this._freeFlightController.EventObjectiveProgress += this.FreeflightObjectiveProgress;
+			this._freeFlightController.EventObjectiveProgressPrepare += this.FreeflightObjectiveProgressPrepare;
+			this._freeFlightController.EventSpotsLoaded += this.MissionSpotsLoaded;
+			this._freeFlightMissionScreen.EventMissionSelected += this.StartFreeFlightMission;
 			if (App.User.SelectedAirplane.IsGlider)
 			{
-				this._hudScreen.EventGliderFlyAgainPressed += new Action(this.ResetGliderFreeFlight);
+				this._hudScreen.EventGliderFlyAgainPressed += this.ResetGliderFreeFlight;
 			}
 			this._hudScreen.Setup(null, this._visibleOnRadar, 1);
 			this._hudScreen.SetTargetFocusState(false);
 		}
 		if (this._balloonManager != null)
 		{
-			this._balloonManager.EventBalloonAquired += new Action(this.BalloonCollected);
+			this._balloonManager.EventBalloonAquired += this.BalloonCollected;
 		}
 		this._currentLevelNumber = 10 * App.User.Regions.Selected.Number + App.User.Regions.SelectedLevel.Number;
-		App.LevelLoaded += new Action<string, int>(this.LevelLoaded);
+		App.LevelLoaded += this.LevelLoaded;
 		if (Camera.main != null)
 		{
 			Camera.main.layerCullSpherical = true;
@@ -403,33 +403,33 @@ public class LevelController : MonoBehaviour
 
 	private void OnDisable()
 	{
-		this._pauseScreen.EventCalibrate -= new Action(this.Calibrate);
-		this._pauseScreen.EventExitMission -= new Action(this.ExitMission);
-		this._pauseScreen.EventTogglePause -= new Action(this.ToglePauseGame);
-		this._pauseScreen.EventSetControlArcade -= new Action(this.SetControlArcade);
-		this._pauseScreen.EventSetControlSimulation -= new Action(this.SetControlSimulation);
-		this._hudScreen.EventThrottleChanged -= new Action<float>(this.ThrottleChanged);
-		this._hudScreen.EventToggleEngines -= new Action<bool>(this.ToggleEngines);
-		this._hudScreen.EventToggleBrakes -= new Action<bool>(this.ToggleBrakes);
-		this._hudScreen.EventToggleLandingGear -= new Action<bool>(this.ToggleLandingGear);
-		this._hudScreen.EventRudderChanged -= new Action<float>(this.RudderChanged);
-		this._hudScreen.EventTogglePause -= new Action(this.ToglePauseGame);
-		this._hudScreen.EventToggleTimeScale -= new Action(this.ToggleTimeScale);
-		this._hudScreen.EventPowerUpButtonPressed -= new Action(this.TogglePowerUp);
+		this._pauseScreen.EventCalibrate -= this.Calibrate;
+		this._pauseScreen.EventExitMission -= this.ExitMission;
+		this._pauseScreen.EventTogglePause -= this.ToglePauseGame;
+		this._pauseScreen.EventSetControlArcade -= this.SetControlArcade;
+		this._pauseScreen.EventSetControlSimulation -= this.SetControlSimulation;
+		this._hudScreen.EventThrottleChanged -= this.ThrottleChanged;
+		this._hudScreen.EventToggleEngines -= this.ToggleEngines;
+		this._hudScreen.EventToggleBrakes -= this.ToggleBrakes;
+		this._hudScreen.EventToggleLandingGear -= this.ToggleLandingGear;
+		this._hudScreen.EventRudderChanged -= this.RudderChanged;
+		this._hudScreen.EventTogglePause -= this.ToglePauseGame;
+		this._hudScreen.EventToggleTimeScale -= this.ToggleTimeScale;
+		this._hudScreen.EventPowerUpButtonPressed -= this.TogglePowerUp;
 		Time.timeScale = 1f;
-		this._missionCompleteScreen.EventContinue -= new Action(this.MissionContinue);
-		this._missionFailScreen.EventContinue -= new Action(this.ExitMission);
-		this._missionFailScreen.EventRestartMission -= new Action(this.RestartMission);
-		this._missionFailScreen.EventRetryMission -= new Action(this.RetryMission);
+		this._missionCompleteScreen.EventContinue -= this.MissionContinue;
+		this._missionFailScreen.EventContinue -= this.ExitMission;
+		this._missionFailScreen.EventRestartMission -= this.RestartMission;
+		this._missionFailScreen.EventRetryMission -= this.RetryMission;
 		if (this._missionController != null)
 		{
-			this._missionController.EventMissionCompleted -= new Action(this.MissionCompleted);
-			this._missionController.EventObjectiveCompleted -= new Action<MissionObjective, MissionObjective>(this.ObjectiveCompleted);
-			this._missionController.EventObjectiveStarted -= new Action<MissionObjective>(this.ObjectiveStarted);
-			this._missionController.EventObjectiveTimeOut -= new Action<MissionObjective>(this.ObjectiveTimeOut);
-			this._missionController.EventMissionTimeOut -= new Action(this.MissionTimeOut);
+			this._missionController.EventMissionCompleted -= this.MissionCompleted;
+			this._missionController.EventObjectiveCompleted -= this.ObjectiveCompleted;
+			this._missionController.EventObjectiveStarted -= this.ObjectiveStarted;
+			this._missionController.EventObjectiveTimeOut -= this.ObjectiveTimeOut;
+			this._missionController.EventMissionTimeOut -= this.MissionTimeOut;
 		}
-		App.LevelLoaded -= new Action<string, int>(this.LevelLoaded);
+		App.LevelLoaded -= this.LevelLoaded;
 	}
 
 	private void StartMission()
@@ -449,8 +449,8 @@ public class LevelController : MonoBehaviour
 		{
 			foreach (PushUpAirTrigger pushUpAirTrigger in UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>())
 			{
-				pushUpAirTrigger.EventEnterAirCurrent += new Action(this.EnterAirCurrent);
-				pushUpAirTrigger.EventExitAirCurrent += new Action(this.ExitAirCurrent);
+				pushUpAirTrigger.EventEnterAirCurrent += this.EnterAirCurrent;
+				pushUpAirTrigger.EventExitAirCurrent += this.ExitAirCurrent;
 			}
 			this._hudScreen.SetThrottleState(false);
 		}
@@ -519,8 +519,8 @@ public class LevelController : MonoBehaviour
 		{
 			foreach (PushUpAirTrigger pushUpAirTrigger in UnityEngine.Object.FindObjectsOfType<PushUpAirTrigger>())
 			{
-				pushUpAirTrigger.EventEnterAirCurrent += new Action(this.EnterAirCurrent);
-				pushUpAirTrigger.EventExitAirCurrent += new Action(this.ExitAirCurrent);
+				pushUpAirTrigger.EventEnterAirCurrent += this.EnterAirCurrent;
+				pushUpAirTrigger.EventExitAirCurrent += this.ExitAirCurrent;
 			}
 			this._hudScreen.SetThrottleState(false);
 		}
@@ -546,10 +546,10 @@ public class LevelController : MonoBehaviour
 			return;
 		}
 		this._airplane = this._airplaneSpawner.SpawnAirplane(App.User.SelectedAirplane, spawnPoint);
-		this._airplane.EventStateChanged += new Action<Airplane, Airplane.State, Airplane.State>(this.AiplaneStateChanged);
-		this._airplane.EventEnterDropZone += new Action(this.AiplaneEnterDropZone);
-		this._airplane.EventExitDropZone += new Action(this.AiplaneExitDropZone);
-		this._airplane.EventObjectDropped += new Action<DropObject>(this.AiplaneObjectDropped);
+		this._airplane.EventStateChanged += this.AiplaneStateChanged;
+		this._airplane.EventEnterDropZone += this.AiplaneEnterDropZone;
+		this._airplane.EventExitDropZone += this.AiplaneExitDropZone;
+		this._airplane.EventObjectDropped += this.AiplaneObjectDropped;
 		this._airplane.StartEngines();
 		if (App.User.ControlTypeArcade)
 		{
@@ -1112,8 +1112,8 @@ public class LevelController : MonoBehaviour
 		this._spots = spots;
 		foreach (MissionSpot spot in spots)
 		{
-			spot.LandedSpotEvent += new Action<MissionSpot>(this.OnLandedSpot);
-			spot.LeaveSpotEvent += new Action<MissionSpot>(this.OnLeaveSpot);
+			spot.LandedSpotEvent += this.OnLandedSpot;
+			spot.LeaveSpotEvent += this.OnLeaveSpot;
 		}
 	}
 
@@ -1123,9 +1123,9 @@ public class LevelController : MonoBehaviour
 		int missionXpReward = App.User.Regions.Selected.FreeFlight.MissionXpReward;
 		if (missionXpReward > 0)
 		{
-			App.User.EventLevelUP += new Action<int>(this.LevelUp);
+			App.User.EventLevelUP += this.LevelUp;
 			App.User.XP += missionXpReward;
-			App.User.EventLevelUP -= new Action<int>(this.LevelUp);
+			App.User.EventLevelUP -= this.LevelUp;
 		}
 		App.SaveGame();
 		this._hudScreen.ShowMissionCompleted(objective.GetReward(), missionXpReward);
@@ -1832,23 +1832,23 @@ public class LevelController : MonoBehaviour
 		int xpReward = Mathf.Clamp(App.User.Regions.Selected.FreeFlight.BalloonXpReward, 0, 10);
 		if (xpReward > 0)
 		{
-			App.User.EventLevelUP += new Action<int>(this.LevelUp);
+			App.User.EventLevelUP += this.LevelUp;
 			App.User.XP += xpReward;
 			this._hudScreen.GainedXp(xpReward);
-			App.User.EventLevelUP -= new Action<int>(this.LevelUp);
+			App.User.EventLevelUP -= this.LevelUp;
 		}
 	}
 
 	private void LevelUp(int level)
 	{
-		this._levelUpPopup.EventPopUpClosed += new Action(this.LevelUpPopUpClose);
+		this._levelUpPopup.EventPopUpClosed += this.LevelUpPopUpClose;
 		this._levelUpPopup.Show();
 		this.LevelUpPause();
 	}
 
 	private void LevelUpPopUpClose()
 	{
-		this._levelUpPopup.EventPopUpClosed -= new Action(this.LevelUpPopUpClose);
+		this._levelUpPopup.EventPopUpClosed -= this.LevelUpPopUpClose;
 		this.LevelUpResume();
 	}
 
@@ -1884,23 +1884,23 @@ public class LevelController : MonoBehaviour
 		InfoPopupScreen infoPopupScreen = UnityEngine.Object.FindObjectOfType<ScreenController>().GetScreen<InfoPopupScreen>();
 		infoPopupScreen.Show();
 		infoPopupScreen.Setup(Localization.Get("PopupTitlePilot"), string.Format(Localization.Get("FreeFlightEnoughtCoins"), App.User.Regions.Top.Title), InfoPopupScreen.PopupButtonNo, InfoPopupScreen.PopupButtonYes);
-		infoPopupScreen.EventButtonPressed += new Action(this.GotoSpecialMission);
-		infoPopupScreen.EventCancelPressed += new Action(this.CancelPopup);
+		infoPopupScreen.EventButtonPressed += this.GotoSpecialMission;
+		infoPopupScreen.EventCancelPressed += this.CancelPopup;
 	}
 
 	private void GotoSpecialMission()
 	{
 		InfoPopupScreen screen = UnityEngine.Object.FindObjectOfType<ScreenController>().GetScreen<InfoPopupScreen>();
-		screen.EventButtonPressed -= new Action(this.GotoSpecialMission);
-		screen.EventCancelPressed -= new Action(this.CancelPopup);
+		screen.EventButtonPressed -= this.GotoSpecialMission;
+		screen.EventCancelPressed -= this.CancelPopup;
 		App.GotoModeSelect(null);
 	}
 
 	private void CancelPopup()
 	{
 		InfoPopupScreen screen = UnityEngine.Object.FindObjectOfType<ScreenController>().GetScreen<InfoPopupScreen>();
-		screen.EventButtonPressed -= new Action(this.GotoSpecialMission);
-		screen.EventCancelPressed -= new Action(this.CancelPopup);
+		screen.EventButtonPressed -= this.GotoSpecialMission;
+		screen.EventCancelPressed -= this.CancelPopup;
 		if (this._paused)
 		{
 			this.ToglePauseGame();
