@@ -957,7 +957,7 @@ public class LevelController : MonoBehaviour
 		if (App.User.VideoRewardAvailable)
 		{
 			App.User.VideoRewardAvailable = false;
-			videoReward = Mathf.RoundToInt(App.Ads.VideoBonusPercentage * (float)reward);
+			videoReward = Mathf.RoundToInt(App.Ads.VideoBonusPercentage * reward);
 			videoReward = Mathf.Max(0, videoReward);
 			App.User.SoftCurrency += videoReward;
 		}
@@ -1810,7 +1810,7 @@ public class LevelController : MonoBehaviour
 		{
 			this._timeScale = 1;
 		}
-		Time.timeScale = 1f * (float)this._timeScale;
+		Time.timeScale = 1f * this._timeScale;
 	}
 
 	private void OnApplicationPause(bool paused)
