@@ -33,15 +33,14 @@ App.Bundles.EventManifestSet -= OnBundlesManifestLoad;
 
 private void CreatePlane()
 {
+App.Bundles.EventFinishedRequest += SpawnAirplane;
 if (App.User.SelectedAirplane.IsReady || App.User.SelectedAirplane == _startPlane)
 {
 _downloadStatus.SelectedAirplane = null;
-App.Bundles.EventFinishedRequest += SpawnAirplane;
 SpawnAirplane(string.Empty);
 }
 else
 {
-App.Bundles.EventFinishedRequest += SpawnAirplane;
 App.User.SelectedAirplane.Request();
 _downloadStatus.SelectedAirplane = App.User.SelectedAirplane;
 }
