@@ -88,7 +88,6 @@ public abstract class UIScreen : MonoBehaviour
 		get {
 			UITweener tween = null;
 			Transform icon = null;
-			Transform child = null;
 
 			tween = NGUITools.FindInParents<UITweener>(gameObject);
 			if (tween != null) {
@@ -110,25 +109,29 @@ public abstract class UIScreen : MonoBehaviour
 				}			
 			}
 			
-			child = transform.Find("Background/IconTarget");
-			tween = child != null ? child.GetComponent<UITweener>() : null;
+			tween = ChildTweener("Background/IconTarget");
 
 			if (tween != null)
 				yield return tween;
 
-			child = transform.Find("Background/PanelButtons/ButtonYes");
-			tween = child != null ? child.GetComponent<UITweener>() : null;
+			tween = ChildTweener("Background/PanelButtons/ButtonYes");
 			
 			if (tween != null)
 				yield return tween;
 			
 
-			child = transform.Find("Background/PanelButtons/ButtonNo");
-			tween = child != null ? child.GetComponent<UITweener>() : null;
+			tween = ChildTweener("Background/PanelButtons/ButtonNo");
 			
 			if (tween != null)
 				yield return tween;
 
 		}
+	}
+
+	// The tweener on the child at path, or null when the child or its tweener is missing.
+	private UITweener ChildTweener(string path)
+	{
+		Transform child = transform.Find(path);
+		return child != null ? child.GetComponent<UITweener>() : null;
 	}
 }
