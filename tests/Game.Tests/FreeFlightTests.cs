@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Framework;
-using Servers;
 using UnityEngine;
 using Xunit;
 
@@ -228,8 +227,7 @@ namespace Game.Tests
 		[Fact]
 		public void ThermalsLiftAGliderAndTheHudRelaunchesItAfterLanding()
 		{
-			StandInServer server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
-			IDisposable hosts = ServerTestSupport.MapHosts(server.HostMap);
+			IDisposable served = ServerTestSupport.ServeGameHosts();
 			try
 			{
 				MissionTests.FirstMission();
@@ -276,8 +274,7 @@ namespace Game.Tests
 			}
 			finally
 			{
-				hosts.Dispose();
-				server.DisposeAsync().AsTask().Wait();
+				served.Dispose();
 			}
 		}
 

@@ -386,10 +386,9 @@ namespace Game.Tests
 [Fact]
 		public void TheBriefingOffersPlayOnceTheMissionsAirplaneIsDownloaded()
 		{
-			Servers.StandInServer server = Servers.StandInServer.StartAsync(Servers.StandInServer.DefaultRoot, 0).Result;
+			IDisposable served = ServerTestSupport.ServeGameHosts();
 			try
 			{
-				using IDisposable hosts = ServerTestSupport.MapHosts(server.HostMap);
 				Boot();
 				App.User.Regions[0][4].Win(true, false, false);
 				App.User.Regions[1][1].Win(true, false, false);
@@ -411,7 +410,7 @@ namespace Game.Tests
 			finally
 			{
 				Player.Boot.Quit();
-				server.DisposeAsync().AsTask().Wait();
+				served.Dispose();
 			}
 		}
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Player;
+using Servers;
 using UnityEngine;
 
 namespace Game.Tests
@@ -16,6 +17,18 @@ namespace Game.Tests
 			string previous = Environment.GetEnvironmentVariable(HostMapVariable);
 			Environment.SetEnvironmentVariable(HostMapVariable, hostMap);
 			return new Restore(() => Environment.SetEnvironmentVariable(HostMapVariable, previous));
+		}
+
+		// Starts the stand-in server on the shipped hosts and maps the game's hosts to it; Dispose unmaps and stops it.
+		public static IDisposable ServeGameHosts()
+		{
+			StandInServer server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
+			IDisposable hosts = MapHosts(server.HostMap);
+			return new Restore(() =>
+			{
+				hosts.Dispose();
+				server.DisposeAsync().AsTask().Wait();
+			});
 		}
 
 		public static string BootInNewFolder()

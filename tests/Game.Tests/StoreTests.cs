@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using Framework;
 using Player;
-using Servers;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.LevelScene;
@@ -17,8 +16,7 @@ namespace Game.Tests
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		readonly StringWriter _log = new StringWriter();
 		readonly TextWriter _console = Console.Out;
-		StandInServer _server;
-		IDisposable _hosts;
+		IDisposable _served;
 		ScreenController _screens;
 		TopBarController _topBar;
 
@@ -33,18 +31,10 @@ namespace Game.Tests
 			Boot.Quit();
 			AMenu.hide_something_ctr = false;
 			Console.SetOut(_console);
-			if (_server != null)
+			if (_served != null)
 			{
-				_hosts.Dispose();
-				_server.DisposeAsync().AsTask().Wait();
+				_served.Dispose();
 			}
-		}
-
-		// Starts the bundle host and maps the game's hosts to it; Dispose stops it.
-		void ServeBundles()
-		{
-			_server = StandInServer.StartAsync(StandInServer.DefaultRoot, 0).Result;
-			_hosts = ServerTestSupport.MapHosts(_server.HostMap);
 		}
 
 		// Boots the game; with readyPlanes, the bundle host serves them and they are downloaded first.
@@ -52,7 +42,7 @@ namespace Game.Tests
 		{
 			if (readyPlanes.Length > 0)
 			{
-				ServeBundles();
+				_served = ServerTestSupport.ServeGameHosts();
 			}
 			ServerTestSupport.BootInNewFolder();
 			new GameObject("MusicContainer").AddComponent<MusicContainer>(); // clears the quitting flag an earlier test's quit left
@@ -100,7 +90,7 @@ namespace Game.Tests
 
 			// The first screen, left while Airplane3 was downloading, spawns nothing once the download ends.
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<HangarAirplane>());
-			ServeBundles();
+			_served = ServerTestSupport.ServeGameHosts();
 			Plane("Airplane3").Request();
 			Assert.True(ServerTestSupport.RunFramesUntil(() => Plane("Airplane3").IsReady));
 			EngineHost.Frame();
